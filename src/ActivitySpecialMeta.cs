@@ -8,6 +8,7 @@ using System.Linq;
 /// </summary>
 public class ActivitySpecialMeta : MetaDataBase
 {
+    public enum EnumActivitySpecialType { RangeActivity = 1003 } // values of Type
 
     public int ActivityID;
     public int Type;

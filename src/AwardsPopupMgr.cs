@@ -1,4 +1,3 @@
-using MobaGame;
 using System;
 using System.Linq;
 using System.Collections.Generic;

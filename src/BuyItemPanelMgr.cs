@@ -42,7 +42,7 @@ public class BuyItemPanelMgr : MonoBehaviour
     /// lock, 2 marks an activity item or a purchase in progress, and any other value shows the buy
     /// button.
     /// </summary>
-    public void Init(FurnitureMeta meta, int canBuy, int lv, Action<int> callBack)
+    public void Init(FurnitureMeta meta, int canBuy, int lv = 0, Action<int> callBack = null)
     {
         this.meta = meta;
         if (meta.IsActivate == 0)                                      //IsActivate == 0 下架

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening.Plugins;
 using UnityEngine;
 using UnityEngine.UI;
 using XLua;

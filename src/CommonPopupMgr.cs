@@ -1,4 +1,3 @@
-using MobaGame;
 using UnityEngine;
 using XLua;
 using UnityEngine.Events;
@@ -37,7 +36,7 @@ public class CommonPopupMgr : MonoBehaviour
         }
     }
     #region ShowPopup With t1, i1, t2, i2
-    public void ShowPopup(int titleId, int infoId, int enterId, UnityAction enterCallback, string debugLog = null)
+    public void ShowPopup(int titleId, int infoId, int enterId = 12001, UnityAction enterCallback = null, string debugLog = null)
     {
         string t1 = TextContentMeta.GetText(titleId);
         string i1 = TextContentMeta.GetText(infoId);
@@ -59,7 +58,7 @@ public class CommonPopupMgr : MonoBehaviour
     }
 
     public void ShowPopup(int titleId, int infoId, int confirmId, int cancelId, UnityAction confirmCallback,
-        UnityAction cancelCallback, string debugLog = null)
+        UnityAction cancelCallback = null, string debugLog = null)
     {
         string t1 = TextContentMeta.GetText(titleId);
         string i1 = TextContentMeta.GetText(infoId);
@@ -179,7 +178,7 @@ public class CommonPopupMgr : MonoBehaviour
     /// <param name="buyCount"></param>
     /// <param name="confirmCallback"></param>
     /// <param name="cancelCallback"></param>
-    public void BuyCash(int diamCount, int buyCount, UnityAction confirmCallback, UnityAction cancelCallback)
+    public void BuyCash(int diamCount, int buyCount, UnityAction confirmCallback, UnityAction cancelCallback = null)
     {
         PopupUI.gameObject.SetActive(true);
 

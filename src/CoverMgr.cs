@@ -1,4 +1,3 @@
-using ARPG.Table;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;

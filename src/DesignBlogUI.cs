@@ -288,17 +288,17 @@ public class DesignBlogUI : UILoopPlus<Feed1Bean>
         BlogPanelDate usercenterMgr = new BlogPanelDate();
         if (account != null)
         {
-            usercenterMgr.account = account.DeepCopy();
+            usercenterMgr.account = GlobalTools.DeepCopy(account);
         }
-        usercenterMgr.feedList = this.feedList.DeepCopy();
-        usercenterMgr.worksType = this.worksType.DeepCopy();
+        usercenterMgr.feedList = GlobalTools.DeepCopy(this.feedList);
+        usercenterMgr.worksType = GlobalTools.DeepCopy(this.worksType);
         if (isResumeOpen)
         {
             // The résumé is saved only while it is open, so a restore never reopens it with stale
             // data.
-            usercenterMgr.resumeBean = this.resumeBean.DeepCopy();
+            usercenterMgr.resumeBean = GlobalTools.DeepCopy(this.resumeBean);
         }
-        usercenterMgr.isResumeOpen = this.isResumeOpen.DeepCopy();
+        usercenterMgr.isResumeOpen = GlobalTools.DeepCopy(this.isResumeOpen);
         MainUI.Instance.RecordPanelDate(GetType(), ContentRt.anchoredPosition, usercenterMgr);
     }
     public void OnClickResume()

@@ -6,9 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Com.Proto.Buy;
-using NetMsg = Proto.NetMsg;
-using JsonObject = LitJson.JsonObject;
 
 using XLua;
 

@@ -1,12 +1,8 @@
-using Proto;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using NetMsg = Proto.NetMsg;
-using Framework.DataCenter;
-using Framework;
 using XLua;
 
 /// <summary>

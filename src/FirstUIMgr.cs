@@ -510,7 +510,7 @@ public class FirstUIMgr : MonoBehaviour {
     }
 
     public void InitPassActivity() {
-        List<ActivityPassMeta> list = ActivityPassMeta.GetAll();
+        List<ActivityPassMeta> list = ActivityPassMeta.GetAll().ToList();
         for (int i = 0; i < list.Count; i++) {
             // A pass counts when it is not closed or has no close date. The first one that has
             // started and still allows exchange becomes the current season, and its meta is

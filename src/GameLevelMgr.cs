@@ -74,7 +74,7 @@ public class GameLevelMgr : MonoBehaviour
         if (beans != null)
             InitData(beans);
         else
-            DataCache.Instance.LoadWorkList(PlayerData.Instance.UserId, InitData,type:1);
+            DataCache.Instance.LoadWorkList(PlayerData.Instance.UserId, InitData,worksType:1);
     }
     void InitData(IEnumerable<Feed1Bean> beans)
     {

@@ -41,7 +41,7 @@ public static class GlobalTools
     /// <summary>
     /// 加载图片
     /// </summary>
-    public static Texture2D LoadImg(string imgName, string format)
+    public static Texture2D LoadImg(string imgName, string format = ".png")
     {
         string imgPath = imgName + format;
         WWW web = GlobalTools.GetLocalAsset(imgPath);
@@ -73,7 +73,7 @@ public static class GlobalTools
     /// 缓存下载
     /// </summary>
     /// <returns></returns>
-    public static WWW LoadFromCacheOrDownload(string url, string localPath, bool isStreaming)
+    public static WWW LoadFromCacheOrDownload(string url, string localPath, bool isStreaming = false)
     {
         // Lookup order is persistent root, then AssetsPack, then bundled files listed in
         // Project.manifest, then url. With no url it falls back to none.png.

@@ -10,6 +10,7 @@ using System.Collections;
 [Hotfix(HotfixFlag.Stateless)]
 public class GuideMgr : MonoBehaviour
 {
+    public static class GuideType { public const int Furniture = 1; } // guide string section numbers of PlayerData.ConnetGuideData
     public bool playLogue
     {
         set

@@ -23,7 +23,7 @@ public class HouseViewBubble : MonoBehaviour
 			FurnitureTypeMeta furnitureTypeMeta = FurnitureTypeMeta.Get(this.slotMeta.TypesId[0]);
 			if (furnitureTypeMeta == null)
 			{
-				GlobalTools.DebugLog("TypeIconMeta 表填写错误， 找不到对应的家具 : " + this.slotMeta.TypesId[0], LogType.Assert);
+				GlobalTools.DebugLog("TypeIconMeta 表填写错误， 找不到对应的家具 : " + this.slotMeta.TypesId[0], (int)LogType.Assert);
 			}
 			string text = TextContentMeta.GetText(furnitureTypeMeta.NameId);
 			this.txtOn.text = text;
@@ -35,7 +35,7 @@ public class HouseViewBubble : MonoBehaviour
 		}
 		else
 		{
-			GlobalTools.DebugLog(string.Format("TypeIconMeta没找到位置 任务:{0} 位置:{1}", missionScene, this.m_index), LogType.Log);
+			GlobalTools.DebugLog(string.Format("TypeIconMeta没找到位置 任务:{0} 位置:{1}", missionScene, this.m_index), (int)LogType.Log);
 		}
 		// Runs even when the slot has no entry, so a slot can still show the add icon as a premise
 		// of others.

@@ -109,7 +109,7 @@ public class MainUI : MonoBehaviour {
     /// <param name="popup"></param>
     /// <param name="popUpShadow"></param>
     /// <param name="callback"></param>
-    public void ShowPopup2(GameObject popup, Image popUpShadow, Action callback = null) {
+    public void ShowPopup2(GameObject popup, Image popUpShadow = null, Action callback = null) {
         if (popUpShadow == null) {
             popUpShadow = this.popUpShadow;
             popUpShadow.rectTransform.anchoredPosition = Vector2.zero;

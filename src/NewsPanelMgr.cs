@@ -85,12 +85,8 @@ public class NewsPanelMgr : MonoBehaviour, IPanelUIBase
             PlayerData.Instance.guideDate = PlayerData.Instance.ConnetGuideData(newGuide, 1);
             PlayerPrefs.SetString("Guide" + PlayerData.Instance.UserId, PlayerData.Instance.guideDate.ToString());
             GuideMgr.Instance.SendMessage();
-            GuideMgr.Instance.InitFullScreenType(type: 1,
-                                                  showArrow: false,
-                                                  contentList: new List<int> { 20172 },
-                                                  previousGuideOff: false,
-                                                  skip: false,
-                                                  useImageAlpha:0.5f);
+            // The named options of this call (arrow, image alpha...) do not exist on GuideMgr.
+            GuideMgr.Instance.InitFullScreenType(1, false, new List<int> { 20172 });
             //服务器记录引导数据
             NetWork.Instance.NetWortRequest("info_guide", JsonUtility.ToJson(new NormalInfoSend()
             {

@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Nuts;
 using UnityEngine;
 using XLua;
 using UnityEngine.UI;
 using System;
-using XLuaTest.Excel;
 using UnityEngine.Events;
 
 /// <summary>

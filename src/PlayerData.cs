@@ -1385,7 +1385,7 @@ public class PlayerData
     /// </summary>
     /// <param name="type"></param>
     /// <param name="num"></param>
-    public void TaskAddNum(int type, int num)
+    public void TaskAddNum(int type, int num = 1)
     {
         if (TaskDate != NetWork.Instance.USATime.Day)
         {
@@ -1641,7 +1641,7 @@ public class PlayerData
     /// </summary>
     /// <param name="add"></param>
     /// <param name="del"></param>
-    public void ReceiveRewardBackdata(RewardBean add, RewardBean del)
+    public void ReceiveRewardBackdata(RewardBean add, RewardBean del = null)
     {
         // Null add or del counts as zero for every currency. Each setter raises its event only
         // when the total actually changes.

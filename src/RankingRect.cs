@@ -37,7 +37,7 @@ public class RankingRect : MonoBehaviour
     /// <param name="bean">玩家账号数据</param>
     /// <param name="ranking">玩家排名</param>
     /// <param name="showType">排行榜类型[0等级  1总积分 2占星值  3 六星  好友 周职位 ]</param>
-    public void InitRect(AccountBean bean, int ranking, int showType, bool showBoard)
+    public void InitRect(AccountBean bean, int ranking, int showType, bool showBoard = false)
     {
         saveBean = bean;
         // A head value of "0" means no custom photo; any earlier download for this reused row is

@@ -887,7 +887,7 @@ public class RemoteTextureManager : MonoBehaviour
         AddTask(url, picName, 2, false, localPath, false, owner, callback);
     }
 
-    public void AddSceneBackTask(string picName, GameObject owner, Action<Texture2D> callback, bool isVIP)
+    public void AddSceneBackTask(string picName, GameObject owner, Action<Texture2D> callback, bool isVIP = false)
     {
         picName = picName + ".jpg";
 

@@ -12,7 +12,7 @@ public class ShopViewMgr : ShopViewCore
 	/// Adds nothing to ShopViewCore's Init; it keeps the core shop behaviour without the sliding
 	/// list panel.
 	/// </summary>
-	public override void Init(MissionMeta missionMeta, TypeIconMeta typeIconMeta, Action<bool> finishCallback, Action closeCallback, MissionSlider slider)
+	public override void Init(MissionMeta missionMeta, TypeIconMeta typeIconMeta, Action<bool> finishCallback, Action closeCallback = null, MissionSlider slider = null)
 	{
 		base.Init(missionMeta, typeIconMeta, finishCallback, closeCallback, slider);
 	}

@@ -80,7 +80,7 @@ public class SubmitPhotoItem : MonoBehaviour
         }
     }
 
-    public void SetPhoto(string photoName, Texture2D photoTex)
+    public void SetPhoto(string photoName, Texture2D photoTex = null)
     {
         this.photoName = photoName;
         rimPhoto.texture = photoTex;

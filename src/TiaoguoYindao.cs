@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DG;
 using UnityEngine.UI;
 using XLua;
 

@@ -373,7 +373,7 @@ public class TrackingMail : MonoBehaviour
             // shows only a retry prompt.
             if (errorNum > 1)
             {
-                CommonPopupMgr.Instance.ShowErrorPopup(13136, 13137, 12011, 12002, 12106, () => RetrySubmit(tex, name), errorAction: () =>
+                CommonPopupMgr.Instance.ShowErrorPopup(13136, 13137, 12011, 12002, 12106, () => RetrySubmit(tex, name), null, () =>
                     {
                         CommonPopupMgr.Instance.ShowHelp(13140, 13141);
                     });
@@ -406,7 +406,7 @@ public class TrackingMail : MonoBehaviour
                 NetWork.Instance.SendError(925, string.Empty, 1);
                 if (errorNum > 1)
                 {
-                    CommonPopupMgr.Instance.ShowErrorPopup(13136, 13137, 12011, 12002, 12106, () => RetrySubmit(tex, name), errorAction: () =>
+                    CommonPopupMgr.Instance.ShowErrorPopup(13136, 13137, 12011, 12002, 12106, () => RetrySubmit(tex, name), null, () =>
                     {
                         CommonPopupMgr.Instance.ShowHelp(13140, 13141);
                     });

@@ -1,11 +1,9 @@
-using AllUIloop;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 
 public class TypeView : AllUILoopPlus<FurnitureMeta> {

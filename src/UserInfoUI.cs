@@ -309,7 +309,7 @@ public class UserInfoUI : MonoBehaviour
 		else
 		{
 			MusicTool.Instance.PlaySound();
-			MainUI.Instance.ShowPopup<PopupRenameMgr>(open: true).Init(RenameFinish);
+			MainUI.Instance.ShowPopup<PopupRenameMgr>(true).Init(RenameFinish);
 		}
 	}
 
@@ -357,7 +357,7 @@ public class UserInfoUI : MonoBehaviour
 			return (Texture2D)delegateBridge.__Gen_Delegate_Imp21(this, path);
 		}
 		string path2 = "Collection/" + path + ".png";
-		WWW wWW = GlobalTools.LoadFromCacheOrDownload(string.Empty, path2, immidate: true);
+		WWW wWW = GlobalTools.LoadFromCacheOrDownload(string.Empty, path2, true);
 		while (!wWW.isDone)
 		{
 		}
@@ -376,7 +376,7 @@ public class UserInfoUI : MonoBehaviour
 		else
 		{
 			MusicTool.Instance.PlaySound();
-			MainUI.Instance.ShowPopup<LevelPrizePanelMgr>(open: true).Init(0);
+			MainUI.Instance.ShowPopup<LevelPrizePanelMgr>(true).Init(0);
 		}
 	}
 

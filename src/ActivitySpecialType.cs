@@ -1,0 +1,7 @@
+/// <summary>
+/// ActivitySpecialMeta.Type values.
+/// </summary>
+public enum ActivitySpecialType
+{
+    FeaturedAct = 1005,
+}

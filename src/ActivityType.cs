@@ -1,0 +1,7 @@
+/// <summary>
+/// ActivitySpecialMeta.Type values.
+/// </summary>
+public enum ActivityType
+{
+    LimitFurniture = 1003,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// GiftBagMeta.PriceID values.
+/// </summary>
+public enum ExclusivePackType
+{
+    AD = 1,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// friend_edit values.
+/// </summary>
+public enum FriendType
+{
+    Add = 0,
+}

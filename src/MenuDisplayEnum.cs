@@ -1,0 +1,7 @@
+/// <summary>
+/// Text ids (TextContentMeta) of shop labels.
+/// </summary>
+public static class MenuDisplayEnum
+{
+    public const int LevelPrizeTips = 11359;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Index of a background track in MusicTool.audioList.
+/// </summary>
+public enum MusicType
+{
+}

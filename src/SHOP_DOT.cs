@@ -1,0 +1,7 @@
+/// <summary>
+/// buy_normal values.
+/// </summary>
+public enum SHOP_DOT
+{
+    AWARD = 4,
+}

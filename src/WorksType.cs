@@ -1,0 +1,7 @@
+/// <summary>
+/// info_ids values of the lists of a work.
+/// </summary>
+public enum WorksType
+{
+    athActivity = 7,
+}

@@ -1,0 +1,135 @@
+// Stand-in for UnityEngine.Resources: prefabs are text files of component class names; other assets are files read as they are.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
+        static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+
+        static string Root => Environment.GetEnvironmentVariable("GAME_RESOURCES") ?? Path.Combine(Application.RepoRoot, "Resources");
+
+        internal static void ClearCache() { s_Cache.Clear(); s_Prefabs.Clear(); }
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            if (s_Cache.TryGetValue((path, type), out Object cached) && Object.IsAlive(cached)) return cached;
+            Object found = LoadFile(path, type);
+            if (found != null) s_Cache[(path, type)] = found;
+            return found;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new T[0];
+            return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta"))
+                .Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).Distinct().ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Finish();
+            return op;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        static Object LoadFile(string path, Type type)
+        {
+            string full = Path.Combine(Root, path);
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            string prefab = full + ".prefab";
+            if (File.Exists(prefab) && (type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type)))
+            {
+                if (!s_Prefabs.TryGetValue(prefab, out GameObject go) || !Object.IsAlive(go)) s_Prefabs[prefab] = go = LoadPrefab(prefab);
+                return type.IsInstanceOfType(go) ? go : go.GetComponent(type);
+            }
+            string file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(f => !f.EndsWith(".meta") && !f.EndsWith(".prefab"));
+            if (file == null) return null;
+            Object asset = MakeAsset(file, type);
+            return asset != null && type.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        // A template: an asset object (never awake) holding the listed components, its serialized fields given placeholders.
+        static GameObject LoadPrefab(string file)
+        {
+            var go = new GameObject(Path.GetFileNameWithoutExtension(file));
+            go.m_IsAsset = true;
+            var added = new List<Component>();
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Type t = FindComponentType(line);
+                if (t == null) { Debug.LogError($"Resources: no component class '{line}' for {file}"); continue; }
+                added.Add(go.AddComponent(t));
+            }
+            foreach (Component c in added) Engine.FillSerializedFields(c);
+            return go;
+        }
+
+        static Type FindComponentType(string name)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t;
+                try { t = asm.GetType(name) ?? asm.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x)); }
+                catch (System.Reflection.ReflectionTypeLoadException) { continue; }
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+            }
+            return null;
+        }
+
+        // Builds the asset a file stands for: a picture gives a Texture2D or Sprite, a sound an AudioClip, text a TextAsset.
+        static Object MakeAsset(string file, Type type)
+        {
+            string ext = Path.GetExtension(file).ToLowerInvariant();
+            string name = Path.GetFileNameWithoutExtension(file);
+            byte[] bytes = File.ReadAllBytes(file);
+            bool picture = ext == ".png" || ext == ".jpg" || ext == ".jpeg";
+            if (picture && (type == typeof(Sprite)))
+            {
+                Texture2D tex = MakeTexture(name, bytes);
+                Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                s.name = name;
+                return s;
+            }
+            if (picture) return MakeTexture(name, bytes);
+            if (ext == ".wav" || ext == ".mp3" || ext == ".ogg") return new AudioClip { name = name };
+            if (ext == ".ttf" || ext == ".otf") return new Font { name = name };
+            if (ext == ".mat") return new Material { name = name };
+            return new TextAsset(bytes) { name = name };
+        }
+
+        static Texture2D MakeTexture(string name, byte[] bytes)
+        {
+            var tex = new Texture2D(2, 2) { name = name };
+            tex.LoadImage(bytes);
+            return tex;
+        }
+    }
+
+    // Stand-in for UnityEngine.TextAsset: a file's bytes and text.
+    public class TextAsset : Object
+    {
+        readonly byte[] m_Bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+        public byte[] bytes => m_Bytes;
+        public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
+        public override string ToString() => text;
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.Color32 (byte RGBA colour).
+using System;
+
+namespace UnityEngine
+{
+    public struct Color32 : IEquatable<Color32>
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        static byte ToByte(float f) => (byte)Math.Round(Math.Clamp(f, 0f, 1f) * 255f);
+
+        public bool Equals(Color32 o) => r == o.r && g == o.g && b == o.b && a == o.a;
+        public override bool Equals(object o) => o is Color32 c && Equals(c);
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
+    }
+}
