@@ -374,7 +374,7 @@ public class FirstLoad : MonoBehaviour
     IEnumerator WaitFor100()
     {
         yield return new WaitForSecondsRealtime(0.5f);
-        GZipCompress.GetInstance().DeCompress(m_item.GetFilePath, localpath);
+        GZipCompress.GetInstance().DeCompress(m_item.GetFilePath, Application.persistentDataPath + "/AssetsPack"); // the pack's RimBack/ goes where the marker and RimBackChange look
         yield return null;
         System.IO.File.Create(txtpath);
         yield return null;

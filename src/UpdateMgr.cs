@@ -76,9 +76,16 @@ using XLua;
         /// <summary>
         /// 文件下载主目录
         /// </summary>
-        private string UpdatePathBase = "http://assets.example/mall-android/Update{0}/StreamingAssets/";
-        private string UpdatePathBase2 = "http://cdn.assets.example/mall-android/Update{0}/StreamingAssets/";
-        private string UpdatePathDebugBase = "http://assets.example/mall-android/UpdateTest{0}/StreamingAssets/";
+        private string UpdatePathBase = UpdateBase() + "Update{0}/StreamingAssets/";
+        private string UpdatePathBase2 = UpdateBase() + "Update{0}/StreamingAssets/";
+        private string UpdatePathDebugBase = UpdateBase() + "UpdateTest{0}/StreamingAssets/";
+
+        // The update files come from this machine for a run: GAME_UPDATE_BASE, else GAME_SERVER + "/files/".
+        private static string UpdateBase()
+        {
+            string env = Environment.GetEnvironmentVariable("GAME_UPDATE_BASE");
+            return !string.IsNullOrEmpty(env) ? env : (Environment.GetEnvironmentVariable("GAME_SERVER") ?? "http://127.0.0.1:5080").TrimEnd('/') + "/files/";
+        }
         private string UpdatePathUrl;
 
         /// <summary>

@@ -26,12 +26,27 @@ public sealed class World : IDisposable
         Persistent = Path.Combine(root, "persistent");
         Directory.CreateDirectory(Data);
         Directory.CreateDirectory(Persistent);
+        Settle();
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", Persistent);
         Engine.Reset();
         PlayerPrefs.DeleteAll();
         server.Start(0, Data);
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + server.Port);
         NetWork.Instance.serverInfo = "http://127.0.0.1:" + server.Port;
+        PhoneSdk.SdkBridge.Install();
+        // The shipped url file with this test's server in place of the default port; ResourceURL reads it once.
+        Directory.CreateDirectory(Path.Combine(Persistent, "UpdateAssets"));
+        File.WriteAllText(Path.Combine(Persistent, "UpdateAssets", "url-android.json"),
+            File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "url-android.json")).Replace("http://127.0.0.1:5080", Url));
+        typeof(ResourceURL).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>A file of the host's sample data folder (host/data).</summary>
+    public static string Sample(string name)
+    {
+        var d = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(d.FullName, "Game.sln"))) d = d.Parent;
+        return Path.Combine(d.FullName, "host", "data", name);
     }
 
     public string Url => "http://127.0.0.1:" + server.Port;
@@ -62,25 +77,36 @@ public sealed class World : IDisposable
         return cond();
     }
 
-    /// <summary>Signs in with the login answer and builds the main scene as the host does.</summary>
+    /// <summary>Signs in with the login answer and loads the main scene, as LoginMgr does after the Login scene.</summary>
     public void Main(LoginInfoBack login)
     {
+        MetaManager.Instance.Init(true);
+        Scenes.RegisterAll();
+        Engine.Build(() => Engine.FillSerializedFields(new GameObject("MusicTool").AddComponent<MusicTool>()));
         PlayerData.Instance.Init(login);
-        Engine.Build(Scenes.BuildMain);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
         Frames(5);
     }
 
-    public static LoginInfoBack Login()
+    /// <summary>The sample login answer of host/data.</summary>
+    public static LoginInfoBack Login() => JsonUtility.FromJson<LoginInfoBack>(File.ReadAllText(Sample("login.json")));
+
+    // Picture downloads run on worker threads and call back into RemoteTextureManager: let them end
+    // before the engine is reset (a test that failed early may have left some running).
+    static void Settle()
     {
-        return JsonUtility.FromJson<LoginInfoBack>(
-            "{\"account\":{\"userId\":1001,\"fbId\":\"0\",\"name\":\"tester\",\"exp\":150,\"score\":3},"
-            + "\"user\":{\"diamond\":120,\"gold\":5000,\"power\":8,\"session\":\"s1\"},"
-            + "\"daily\":{},\"stocks\":[],\"friends\":[],\"fbFriends\":[],\"recs\":[],\"items\":[],"
-            + "\"acts\":\"\",\"ctrls\":\"\",\"spes\":\"\",\"lims\":\"\",\"rooms\":\"\"}");
+        var count = typeof(RemoteTextureManager).GetField("threadCount", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (RemoteTextureManager.Instance != null && (int)count.GetValue(RemoteTextureManager.Instance) > 0 && clock.ElapsedMilliseconds < 20000)
+        {
+            Engine.Step();
+            System.Threading.Thread.Sleep(5);
+        }
     }
 
     public void Dispose()
     {
+        Settle();
         Engine.Reset();
         server.Stop();
     }

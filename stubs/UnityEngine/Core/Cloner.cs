@@ -118,8 +118,18 @@ namespace UnityEngine
             foreach (FieldInfo f in FillableFields(c.GetType()))
             {
                 Type ft = f.FieldType;
+                // Unity's loader never leaves a serialized string, array or list null: it comes back empty.
+                if (f.GetValue(c) == null && ft == typeof(string)) { f.SetValue(c, string.Empty); continue; }
+                if (f.GetValue(c) == null && ft.IsArray) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+                if (f.GetValue(c) == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
                 if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || ft.IsAbstract) continue;
                 if (Object.IsAlive(f.GetValue(c) as Object)) continue;
+                // Inside a prefab, a reference to a script most likely points at the one the prefab itself holds.
+                if (template && ft.Assembly != Serialization.EngineAssembly && typeof(MonoBehaviour).IsAssignableFrom(ft))
+                {
+                    Component own = c.transform.root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c);
+                    if (own != null) { f.SetValue(c, own); continue; }
+                }
                 // A scene object's reference to another script most likely points at the one the scene already holds.
                 if (!template && ft.Assembly != Serialization.EngineAssembly && typeof(MonoBehaviour).IsAssignableFrom(ft))
                 {

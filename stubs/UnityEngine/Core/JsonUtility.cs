@@ -138,8 +138,30 @@ namespace UnityEngine
         {
             if (string.IsNullOrWhiteSpace(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            try { return JsonSerializer.Deserialize(json, type, s_Compact); }
+            try { return FillDefaults(JsonSerializer.Deserialize(json, type, s_Compact), 0); }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
+        }
+
+        // Unity's serializer has no null for these: a missing string is "", a missing array or list is
+        // empty and a missing [Serializable] class is a new instance (to a limited depth, as in Unity).
+        static object FillDefaults(object obj, int depth)
+        {
+            if (obj == null || depth > 7 || obj is string || obj.GetType().IsPrimitive) return obj;
+            if (obj is IList list) { foreach (object item in list) FillDefaults(item, depth + 1); return obj; }
+            foreach (FieldInfo f in Serialization.SerializedFields(obj.GetType()))
+            {
+                Type ft = f.FieldType;
+                object v = f.GetValue(obj);
+                if (v == null && !typeof(Object).IsAssignableFrom(ft))
+                {
+                    if (ft == typeof(string)) v = string.Empty;
+                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (!ft.IsValueType && depth < 7) v = Activator.CreateInstance(ft, true);
+                    f.SetValue(obj, v);
+                }
+                if (!ft.IsValueType || !ft.IsPrimitive) FillDefaults(v, depth + 1);
+            }
+            return obj;
         }
 
         /// <summary>Sets the fields of objectToOverwrite that the JSON names; the others keep their values.</summary>

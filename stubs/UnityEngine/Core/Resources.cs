@@ -63,21 +63,70 @@ namespace UnityEngine
         }
 
         // A template: an asset object (never awake) holding the listed components, its serialized fields given placeholders.
+        // Lines: "Class" adds a component to the root; "child/path: Class, Class" adds a child object (and its parents)
+        // holding those components; "field = Prefab/Path" points a serialized field of the object at another template,
+        // as a prefab's reference to a nested prefab; "child/path.field = Prefab/Path" does so on that child.
         static GameObject LoadPrefab(string file)
         {
-            var go = new GameObject(Path.GetFileNameWithoutExtension(file));
+            var go = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
             go.m_IsAsset = true;
             var added = new List<Component>();
+            var links = new List<string[]>();
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
-                Type t = FindComponentType(line);
-                if (t == null) { Debug.LogError($"Resources: no component class '{line}' for {file}"); continue; }
-                added.Add(go.AddComponent(t));
+                if (line.Contains("=")) { links.Add(line.Split('=', 2).Select(x => x.Trim()).ToArray()); continue; }
+                GameObject owner = go;
+                string names = line;
+                if (line.Contains(":"))
+                {
+                    owner = Child(go, line.Substring(0, line.IndexOf(':')).Trim());
+                    names = line.Substring(line.IndexOf(':') + 1);
+                }
+                foreach (string name in names.Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
+                {
+                    Type t = FindComponentType(name);
+                    if (t == null) { Debug.LogError($"Resources: no component class '{name}' for {file}"); continue; }
+                    added.Add(owner.GetComponent(t) ?? owner.AddComponent(t));
+                }
+            }
+            foreach (string[] link in links)
+            {
+                int dot = link[0].LastIndexOf('.');
+                GameObject owner = dot < 0 ? go : Child(go, link[0].Substring(0, dot));
+                string field = link[0].Substring(dot + 1);
+                GameObject target = Load<GameObject>(link[1].StartsWith("Prefab/") ? link[1] : "Prefab/" + link[1]);
+                if (target == null) { Debug.LogError($"Resources: no prefab '{link[1]}' for {file}"); continue; }
+                foreach (Component c in owner.m_Components)
+                {
+                    var f = c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.FlattenHierarchy);
+                    for (Type b = c.GetType(); f == null && b != null; b = b.BaseType)
+                        f = b.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    if (f == null) continue;
+                    f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)(typeof(Transform).IsAssignableFrom(f.FieldType) ? target.transform : target.GetComponent(f.FieldType)));
+                    break;
+                }
             }
             foreach (Component c in added) Engine.FillSerializedFields(c);
             return go;
+        }
+
+        // The child at a slash path under root, made (with its parents) when missing.
+        static GameObject Child(GameObject root, string path)
+        {
+            Transform t = root.transform;
+            foreach (string part in path.Split('/'))
+            {
+                Transform next = t.Find(part);
+                if (next == null)
+                {
+                    next = new GameObject(part, typeof(RectTransform)).transform;
+                    next.SetParent(t, false);
+                }
+                t = next;
+            }
+            return t.gameObject;
         }
 
         static Type FindComponentType(string name)

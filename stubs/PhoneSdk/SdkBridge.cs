@@ -1,0 +1,67 @@
+// Stand-in for the phone SDK's Java bridge behind ZalreVexAndriodMgr (sign-in, billing, local prices, Facebook); answers through UnitySendMessage to "ZalreVexGo".
+using System.Collections;
+using UnityEngine;
+
+namespace PhoneSdk
+{
+    public class SdkBridge
+    {
+        // The Java class that ZalreVexAndriodMgr creates.
+        public const string JavaClass = "com.aldazo.myshoppingmall.ZalreVexMgr";
+
+        // The local test account that sign-in answers: "<account id>:<token>", kept by the game as its ticket.
+        public const string TestAccount = "local-test-1001:local-test-token";
+
+        static string s_PaidOrder;
+
+        /// <summary>Registers the stand-ins of the SDK bridge and of the Unity activity.</summary>
+        public static void Install()
+        {
+            AndroidJavaObject.RegisterStandIn(JavaClass, new SdkBridge());
+            AndroidJavaObject.RegisterStandIn(UnityPlayer.JavaClass, new UnityPlayer());
+        }
+
+        /// <summary>For a test's own use only: the next payment answers paid with this order id.</summary>
+        public static void PayNextAsPaid(string orderId)
+        {
+            lock (typeof(SdkBridge)) s_PaidOrder = orderId;
+        }
+
+        public void SDKInitialize(string empty) => Send("SDKInitializeState", "0");
+
+        public void StartNutsLogin(string empty) => Send("StartNutsLoginSucceed", TestAccount);
+
+        // value is "serverId-referenceId-payType-gameExt". No store here: unpaid unless a test set the switch.
+        public void StartNutsPay(string value)
+        {
+            string order;
+            lock (typeof(SdkBridge)) { order = s_PaidOrder; s_PaidOrder = null; }
+            string[] parts = value.Split('-');
+            if (order == null) Send("StartNutsPayFail", "unpaid");
+            else Send("StartNutsPaySucceed", parts[0] + "-" + (parts.Length > 1 ? parts[1] : "") + "-" + order);
+        }
+
+        public void QuerySkuLocalPrice(string prizeId) => Send("QuerySkuLocalPriceFail", prizeId);
+
+        public void FacebookShare(string empty) => Send("FacebookShareFail", "no facebook");
+
+        public void FacebookInvite(string empty) => Send("FacebookInviteFail", "no facebook");
+
+        public void Facebookbind(string empty) => Send("FacebookbindFail", "no facebook");
+
+        // UnitySendMessage: delivered on a later frame to the object the game named "ZalreVexGo".
+        static void Send(string method, string arg)
+        {
+            GameObject go = GameObject.Find("ZalreVexGo");
+            Debug.Log("[PhoneSdk] " + method + "(" + arg + ")");
+            if (go == null) return;
+            go.GetComponent<MonoBehaviour>().StartCoroutine(Deliver(go, method, arg));
+        }
+
+        static IEnumerator Deliver(GameObject go, string method, string arg)
+        {
+            yield return null;
+            if (go != null) go.SendMessage(method, arg);
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("engine")]
+public class ShopEventsTests
+{
+    static void Meta(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, name), text);
+    }
+
+    // A player past every guide.
+    internal static LoginInfoBack Login()
+    {
+        var login = World.Login();
+        login.user.guide = new string('2', 34) + ":" + new string('1', 30) + ":000000:1111111";
+        login.user.level = "0";
+        return login;
+    }
+
+    // The recharge popup as its prefab holds it: the cell templates of the diamond and cash lists.
+    static RechargeMgr Recharge(World w)
+    {
+        Meta(w, "ShopRecharge.txt", "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t7\t4.99\t0\t0\tx\t0\tcom.t.card\tx\tx\t9\n");
+        Meta(w, "ShopConvert.txt", "a\t11\t1\t1000\t10\t1\n");
+        MetaManager.Instance.Init(true);
+        w.Main(Login());
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        var r = MainUI.Instance.GetPopup<RechargeMgr>();
+        r.diamondUI.cellGo = Resources.Load<GameObject>("Prefab/Cell/DiamondCell");
+        r.cashUI.cellGo = Resources.Load<GameObject>("Prefab/Cell/CashCell");
+        Object.FindObjectOfType<FirstUIMgr>().OpenRecharge();
+        w.Frames(3);
+        return r;
+    }
+
+    [Fact]
+    public void Recharge_opens_on_diamonds_and_switches_tabs()
+    {
+        using var w = new World();
+        var r = Recharge(w);
+        Assert.True(r.diamondGo.activeSelf);
+        Assert.Single(r.diamondUI.GetComponentsInChildren<DiamondCell>());
+
+        r.OnClickCard(true);
+        Assert.True(r.cardGo.activeSelf);
+        Assert.False(r.diamondGo.activeSelf);
+        Assert.Equal("US$4.99", r.cardUI.txtPrize.text);
+
+        r.OnClickCash(true);
+        Assert.True(r.cashGo.activeSelf);
+        Assert.Equal("1,000 " + TextContentMeta.GetText(11052), r.cashUI.GetComponentInChildren<CashCell>().txtName.text);
+    }
+
+    [Fact]
+    public void Buying_diamonds_unpaid_shows_the_failure_popup()
+    {
+        using var w = new World();
+        var r = Recharge(w);
+        r.diamondUI.GetComponentInChildren<DiamondCell>().OnClick();
+        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("929"))));
+        Assert.False(r.diamondUI.shadeGo.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
+        Assert.Empty(w.Sent("recharge_reward"));
+    }
+
+    [Fact]
+    public void Diamonds_exchange_for_coins()
+    {
+        using var w = new World();
+        var r = Recharge(w);
+        w.Answer("buy_normal", "{\"add\":{\"gold\":1000,\"stocks\":[]},\"del\":{\"diamond\":10,\"stocks\":[]}}");
+        int gold = PlayerData.Instance.Gold;
+        r.OnClickCash(true);
+        r.cashUI.GetComponentInChildren<CashCell>().OnClick();
+        Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
+        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 1000));
+        Assert.Contains("\"value\":1", w.Sent("buy_normal")[0]);
+        Assert.Contains("\"11\"", w.Sent("buy_normal")[0]);
+    }
+
+    [Fact]
+    public void Room_event_opens_and_claims_a_reached_tier()
+    {
+        using var w = new World();
+        // Event 501 of type 1004, running until 2099, tiers at 1 and 3 designs.
+        Meta(w, "ActivitySpecial.txt", "a\t501\t1004\t0\t1|3\t1|2\t20200101\t0\t2000000000\tp\t20991231\t0\t0\t"
+            + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n");
+        MetaManager.Instance.Init(true);
+        var login = Login();
+        login.rooms = "2:0000";
+        w.Main(login);
+        w.Answer("total_reward", "{\"state\":9527,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        // The entrance the main screen opens for a running 1004 event.
+        first.OpenRoomEntrance(ActivitySpecialMeta.Get(501));
+        Assert.True(first.isRoomOpen);
+        first.OpenActivity();
+        var ev = Object.FindObjectOfType<ActivityCumulativeMgr>();
+        Assert.NotNull(ev);
+        ev.OnClickReceive(1);
+        ev.OnClickReceive(0);
+        Assert.True(w.Until(() => PlayerData.Instance.GetRoomRecNum(0)));
+        Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
+        Assert.Equal(new[] { "{\"value\":0,\"msg\":\"501\"}" }, w.Sent("total_reward"));
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("engine")]
+public class StartTests
+{
+    // The repository's sample data folder for the host (host/data).
+    static string Sample(string name)
+    {
+        var d = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(d.FullName, "Game.sln"))) d = d.Parent;
+        return Path.Combine(d.FullName, "host", "data", name);
+    }
+
+    [Fact]
+    public void BootGoesThroughLoginToTheMainScreen()
+    {
+        using var w = new World();
+        PhoneSdk.SdkBridge.Install();
+        // The shipped url file, with this test's server in place of the fixed port; ResourceURL reads it once.
+        Directory.CreateDirectory(Path.Combine(w.Persistent, "UpdateAssets"));
+        File.WriteAllText(Path.Combine(w.Persistent, "UpdateAssets", "url-android.json"),
+            File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "url-android.json")).Replace("http://127.0.0.1:5080", w.Url));
+        typeof(ResourceURL).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Directory.CreateDirectory(Path.Combine(w.Data, "files"));
+        File.Copy(Sample("files/AssetsPack.tar.gz"), Path.Combine(w.Data, "files", "AssetsPack.tar.gz"));
+        w.Answer("check_update", File.ReadAllText(Sample("check_update.json")));
+        w.Answer("system_post", File.ReadAllText(Sample("system_post.json")));
+        w.Answer("login", File.ReadAllText(Sample("login.json")));
+
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Boot");
+        // First launch: the pack is fetched and unpacked, then the update check leads to the agreement.
+        Assert.True(w.Until(() => Object.FindObjectOfType<UserAgreementMgr>() != null, 3000));
+        Assert.True(File.Exists(Path.Combine(w.Persistent, "AssetsPack", "RimBack", "Room1_001.jpg")));
+        Assert.Single(w.Sent("check_update"));
+        Object.FindObjectOfType<UserAgreementMgr>().OnClickAgree();
+        Assert.Equal(1, PlayerPrefs.GetInt("UserAgreement"));
+
+        // The start-up notice shows; closing it signs in through the SDK and sends the login.
+        Assert.True(w.Until(() => Object.FindObjectOfType<NoticeMgr>() != null));
+        Object.FindObjectOfType<NoticeMgr>().CloseButtonFunc();
+        Assert.True(w.Until(() => Object.FindObjectOfType<FirstUIMgr>() != null, 3000));
+        Assert.Contains("local-test-1001", w.Sent("login")[0]);
+
+        FirstUIMgr first = Object.FindObjectOfType<FirstUIMgr>();
+        Assert.Equal(2500.ToString("N0"), first.txtGoldCount.text);
+        Assert.Equal(180.ToString("N0"), first.txtDiamondCount.text);
+        Assert.Equal(LevelPrizeMeta.GetLv(120).ToString(), first.txtLv.text);
+    }
+}
