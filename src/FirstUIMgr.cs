@@ -168,6 +168,8 @@ public class FirstUIMgr : MonoBehaviour {
         InitSpecialID();
         InitLimitID();
         InitThemeID();
+        InitRoomID();
+        InitActivityID();
         RefreshActivity();
         ActViewOpen();
         VoteWorksSend();
@@ -673,6 +675,9 @@ public class FirstUIMgr : MonoBehaviour {
             // background is kept.
             if (item.Type == 1003 && item.IsActivityStart()) {
                 OpenThemeEntrance(item);
+            }
+            if (item.Type == 1004 && item.IsActivityStart()) {
+                OpenRoomEntrance(item);
             }
 
             //探查主题活动结束后，是否存在家具未领取

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +28,9 @@ public class PassPanelMgr : MonoBehaviour
     [SerializeField]
     private GameObject shadeGo;
     [SerializeField]
-    private PassLevelLoop levelLoop;
+    private Transform levelContent;
+    [SerializeField]
+    private GameObject levelCell;
 
     private ActivityPassMeta passMeta;
     private PassBuyMeta buyMeta;
@@ -48,8 +51,24 @@ public class PassPanelMgr : MonoBehaviour
         txtTime.text = passMeta.IsPassNow() ? GlobalTools.InitTime(passMeta.GetPassTimeRemaining()) : TextContentMeta.GetText(11526);
         buyGo.SetActive(!info.unlock);
         shadeGo.SetActive(false);
-        levelLoop.Init(levels, info, level);
+        foreach (PassLevelMeta meta in levels)
+        {
+            int lv = meta.LevelID % 1000;
+            Transform cell = Instantiate(levelCell, levelContent).transform;
+            cell.Find("txtLevel").GetComponent<Text>().text = lv.ToString();
+            cell.Find("txtPoint").GetComponent<Text>().text = meta.Point.ToString("N0");
+            cell.Find("lockGo").gameObject.SetActive(lv > level);
+            cell.Find("freeDoneGo").gameObject.SetActive(IsDone(info.state1, lv));
+            cell.Find("highDoneGo").gameObject.SetActive(IsDone(info.state2, lv));
+            cell.Find("highLockGo").gameObject.SetActive(!info.unlock);
+        }
         callback();
+    }
+
+    // The state lists hold one entry a level, level 1 first; nonzero means claimed.
+    private bool IsDone(List<int> states, int lv)
+    {
+        return states != null && lv <= states.Count && states[lv - 1] != 0;
     }
 
     public void OnClickClose()

@@ -14,11 +14,12 @@ namespace PhoneSdk
 
         static string s_PaidOrder;
 
-        /// <summary>Registers the stand-ins of the SDK bridge and of the Unity activity.</summary>
+        /// <summary>Registers the stand-ins of the SDK bridge, of the Unity activity and of the photo picker.</summary>
         public static void Install()
         {
             AndroidJavaObject.RegisterStandIn(JavaClass, new SdkBridge());
             AndroidJavaObject.RegisterStandIn(UnityPlayer.JavaClass, new UnityPlayer());
+            PhotoPicker.Install();
         }
 
         /// <summary>For a test's own use only: the next payment answers paid with this order id.</summary>

@@ -17,27 +17,48 @@ public class PassMailCheckInTests
 
     static string TextOf(Component c, string field) => c.transform.Find(field).GetComponent<Text>().text;
 
-    [Fact]
-    public void Pass_opens_from_the_main_screen_and_lists_its_levels()
+    // Opens the pass from the main screen on a season of three levels, 150 points, level 1's free reward claimed.
+    static PassPanelMgr OpenPass(World w)
     {
-        using var w = new World();
         // Season 1: started, open until 2099, level cap 3, passes 1 (ordinary) and 2 (advanced).
         Meta(w, "ActivityPass.txt", "a\t1\t3\t20200101\t0\t2000000000\t20991231\t0\t20991231\t0\t1\t2\t1\t0\t0\t1\t1\t0"
             + string.Concat(Enumerable.Repeat("\tp", 16)) + string.Concat(Enumerable.Repeat("\t0", 10)) + "\tenter\n");
         Meta(w, "PassLevel.txt", "a\t1001\t0\t0\t0\t0\t0\t0\na\t1002\t100\t0\t0\t0\t0\t0\na\t1003\t200\t0\t0\t0\t0\t0\n");
-        MetaManager.Instance.Init(true);
+        Meta(w, "PassBuy.txt", "a\t1\t0\tapp.pass1\tgoogle.pass1\t0\na\t2\t1\tapp.pass2\tgoogle.pass2\t0\n");
         w.Answer("pass_info", "{\"clover\":7,\"point\":150,\"unlock\":false,\"state1\":[1,0,0],\"state2\":[0,0,0]}");
         w.Main(World.Login());
 
         UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OnClickOpenPass();
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<PassPanelMgr>() != null));
-        var panel = UnityEngine.Object.FindObjectOfType<PassPanelMgr>();
+        return UnityEngine.Object.FindObjectOfType<PassPanelMgr>();
+    }
+
+    [Fact]
+    public void Pass_opens_from_the_main_screen_and_lists_its_levels()
+    {
+        using var w = new World();
+        var panel = OpenPass(w);
         Assert.Equal("2", TextOf(panel, "txtLevel"));
         Assert.Equal("150/200", TextOf(panel, "txtPoint"));
-        var cells = panel.GetComponentsInChildren<PassLevelCell>();
+        var cells = panel.transform.Find("levelContent").Cast<Transform>().ToArray();
         Assert.Equal(new[] { "1", "2", "3" }, cells.Select(c => TextOf(c, "txtLevel")).ToArray());
-        Assert.True(cells[0].transform.Find("freeDoneGo").gameObject.activeSelf);
-        Assert.True(cells[2].transform.Find("lockGo").gameObject.activeSelf);
+        Assert.True(cells[0].Find("freeDoneGo").gameObject.activeSelf);
+        Assert.True(cells[2].Find("lockGo").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Pass_purchase_unpaid_shows_the_failure_popup()
+    {
+        using var w = new World();
+        var panel = OpenPass(w);
+        // The boot scene's phone SDK object, which the main scene alone does not build.
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        w.Frames(1); // its Start gives it the name the SDK answers to
+        panel.OnClickBuy(true);
+        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("929"))));
+        Assert.False(panel.transform.Find("shadeGo").gameObject.activeSelf);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonPopupUI>());
+        Assert.Empty(w.Sent("pass_reward"));
     }
 
     [Fact]
@@ -46,26 +67,15 @@ public class PassMailCheckInTests
         using var w = new World();
         long sent = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000;
         w.Answer("mail_list", "{\"mails\":[" +
-            $"{{\"mailId\":11,\"time\":{sent},\"type\":0,\"state\":1,\"reward\":\"0\",\"title\":\"Gift\",\"value\":\"0\",\"path\":\"0\",\"text\":\"0\"}}," +
+            $"{{\"mailId\":11,\"time\":{sent},\"type\":0,\"state\":1,\"reward\":\"{{\\\"gold\\\":50,\\\"stocks\\\":[]}}\",\"title\":\"Gift\",\"value\":\"0\",\"path\":\"0\",\"text\":\"Thanks\"}}," +
             $"{{\"mailId\":12,\"time\":{sent},\"type\":0,\"state\":1,\"reward\":\"0\",\"title\":\"News\",\"value\":\"0\",\"path\":\"0\",\"text\":\"0\"}}]}}");
         w.Answer("mail_edit", "{\"state\":9527,\"reward\":{\"gold\":50,\"stocks\":[]}}");
         w.Main(World.Login());
         int gold = PlayerData.Instance.Gold;
-        // What the mailbox and system mail prefabs hold below their roots: the list's scroll view and
-        // the layout elements.
-        Transform list = MainUI.Instance.GetPopup<MailSystemMgr>().transform;
-        foreach (string n in new[] { "Panel", "MainPanel", "ListScroll" })
-        {
-            Transform child = new GameObject(n, typeof(RectTransform)).transform;
-            child.SetParent(list, false);
-            list = child;
-        }
-        var scroll = list.gameObject.AddComponent<ScrollRect>();
-        scroll.content = (RectTransform)list;
-        var systemMail = MainUI.Instance.GetPopup<SystemMail>();
-        systemMail.transform.Find("content").gameObject.AddComponent<LayoutElement>();
-        systemMail.transform.Find("parent").gameObject.AddComponent<LayoutElement>();
-
+        // Until the engine stand-in points a serialized RectTransform at the child of its name that the
+        // prefab description declares, give the placeholders the LayoutElement that SystemMail.prefab lists.
+        foreach (Transform t in MainUI.Instance.GetPopup<SystemMail>().GetComponentsInChildren<Transform>(true))
+            if ((t.name == "content" || t.name == "parent") && t.GetComponent<LayoutElement>() == null) t.gameObject.AddComponent<LayoutElement>();
         UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenMail();
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 2));
         var first = UnityEngine.Object.FindObjectsOfType<MailButtonScr>().First(b => b.saveBean.mailId == 11);
@@ -75,6 +85,7 @@ public class PassMailCheckInTests
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 50));
         Assert.Contains("\"msg\":\"11\"", w.Sent("mail_edit")[0]);
         Assert.Equal(0, first.saveBean.state);
+        Assert.Contains(MainUI.Instance.GetPopup<SystemMail>().GetComponentsInChildren<Text>(true), t => t.text == "Thanks");
 
         MailSystemMgr.Instance.DeleteBtn();
         UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();

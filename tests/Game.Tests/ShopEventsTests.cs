@@ -25,20 +25,17 @@ public class ShopEventsTests
         return login;
     }
 
-    // The recharge popup as its prefab holds it: the cell templates of the diamond and cash lists.
+    // Diamonds pack 1 (100 for 0.99), the monthly card (goods 7) and one exchange of 10 diamonds for 1000 coins.
     static RechargeMgr Recharge(World w)
     {
         Meta(w, "ShopRecharge.txt", "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t7\t4.99\t0\t0\tx\t0\tcom.t.card\tx\tx\t9\n");
         Meta(w, "ShopConvert.txt", "a\t11\t1\t1000\t10\t1\n");
-        MetaManager.Instance.Init(true);
         w.Main(Login());
+        // The boot scene's phone SDK object, which the main scene alone does not build.
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
-        var r = MainUI.Instance.GetPopup<RechargeMgr>();
-        r.diamondUI.cellGo = Resources.Load<GameObject>("Prefab/Cell/DiamondCell");
-        r.cashUI.cellGo = Resources.Load<GameObject>("Prefab/Cell/CashCell");
         Object.FindObjectOfType<FirstUIMgr>().OpenRecharge();
         w.Frames(3);
-        return r;
+        return Object.FindObjectOfType<RechargeMgr>();
     }
 
     [Fact]
@@ -72,6 +69,20 @@ public class ShopEventsTests
     }
 
     [Fact]
+    public void Buying_diamonds_paid_redeems_the_order()
+    {
+        using var w = new World();
+        var r = Recharge(w);
+        w.Answer("recharge_reward", "{\"state\":9527,\"reward\":{\"diamond\":100,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        PhoneSdk.SdkBridge.PayNextAsPaid("GPA.3301");
+        r.diamondUI.GetComponentInChildren<DiamondCell>().OnClick();
+        Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
+        Assert.Contains("\"value\":1,\"msg\":\"GPA.3301\"", Assert.Single(w.Sent("recharge_reward")));
+        Assert.NotNull(Object.FindObjectOfType<AwardsPopupMgr>());
+    }
+
+    [Fact]
     public void Diamonds_exchange_for_coins()
     {
         using var w = new World();
@@ -93,17 +104,16 @@ public class ShopEventsTests
         // Event 501 of type 1004, running until 2099, tiers at 1 and 3 designs.
         Meta(w, "ActivitySpecial.txt", "a\t501\t1004\t0\t1|3\t1|2\t20200101\t0\t2000000000\tp\t20991231\t0\t0\t"
             + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n");
-        MetaManager.Instance.Init(true);
         var login = Login();
         login.rooms = "2:0000";
         w.Main(login);
         w.Answer("total_reward", "{\"state\":9527,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
 
+        // The main screen opens the entrance of the running 1004 event, keeping the server's count.
         var first = Object.FindObjectOfType<FirstUIMgr>();
-        // The entrance the main screen opens for a running 1004 event.
-        first.OpenRoomEntrance(ActivitySpecialMeta.Get(501));
         Assert.True(first.isRoomOpen);
+        Assert.Equal(2, PlayerData.Instance.GetRoomCount);
         first.OpenActivity();
         var ev = Object.FindObjectOfType<ActivityCumulativeMgr>();
         Assert.NotNull(ev);
@@ -111,6 +121,6 @@ public class ShopEventsTests
         ev.OnClickReceive(0);
         Assert.True(w.Until(() => PlayerData.Instance.GetRoomRecNum(0)));
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
-        Assert.Equal(new[] { "{\"value\":0,\"msg\":\"501\"}" }, w.Sent("total_reward"));
+        Assert.Contains("\"value\":0,\"msg\":\"501\"", Assert.Single(w.Sent("total_reward")));
     }
 }

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,36 +11,11 @@ public class UserCenterTests
 
     static string TextOf(Component c, string field) => c.transform.Find(field).GetComponent<Text>().text;
 
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-
-    // The main screen with the shipped Meta tables (levels 1-3 at 0/100/300 exp) and an empty works list.
-    static World Start()
+    // The main screen for the sample player (120 exp: level 2 of the shipped levels at 0/100/300 exp) and an empty works list.
+    static void Start(World w)
     {
-        var w = new World();
-        MetaManager.Instance.Init(true);
         w.Answer("info_feed", "{\"index\":0,\"feeds\":[],\"accounts\":[]}");
-        var login = World.Login();
-        login.user.level = "0";
-        login.account.head = "0";
-        login.user.guide = "22222222222222:11111111111111111111111111";
-        w.Main(login);
-        Prefabs();
-        return w;
-    }
-
-    // What the prefabs hold beyond their text descriptions: the list's link back to its panel, the
-    // header's count sprites, the level rewards row template.
-    static void Prefabs()
-    {
-        var center = Resources.Load<GameObject>("Prefab/UserCenter/UserCenter").GetComponent<UserCenterMgr>();
-        Object.DestroyImmediate(center.designBlogUI.transform.Find("userCenterMgr").gameObject, true);
-        Set(center.designBlogUI, "userCenterMgr", center);
-        Set(center.designBlogUI.userInfoUI, "imgList", Enumerable.Range(0, 4).Select(i => Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero)).ToList());
-        var slider = Resources.Load<GameObject>("Prefab/Popup/LevelPrizePanelMgr").GetComponentInChildren<LevelPrizeSlider>(true);
-        var row = (GameObject)typeof(LevelPrizeSlider).GetField("prizeRectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slider);
-        row.AddComponent<LayoutElement>().preferredHeight = 120;
-        Engine.FillSerializedFields(row.AddComponent<LevelPrizeRectScr>());
+        w.Main(World.Login());
     }
 
     static UserInfoUI OpenMine(World w)
@@ -55,9 +28,10 @@ public class UserCenterTests
     [Fact]
     public void My_centre_opens_from_the_main_screen_with_my_info()
     {
-        using var w = Start();
+        using var w = new World();
+        Start(w);
         var info = OpenMine(w);
-        Assert.Equal("tester", TextOf(info, "txtName"));
+        Assert.Equal("Tester", TextOf(info, "txtName"));
         Assert.Equal("2", TextOf(info, "txtLv"));
         Assert.Null(Find<OtherUserInfoUI>());
         Assert.Contains("\"msg\":\"1001:0:0\"", w.Sent("info_feed")[0]);
@@ -66,9 +40,10 @@ public class UserCenterTests
     [Fact]
     public void Another_players_centre_opens_from_a_like_cell_and_follows_them()
     {
-        using var w = Start();
-        var cell = new GameObject("LikeCell", typeof(RectTransform)).AddComponent<LikeCell>();
-        Engine.FillSerializedFields(cell);
+        using var w = new World();
+        Start(w);
+        // A row of the likes list, as LikeUI makes it from its cell template.
+        var cell = Object.Instantiate(Resources.Load<GameObject>("Prefab/Cell/LikeCell")).GetComponent<LikeCell>();
         cell.Init(new AccountBean { userId = 2002, name = "anna", exp = 120, works = 3, fans = 4, head = "0" });
         cell.OnClickCenter();
         Assert.True(w.Until(() => Find<OtherUserInfoUI>() != null));
@@ -86,7 +61,8 @@ public class UserCenterTests
     [Fact]
     public void Rename_sends_the_new_name()
     {
-        using var w = Start();
+        using var w = new World();
+        Start(w);
         var info = OpenMine(w);
         info.OnClickName();
         var popup = Find<PopupRenameMgr>();
@@ -100,16 +76,15 @@ public class UserCenterTests
     [Fact]
     public void Photo_from_the_picker_is_uploaded_and_set()
     {
-        using var w = Start();
+        using var w = new World();
+        Start(w);
         // A picture file: a PNG header of 64x64.
         string photo = Path.Combine(w.Persistent, "picked.png");
         File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 64, 0, 0, 0, 64, 8, 2, 0, 0, 0 });
-        PhoneSdk.PhotoPicker.Install();
         PhoneSdk.PhotoPicker.File = photo;
         try
         {
             var info = OpenMine(w);
-            ResourceURL.Instance.PhotoUploadUrl = w.Url + "/photo_upload";
             info.OnClickPhoto();
             Assert.True(w.Until(() => PlayerData.Instance.UserPhoto == "1001_1"));
             Assert.Contains("\"value\":1,\"msg\":\"1001_1\"", w.Sent("edit_face")[0]);
@@ -124,7 +99,8 @@ public class UserCenterTests
     [Fact]
     public void Followers_list_shows_who_follows_me()
     {
-        using var w = Start();
+        using var w = new World();
+        Start(w);
         w.Answer("info_ids", "{\"index\":0,\"accounts\":[{\"userId\":3003,\"name\":\"bob\",\"works\":1},{\"userId\":3004,\"name\":\"cid\",\"works\":2}]}");
         OpenMine(w).OnClickFollowCount();
         Assert.True(w.Until(() => Object.FindObjectsOfType<FollowerCell>().Count(c => c.txtName.text == "bob" || c.txtName.text == "cid") == 2));
@@ -134,7 +110,8 @@ public class UserCenterTests
     [Fact]
     public void Level_rewards_show_and_the_reached_one_is_claimed()
     {
-        using var w = Start();
+        using var w = new World();
+        Start(w);
         w.Answer("other_reward", "{\"state\":1,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         OpenMine(w).OnClickExp();

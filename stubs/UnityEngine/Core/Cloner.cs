@@ -137,8 +137,10 @@ namespace UnityEngine
                     if (existing != null) { f.SetValue(c, existing); continue; }
                 }
                 bool rect = c.transform is RectTransform || ft == typeof(RectTransform);
-                GameObject child = rect ? new GameObject(f.Name, typeof(RectTransform)) : new GameObject(f.Name);
-                child.transform.SetParent(c.transform, false);
+                // A child of that name that the prefab already holds is the object the field points at.
+                Transform named = c.transform.Find(f.Name);
+                GameObject child = named != null ? named.gameObject : rect ? new GameObject(f.Name, typeof(RectTransform)) : new GameObject(f.Name);
+                if (named == null) child.transform.SetParent(c.transform, false);
                 if (ft == typeof(GameObject)) { f.SetValue(c, child); continue; }
                 Component added = typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.GetComponent(ft) ?? child.AddComponent(ft);
                 f.SetValue(c, added);

@@ -96,20 +96,48 @@ namespace UnityEngine
                 int dot = link[0].LastIndexOf('.');
                 GameObject owner = dot < 0 ? go : Child(go, link[0].Substring(0, dot));
                 string field = link[0].Substring(dot + 1);
-                GameObject target = Load<GameObject>(link[1].StartsWith("Prefab/") ? link[1] : "Prefab/" + link[1]);
-                if (target == null) { Debug.LogError($"Resources: no prefab '{link[1]}' for {file}"); continue; }
                 foreach (Component c in owner.m_Components)
                 {
-                    var f = c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.FlattenHierarchy);
+                    System.Reflection.FieldInfo f = null;
                     for (Type b = c.GetType(); f == null && b != null; b = b.BaseType)
                         f = b.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
                     if (f == null) continue;
-                    f.SetValue(c, f.FieldType == typeof(GameObject) ? target : (object)(typeof(Transform).IsAssignableFrom(f.FieldType) ? target.transform : target.GetComponent(f.FieldType)));
+                    Type ft = f.FieldType;
+                    Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                    if (et != null)
+                    {
+                        var items = link[1].Split(',').Select(x => Value(go, x.Trim(), et, file)).ToList();
+                        if (ft.IsArray) { Array a = Array.CreateInstance(et, items.Count); for (int i = 0; i < a.Length; i++) a.SetValue(items[i], i); f.SetValue(c, a); }
+                        else { var l = (System.Collections.IList)Activator.CreateInstance(ft); foreach (object o in items) l.Add(o); f.SetValue(c, l); }
+                    }
+                    else f.SetValue(c, Value(go, link[1], ft, file));
                     break;
                 }
             }
             foreach (Component c in added) Engine.FillSerializedFields(c);
             return go;
+        }
+
+        // A value of a description line: a child of the template, another template or art under Prefab/, or a plain value.
+        static object Value(GameObject root, string v, Type t, string file)
+        {
+            Transform child = v.StartsWith("Prefab/") ? null : root.transform.Find(v);
+            // A child path that the description has not declared is made, as the prefab would hold it.
+            if (child == null && !v.StartsWith("Prefab/") && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+                child = Child(root, v).transform;
+            if (child != null) return t == typeof(GameObject) ? child.gameObject : typeof(Transform).IsAssignableFrom(t) ? child : (object)(child.GetComponent(t) ?? child.gameObject.AddComponent(t));
+            if (v.StartsWith("Prefab/"))
+            {
+                if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+                {
+                    GameObject target = Load<GameObject>(v);
+                    if (target == null) { Debug.LogError($"Resources: no prefab '{v}' for {file}"); return null; }
+                    return t == typeof(GameObject) ? target : typeof(Transform).IsAssignableFrom(t) ? target.transform : (object)target.GetComponent(t);
+                }
+                return Load(v, t);
+            }
+            if (t.IsEnum) return Enum.Parse(t, v);
+            return Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         // The child at a slash path under root, made (with its parents) when missing.

@@ -33,7 +33,7 @@ namespace UnityEngine
                 || string.Equals(System.IO.Path.GetFileNameWithoutExtension(n), name, StringComparison.OrdinalIgnoreCase));
         }
 
-        // A listed GameObject is a blank inactive-in-scene template (as a prefab asset is); the same asset comes back each time.
+        // A listed GameObject is an inactive-in-scene template (as a prefab asset is); the same asset comes back each time.
         public T LoadAsset<T>(string name) where T : Object
         {
             string listed = Find(name);
@@ -41,7 +41,8 @@ namespace UnityEngine
             string key = typeof(T).FullName + "|" + listed;
             if (m_Loaded.TryGetValue(key, out Object o) && o != null) return o as T;
             string shortName = System.IO.Path.GetFileNameWithoutExtension(listed);
-            if (typeof(T) == typeof(GameObject)) o = new GameObject(shortName) { m_IsAsset = true };
+            // A room or model whose content a description gives (Resources/Prefab/Bundle/<name>.prefab) is built from it; others are blank.
+            if (typeof(T) == typeof(GameObject)) o = Resources.Load<GameObject>("Prefab/Bundle/" + shortName) ?? new GameObject(shortName) { m_IsAsset = true };
             else if (typeof(T) == typeof(Texture2D) || typeof(T) == typeof(Texture)) o = new Texture2D(2, 2) { name = shortName };
             else return null;
             m_Loaded[key] = o;

@@ -86,7 +86,9 @@ namespace UnityEngine.UI
         readonly TextGenerator m_Generator = new TextGenerator();
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; SetVerticesDirty(); } }
-        public Font font { get; set; }
+        // As a Text made in the editor, it starts with the built-in font.
+        static Font s_BuiltinFont;
+        public Font font { get; set; } = s_BuiltinFont ??= new Font { name = "Arial" };
         public int fontSize { get; set; } = 14;
 
         // The layout of the current text in the current rect.

@@ -1,0 +1,346 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("engine")]
+public class MainDailyEventsTests
+{
+    static void Meta(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, name), text);
+    }
+
+    // Prize 1: 5 diamonds and 100 coins. Task 1 (design once, claimable), task 4 (vote 5 times);
+    // chests at 20 and 100 activity. The player has designed once and holds 20 activity.
+    static LoginInfoBack Daily(World w)
+    {
+        Meta(w, "Prize.txt", "a\t1\t5\t100\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+        Meta(w, "DailyTask.txt", "a\t1\tp\t0\t1\t1\t20\t1\t1\na\t4\tp\t0\t4\t5\t10\t1\t2\n");
+        Meta(w, "DailyTaskActivity.txt", "a\t1\t20\t1\t1\na\t2\t100\t1\t2\n");
+        var login = World.Login();
+        login.user.guide = new string('2', 34) + ":" + new string('1', 30) + ":222222:2222222";
+        login.daily.design = 1;
+        login.daily.jump = 20;
+        // Every day of the month checked in: no check-in popup on the way back to the main screen.
+        login.user.sign = int.MaxValue;
+        return login;
+    }
+
+    // The phone SDK's object, as the boot scene leaves it.
+    static void Sdk() => new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+
+    static DailyTaskMgr OpenDaily(World w)
+    {
+        w.Main(Daily(w));
+        Object.FindObjectOfType<FirstUIMgr>().OpenMission();
+        w.Frames(2);
+        return Object.FindObjectOfType<DailyTaskMgr>();
+    }
+
+    [Fact]
+    public void Main_screen_shows_currencies_level_and_red_dots()
+    {
+        using var w = new World();
+        w.Main(Daily(w));
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        Assert.Equal("2,500", first.txtGoldCount.text);
+        Assert.Equal("180", first.txtDiamondCount.text);
+        // 120 exp: level 2, a tenth of the way from 100 to 300.
+        Assert.Equal("2", first.txtLv.text);
+        Assert.Equal(0.1f, first.imgExp.fillAmount, 3);
+        // Task 1 and the 20-activity chest are claimable.
+        Assert.True(first.imgMisRed.gameObject.activeSelf);
+        Assert.False(first.imgActRed.gameObject.activeSelf);
+
+        PlayerData.Instance.ReceiveRewardBackdata(new RewardBean { gold = 50 });
+        Assert.Equal("2,550", first.txtGoldCount.text);
+    }
+
+    [Fact]
+    public void Common_popup_without_a_callback_closes()
+    {
+        using var w = new World();
+        w.Main(Daily(w));
+        CommonPopupMgr.Instance.ShowPopup(13070, 13073);
+        var ui = Object.FindObjectOfType<CommonPopupUI>();
+        Assert.NotNull(ui);
+        ui.OnClickEnter();
+        Assert.False(ui.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Daily_task_claims_one_and_shows_the_reward()
+    {
+        using var w = new World();
+        var daily = OpenDaily(w);
+        w.Answer("other_reward", "{\"state\":20,\"reward\":{\"diamond\":5,\"gold\":100,\"stocks\":[]}}");
+        int gold = PlayerData.Instance.Gold;
+        var cell = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.getGo.activeSelf);
+
+        cell.OnClickGet();
+        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
+        Assert.StartsWith("{\"value\":2,\"msg\":\"1\"", w.Sent("other_reward").Single());
+        Assert.True(cell.finishGo.activeSelf);
+        Assert.Equal(40, PlayerData.Instance.GetActivityNum());
+        var awards = Object.FindObjectOfType<AwardsPopupMgr>();
+        Assert.Equal(2, awards.GetComponentsInChildren<AwardsPopupCell>().Length);
+    }
+
+    [Fact]
+    public void Daily_tasks_claim_all_then_the_activity_chest()
+    {
+        using var w = new World();
+        var daily = OpenDaily(w);
+        w.Answer("other_reward", "{\"state\":20,\"reward\":{\"gold\":100,\"stocks\":[]}}");
+        int gold = PlayerData.Instance.Gold;
+        Assert.True(daily.getAllGo.activeSelf);
+
+        daily.OnClickGetAll();
+        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
+        Assert.StartsWith("{\"value\":2,\"msg\":\"-1\"", w.Sent("other_reward")[0]);
+        // Task 1 and the 20 chest are claimed; 40 activity now, the 100 chest is still out of reach.
+        Assert.True(PlayerData.Instance.GetTaskFinish(1));
+        Assert.True(PlayerData.Instance.GetActivityFinish(1));
+        Assert.Equal(40, PlayerData.Instance.GetActivityNum());
+        Assert.True(daily.getNullGo.activeSelf);
+        Assert.Equal(0, PlayerData.Instance.TaskCount);
+    }
+
+    [Fact]
+    public void Daily_activity_chest_claims_its_prize()
+    {
+        using var w = new World();
+        OpenDaily(w);
+        w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        var chest = Object.FindObjectsOfType<DailyActivityCell>().Single(c => c.IsGet);
+
+        chest.OnClick();
+        Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 5));
+        Assert.StartsWith("{\"value\":3,\"msg\":\"1\"", w.Sent("other_reward").Single());
+        Assert.False(chest.redGo.activeSelf);
+        Assert.True(PlayerData.Instance.GetActivityFinish(1));
+    }
+
+    [Fact]
+    public void Daily_task_goes_to_its_screen_and_closes()
+    {
+        using var w = new World();
+        var daily = OpenDaily(w);
+        var vote = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.gotoGo.activeSelf);
+        Assert.Equal("(0/5)", vote.txtProgress.text);
+
+        vote.OnClickGoto();
+        w.Frames(30);
+        Assert.True(daily == null || !daily.gameObject.activeInHierarchy);
+        Assert.NotNull(Object.FindObjectOfType<VoteMgr>());
+    }
+
+    [Fact]
+    public void Reward_popup_shows_a_prize_and_its_hide_runs_the_callback()
+    {
+        using var w = new World();
+        w.Main(Daily(w));
+        bool closed = false;
+        var awards = MainUI.Instance.ShowPopup<AwardsPopupMgr>();
+        awards.Init(new RewardBean { diamond = 5, gold = 100, power = 2, badage = 1, stocks = new StockBean[0] }, () => closed = true);
+        var cells = awards.GetComponentsInChildren<AwardsPopupCell>();
+        Assert.Equal(4, cells.Length);
+        Assert.StartsWith("5 ", cells[0].txtName.text);
+        // Four items: two rows of medium cells.
+        Assert.Equal(new Vector2(316, 270), awards.grid.cellSize);
+
+        awards.OnClickHide();
+        Assert.True(w.Until(() => closed));
+
+        // The prize preview of a chest: fewer cells, the extra ones go.
+        awards = MainUI.Instance.ShowPopup<AwardsPopupMgr>();
+        awards.Init(PrizeMeta.Get(1));
+        w.Frames(2);
+        Assert.Equal(2, awards.GetComponentsInChildren<AwardsPopupCell>().Length);
+    }
+
+    [Fact]
+    public void Notice_board_lists_posts_and_opens_one()
+    {
+        using var w = new World();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        w.Answer("system_post", "{\"posts\":[" +
+            $"{{\"postId\":1,\"start\":{now - 7200000},\"title\":\"Sale\",\"text\":\"Half price\"}}," +
+            $"{{\"postId\":2,\"start\":{now - 3600000},\"title\":\"Event\",\"text\":\"New rooms\"}}]}}");
+        w.Main(Daily(w));
+        Object.FindObjectOfType<FirstUIMgr>().OpenNotice();
+        var notice = Object.FindObjectOfType<NoticeMgr>();
+        Assert.True(w.Until(() => notice.GetComponentsInChildren<NoticRect>().Length == 2));
+        Assert.StartsWith("{\"value\":1,\"msg\":\"0\"", w.Sent("system_post").Last());
+        var slots = notice.GetComponentsInChildren<NoticRect>();
+        // The first post opens by itself; the second is unread.
+        Assert.True(slots[1].redPointOn);
+        Assert.True(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
+
+        slots[1].ButtonFunc();
+        Assert.False(slots[1].redPointOn);
+        Assert.False(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
+        Assert.Equal("New rooms", notice.transform.Find("content").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void Help_opens_the_faq_on_its_topic()
+    {
+        using var w = new World();
+        // Two topics, the second with two questions.
+        Meta(w, "TextFaq.txt", "a\t10600\t0\tShop\tAbout the shop\t1\na\t10701\t0\tTasks\tAbout tasks\t2\n"
+            + "a\t20001\t10701\tDaily\tDo them daily\\nfor chests\t1\na\t20002\t10701\tChests\tOpen at 20\t2\n");
+        var daily = OpenDaily(w);
+        daily.OnClickHelp();
+        var faq = Object.FindObjectOfType<FaqPopupMgr>();
+        Assert.NotNull(faq);
+        Assert.Equal("Daily", faq.txtTitle.text);
+        Assert.Equal("Do them daily\nfor chests", faq.txtInfo.text);
+
+        faq.OnClickBack();
+        Assert.False(faq.gameObject.activeSelf);
+    }
+
+    // Events running until 2099 in ActivitySpecial.txt: id, type, price "cents|sku", pic.
+    static string Special(int id, int type, string para) => $"a\t{id}\t{type}\t0\t{para}\t1\t20200101\t0\t2000000000\tp\t20991231\t0\t900\t"
+        + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n";
+
+    [Fact]
+    public void Main_screen_return_shows_the_check_in_popup()
+    {
+        using var w = new World();
+        var login = Daily(w);
+        login.user.sign = 0;
+        w.Main(login);
+        Assert.True(w.Until(() => Object.FindObjectOfType<CheckInList>() != null));
+    }
+
+    [Fact]
+    public void Main_screen_return_shows_the_theme_event_once()
+    {
+        using var w = new World();
+        Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
+        var login = Daily(w);
+        login.actViewIsOpen = 1;
+        login.user.guide = login.user.guide.Substring(0, login.user.guide.Length - 1) + "0";
+        Sdk();
+        w.Main(login);
+        Assert.True(w.Until(() => Object.FindObjectOfType<ActivityThemeMgr>() != null));
+        Assert.Contains(w.Sent("send_msg"), m => m.Contains("\"value\":4") && m.Contains("activity"));
+        Assert.True(MainUI.Instance.firstUIMgr.isActViewOpen);
+    }
+
+    [Fact]
+    public void Main_screen_recovers_a_paid_order()
+    {
+        using var w = new World();
+        w.Main(Daily(w));
+        w.Answer("recharge_reward", "{\"state\":9527,\"reward\":{\"diamond\":100,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        // An answer's envelope carried a paid order not yet claimed ("type:goodsId:orderId").
+        NetWork.Instance.Order = "0:7:ord-1";
+
+        MainUI.Instance.BackMainScene();
+        Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
+        Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
+        Assert.Contains(w.Sent("send_error"), m => m.Contains("803") && m.Contains("ord-1"));
+
+        Object.FindObjectOfType<AwardsPopupMgr>().OnClickHide();
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("804"))));
+        Assert.Single(w.Sent("recharge_reward"));
+    }
+
+    [Fact]
+    public void Event_pack_claims_the_cumulative_reward()
+    {
+        using var w = new World();
+        // Event 801 of type 102: tiers at $5 and $10; the player has put in $5.
+        Meta(w, "Activity.txt", "1\t801\t102\t500|1000\t1\t20200101\t0\t2000000000\tp1|p2\n");
+        var login = Daily(w);
+        login.acts = "102:0|500";
+        Sdk();
+        w.Main(login);
+        w.Answer("total_reward", "{\"state\":9527,\"reward\":{\"gold\":300,\"stocks\":[]}}");
+        int gold = PlayerData.Instance.Gold;
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        // The entrance the main screen opens for a running event.
+        first.OpenEntrance(ActivityMeta.Get(1));
+        first.OpenActivity();
+        var pack = Object.FindObjectOfType<ActivityMgr>();
+        Assert.Equal("$5/5.00", pack.transform.Find("coinNum").GetComponent<Text>().text);
+
+        pack.OnClickReceive();
+        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 300));
+        Assert.StartsWith("{\"value\":0,\"msg\":\"801\"", w.Sent("total_reward").Single());
+        Assert.Equal(1, PlayerData.Instance.GetActivitySum);
+        Assert.Equal(0, PlayerData.Instance.GetAccruingCoin);
+    }
+
+    [Fact]
+    public void Daily_gift_unpaid_claims_nothing()
+    {
+        using var w = new World();
+        Meta(w, "ActivitySpecial.txt", Special(901, 1001, "199|t.gift"));
+        var login = Daily(w);
+        login.spes = DateTimeOffset.UtcNow.AddHours(-1).ToUnixTimeMilliseconds() + ":0";
+        Sdk();
+        w.Main(login);
+        Object.FindObjectOfType<FirstUIMgr>().OpenGift();
+        var gift = Object.FindObjectOfType<ActivitySpecialMgr>();
+        Assert.Equal("US$1.99", gift.transform.Find("enterText").GetComponent<Text>().text);
+
+        gift.OnClickBuy();
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.False(gift.transform.Find("shadeGo").gameObject.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
+        w.Frames(200);
+        Assert.Empty(w.Sent("special_reward"));
+        Assert.Equal(0, PlayerData.Instance.SpecReceiveNum);
+    }
+
+    [Fact]
+    public void Limited_offer_paid_redeems_its_reward()
+    {
+        using var w = new World();
+        Meta(w, "ActivitySpecial.txt", Special(951, 1002, "499|t.limit"));
+        var login = Daily(w);
+        login.lims = "1:" + DateTimeOffset.UtcNow.AddHours(-1).ToUnixTimeMilliseconds() + ":0";
+        Sdk();
+        w.Main(login);
+        w.Answer("special_reward", "{\"state\":9527,\"reward\":{\"diamond\":60,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        Object.FindObjectOfType<FirstUIMgr>().OpenLimit();
+        var offer = Object.FindObjectOfType<ActivityLimitMgr>();
+
+        PhoneSdk.SdkBridge.PayNextAsPaid("ord951");
+        offer.OnClickBuy();
+        Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 60, 400));
+        Assert.StartsWith("{\"value\":951,\"msg\":\"ord951\"", w.Sent("special_reward").Single());
+        Assert.Equal(1, PlayerData.Instance.LimitReceiveNum);
+        Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));
+    }
+
+    [Fact]
+    public void Event_challenge_levels_open_and_claim_their_prize()
+    {
+        using var w = new World();
+        Meta(w, "ActivityMission.txt", "a\t601\t20200101\t0\t2000000000\tp\t20991231\t0\t0\tenter\t10000\n");
+        Meta(w, "TypeIcon.txt", "a\t1\tr07-0001\t1\t0\n");
+        w.Main(Daily(w));
+        w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"power\":5,\"stocks\":[]}}");
+        int heart = PlayerData.Instance.Heart;
+
+        Object.FindObjectOfType<FirstUIMgr>().OpenActMission();
+        Assert.NotNull(Object.FindObjectOfType<RoomActivityPopupMgr>());
+        Assert.True(w.Until(() => PlayerData.Instance.Heart == heart + 5));
+        Assert.StartsWith("{\"value\":8,", w.Sent("other_reward").Single());
+        Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));
+    }
+}
