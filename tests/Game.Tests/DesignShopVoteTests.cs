@@ -57,7 +57,7 @@ public class DesignShopVoteTests
         "{\"works\":{\"worksId\":" + worksId + ",\"userId\":" + userId + ",\"missionId\":" + mission + ",\"score\":80,\"text\":\"\"},"
         + "\"user\":{\"userId\":" + userId + ",\"name\":\"P" + userId + "\",\"head\":\"0\"},\"type\":0}";
 
-    [Fact(Skip = "VoteView.prefab points its picture fields at children (rawWorks1 = Works1/Frame/rawWorks1): the description loader does not read such lines yet")]
+    [Fact]
     public void Voting_likes_one_work_then_dislikes_the_next()
     {
         using var w = new World();
@@ -84,5 +84,44 @@ public class DesignShopVoteTests
         Assert.True(w.Until(() => w.Sent("vote_works").Count == 3));
         Assert.Equal("{\"value\":1,\"msg\":\"502:2002:0:20001\",\"missionId\":\"\"}", w.Sent("vote_works")[2]);
         Assert.True(vote.gameObject.activeInHierarchy);
+    }
+
+    // A furniture row: shown in the shop since yesterday, priced in diamonds or coins, with a limit index (0 plain, <101 a condition).
+    static void Furniture(World w, int id, int diamond, int gold, int limited = 0, int type = 601)
+    {
+        string date = DateTime.Now.AddDays(-1).ToString("yyyy-M-d-0-0-0");
+        Meta(w, "Furniture", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t" + type + "\t1\t1\t1\t1\t1\t" + gold + "\t" + diamond
+            + "\t1\t" + gold + "\t" + diamond + "\t" + limited + "\t1\t" + date + "\t0|0|0\t1\n");
+        Meta(w, "FurnitureName", "a\t" + id + "\tSofa" + id + "\n");
+    }
+
+    static void ShopMeta(World w)
+    {
+        Meta(w, "FurnitureType", "a\t601\t1\t1\t1\t1\n");
+        // Condition 1: player level 1 or above.
+        Meta(w, "LimitedCondition", "a\t1\t4\t1\t0\n");
+        Furniture(w, 60101, 30, 0);
+        Furniture(w, 60102, 0, 0, 1);
+    }
+
+    [Fact]
+    public void Shop_lists_new_arrivals_and_buys_one()
+    {
+        using var w = new World();
+        ShopMeta(w);
+        Today(w, 20001);
+        w.Main(World.Login());
+        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
+        var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60101");
+        w.Answer("buy_normal", "{\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        item.ButtonFunc();
+        // The popup's buy panel (the shop panel holds one more of its own).
+        var buy = Object.FindObjectsOfType<BuyItemPanelMgr>().Single(b => b.GetComponentInParent<ShopPanelMgr>() == null);
+        buy.BuyButton();
+        Assert.True(w.Until(() => PlayerData.Instance.GetStock(60101) != null));
+        Assert.Equal("{\"value\":0,\"ids\":[\"60101\"]}", w.Sent("buy_normal").Single());
+        Assert.Equal(diamond - 30, PlayerData.Instance.Diamond);
     }
 }

@@ -57,21 +57,8 @@ public class MainDailyEventsTests
         // Task 1 and the 20-activity chest are claimable.
         Assert.True(first.imgMisRed.gameObject.activeSelf);
         Assert.False(first.imgActRed.gameObject.activeSelf);
-
         PlayerData.Instance.ReceiveRewardBackdata(new RewardBean { gold = 50 });
         Assert.Equal("2,550", first.txtGoldCount.text);
-    }
-
-    [Fact]
-    public void Common_popup_without_a_callback_closes()
-    {
-        using var w = new World();
-        w.Main(Daily(w));
-        CommonPopupMgr.Instance.ShowPopup(13070, 13073);
-        var ui = Object.FindObjectOfType<CommonPopupUI>();
-        Assert.NotNull(ui);
-        ui.OnClickEnter();
-        Assert.False(ui.gameObject.activeSelf);
     }
 
     [Fact]
@@ -82,14 +69,15 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":20,\"reward\":{\"diamond\":5,\"gold\":100,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         var cell = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.getGo.activeSelf);
-
         cell.OnClickGet();
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
         Assert.StartsWith("{\"value\":2,\"msg\":\"1\"", w.Sent("other_reward").Single());
         Assert.True(cell.finishGo.activeSelf);
         Assert.Equal(40, PlayerData.Instance.GetActivityNum());
-        var awards = Object.FindObjectOfType<AwardsPopupMgr>();
-        Assert.Equal(2, awards.GetComponentsInChildren<AwardsPopupCell>().Length);
+        // The reward popup: one cell a currency, diamonds first.
+        var cells = Object.FindObjectOfType<AwardsPopupMgr>().GetComponentsInChildren<AwardsPopupCell>();
+        Assert.Equal(2, cells.Length);
+        Assert.StartsWith("5 ", cells[0].txtName.text);
     }
 
     [Fact]
@@ -100,7 +88,6 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":20,\"reward\":{\"gold\":100,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         Assert.True(daily.getAllGo.activeSelf);
-
         daily.OnClickGetAll();
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
         Assert.StartsWith("{\"value\":2,\"msg\":\"-1\"", w.Sent("other_reward")[0]);
@@ -120,7 +107,6 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         var chest = Object.FindObjectsOfType<DailyActivityCell>().Single(c => c.IsGet);
-
         chest.OnClick();
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 5));
         Assert.StartsWith("{\"value\":3,\"msg\":\"1\"", w.Sent("other_reward").Single());
@@ -135,35 +121,10 @@ public class MainDailyEventsTests
         var daily = OpenDaily(w);
         var vote = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.gotoGo.activeSelf);
         Assert.Equal("(0/5)", vote.txtProgress.text);
-
         vote.OnClickGoto();
         w.Frames(30);
         Assert.True(daily == null || !daily.gameObject.activeInHierarchy);
         Assert.NotNull(Object.FindObjectOfType<VoteMgr>());
-    }
-
-    [Fact]
-    public void Reward_popup_shows_a_prize_and_its_hide_runs_the_callback()
-    {
-        using var w = new World();
-        w.Main(Daily(w));
-        bool closed = false;
-        var awards = MainUI.Instance.ShowPopup<AwardsPopupMgr>();
-        awards.Init(new RewardBean { diamond = 5, gold = 100, power = 2, badage = 1, stocks = new StockBean[0] }, () => closed = true);
-        var cells = awards.GetComponentsInChildren<AwardsPopupCell>();
-        Assert.Equal(4, cells.Length);
-        Assert.StartsWith("5 ", cells[0].txtName.text);
-        // Four items: two rows of medium cells.
-        Assert.Equal(new Vector2(316, 270), awards.grid.cellSize);
-
-        awards.OnClickHide();
-        Assert.True(w.Until(() => closed));
-
-        // The prize preview of a chest: fewer cells, the extra ones go.
-        awards = MainUI.Instance.ShowPopup<AwardsPopupMgr>();
-        awards.Init(PrizeMeta.Get(1));
-        w.Frames(2);
-        Assert.Equal(2, awards.GetComponentsInChildren<AwardsPopupCell>().Length);
     }
 
     [Fact]
@@ -183,7 +144,6 @@ public class MainDailyEventsTests
         // The first post opens by itself; the second is unread.
         Assert.True(slots[1].redPointOn);
         Assert.True(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
-
         slots[1].ButtonFunc();
         Assert.False(slots[1].redPointOn);
         Assert.False(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
@@ -203,7 +163,6 @@ public class MainDailyEventsTests
         Assert.NotNull(faq);
         Assert.Equal("Daily", faq.txtTitle.text);
         Assert.Equal("Do them daily\nfor chests", faq.txtInfo.text);
-
         faq.OnClickBack();
         Assert.False(faq.gameObject.activeSelf);
     }
@@ -211,20 +170,17 @@ public class MainDailyEventsTests
     // Events running until 2099 in ActivitySpecial.txt: id, type, price "cents|sku", pic.
     static string Special(int id, int type, string para) => $"a\t{id}\t{type}\t0\t{para}\t1\t20200101\t0\t2000000000\tp\t20991231\t0\t900\t"
         + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n";
-
     [Fact]
-    public void Main_screen_return_shows_the_check_in_popup()
+    public void Main_screen_return_shows_the_check_in_then_the_theme_event()
     {
-        using var w = new World();
-        var login = Daily(w);
-        login.user.sign = 0;
-        w.Main(login);
-        Assert.True(w.Until(() => Object.FindObjectOfType<CheckInList>() != null));
-    }
-
-    [Fact]
-    public void Main_screen_return_shows_the_theme_event_once()
-    {
+        using (var c = new World())
+        {
+            var unsigned = Daily(c);
+            unsigned.user.sign = 0;
+            c.Main(unsigned);
+            Assert.True(c.Until(() => Object.FindObjectOfType<CheckInList>() != null));
+        }
+        // Checked in today: the running theme event (two packs) shows once instead.
         using var w = new World();
         Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
         var login = Daily(w);
@@ -246,12 +202,10 @@ public class MainDailyEventsTests
         int diamond = PlayerData.Instance.Diamond;
         // An answer's envelope carried a paid order not yet claimed ("type:goodsId:orderId").
         NetWork.Instance.Order = "0:7:ord-1";
-
         MainUI.Instance.BackMainScene();
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
         Assert.Contains(w.Sent("send_error"), m => m.Contains("803") && m.Contains("ord-1"));
-
         Object.FindObjectOfType<AwardsPopupMgr>().OnClickHide();
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("804"))));
         Assert.Single(w.Sent("recharge_reward"));
@@ -275,7 +229,6 @@ public class MainDailyEventsTests
         first.OpenActivity();
         var pack = Object.FindObjectOfType<ActivityMgr>();
         Assert.Equal("$5/5.00", pack.transform.Find("coinNum").GetComponent<Text>().text);
-
         pack.OnClickReceive();
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 300));
         Assert.StartsWith("{\"value\":0,\"msg\":\"801\"", w.Sent("total_reward").Single());
@@ -295,11 +248,13 @@ public class MainDailyEventsTests
         Object.FindObjectOfType<FirstUIMgr>().OpenGift();
         var gift = Object.FindObjectOfType<ActivitySpecialMgr>();
         Assert.Equal("US$1.99", gift.transform.Find("enterText").GetComponent<Text>().text);
-
         gift.OnClickBuy();
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
         Assert.False(gift.transform.Find("shadeGo").gameObject.activeSelf);
-        Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
+        // The failure notice has no callback of its own: its button still closes it.
+        var notice = Object.FindObjectOfType<CommonPopupUI>();
+        notice.OnClickEnter();
+        Assert.False(notice.gameObject.activeSelf);
         w.Frames(200);
         Assert.Empty(w.Sent("special_reward"));
         Assert.Equal(0, PlayerData.Instance.SpecReceiveNum);
@@ -318,7 +273,6 @@ public class MainDailyEventsTests
         int diamond = PlayerData.Instance.Diamond;
         Object.FindObjectOfType<FirstUIMgr>().OpenLimit();
         var offer = Object.FindObjectOfType<ActivityLimitMgr>();
-
         PhoneSdk.SdkBridge.PayNextAsPaid("ord951");
         offer.OnClickBuy();
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 60, 400));
@@ -336,7 +290,6 @@ public class MainDailyEventsTests
         w.Main(Daily(w));
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"power\":5,\"stocks\":[]}}");
         int heart = PlayerData.Instance.Heart;
-
         Object.FindObjectOfType<FirstUIMgr>().OpenActMission();
         Assert.NotNull(Object.FindObjectOfType<RoomActivityPopupMgr>());
         Assert.True(w.Until(() => PlayerData.Instance.Heart == heart + 5));

@@ -46,6 +46,34 @@ public class WorksFlowersTests
         Assert.All(slots, c => Assert.False(c.transform.Find("emptyGo").gameObject.activeSelf));
     }
 
+    // Today's designs 20001 and 20002 (rows for the date of now, as MissionPanelMgr keys them) and the three bonus ones after them;
+    // each pays 100 coins and has its room type r01 (type icon 1).
+    static void Today(World w)
+    {
+        Meta(w, "MissionIndex.txt", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20001|20002\n");
+        Meta(w, "Mission.txt", string.Concat(Enumerable.Range(20001, 5).Select(id => "a\t" + id + "\t1\t0\t0\tback\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
+            + "1\t1\t1\t0\t0\t1\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n")));
+        Meta(w, "Prize.txt", "a\t1\t0\t100\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+        Meta(w, "TypeIcon.txt", "a 1 r01-0001 1 0\n");
+    }
+
+    [Fact]
+    public void Todays_missions_open_from_the_carousel()
+    {
+        using var w = new World();
+        Today(w);
+        w.Main(World.Login());
+        // The main screen's carousel, as the program builds it again after a design room.
+        ScrewImageCtrl.instance.AddScrewImage();
+        w.Frames(2);
+
+        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        MissionItem[] items = null;
+        Assert.True(w.Until(() => (items = Object.FindObjectsOfType<MissionItem>()).Length == 3));
+        Assert.Equal(new[] { 20001, 20002, 20003 }, items.Select(i => i.MissionId).OrderBy(x => x).ToArray());
+        Assert.Equal("+100", items[0].transform.Find("gold/txtGold").GetComponent<Text>().text);
+    }
+
     // Flower 900001 is the only one on show; the others of the catalogue's 170 are not active.
     static void Flowers(World w)
     {
