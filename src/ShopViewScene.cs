@@ -228,7 +228,7 @@ public class ShopViewScene : MonoBehaviour
     // 为啥用Co 在加载过外部挂件 二次加载同样内容挂件时 因为挂件大小的问题 会直接挂在原点上 随Update而变动
     private IEnumerator InitBubbleAndLabel(System.Action callback)
     {
-        HouseViewBubble[] bubbles = houseUI.GetComponentsInChildren<HouseViewBubble>();
+        HouseViewBubble[] bubbles = houseUI.GetComponentsInChildren<HouseViewBubble>(true);
         for (int i = 0; i < bubbles.Length; i++)
         {
             HouseViewBubble hvb = bubbles[i];
@@ -256,7 +256,7 @@ public class ShopViewScene : MonoBehaviour
         // Labels are added only after a 1 s pause following the bubbles.
         yield return new WaitForSecondsRealtime(1f);
         
-        HouseViewLabel[] labels = houseUI.GetComponentsInChildren<HouseViewLabel>();
+        HouseViewLabel[] labels = houseUI.GetComponentsInChildren<HouseViewLabel>(true);
         for (int j = 0; j < labels.Length; j++)
         {
             HouseViewLabel hvl = labels[j];

@@ -32,6 +32,11 @@ namespace PhoneSdk
 
         public void StartNutsLogin(string empty) => Send("StartNutsLoginSucceed", TestAccount);
 
+        // Switching account signs in the local test account again.
+        public void SwitchAccount(string empty) => Send("SwitchAccountSucceed", TestAccount);
+
+        public void NutsLogout(string empty) => Send("NutsLogoutSucceed", string.Empty);
+
         // value is "serverId-referenceId-payType-gameExt". No store here: unpaid unless a test set the switch.
         public void StartNutsPay(string value)
         {

@@ -111,9 +111,14 @@ public class DesignShopVoteTests
         ShopMeta(w);
         Today(w, 20001);
         w.Main(World.Login());
+        string small = Path.Combine(w.Data, "files", "FurnitureSmall");
+        Directory.CreateDirectory(small);
+        File.Copy(Path.Combine(Application.dataPath, "Resources", "Prefab", "Shop", "Art", "icon_gold.png"), Path.Combine(small, "m-2d-60101.jpg"));
         Object.FindObjectOfType<FirstUIMgr>().OpenShop();
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60101");
+        // Tiles inside the list's shown band load their thumbnails.
+        Assert.True(w.Until(() => item.GetComponentInChildren<RawImage>().texture != null));
         w.Answer("buy_normal", "{\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         item.ButtonFunc();
@@ -123,5 +128,113 @@ public class DesignShopVoteTests
         Assert.True(w.Until(() => PlayerData.Instance.GetStock(60101) != null));
         Assert.Equal("{\"value\":0,\"ids\":[\"60101\"]}", w.Sent("buy_normal").Single());
         Assert.Equal(diamond - 30, PlayerData.Instance.Diamond);
+    }
+
+    [Fact]
+    public void Shop_claims_an_item_whose_condition_is_met()
+    {
+        using var w = new World();
+        ShopMeta(w);
+        Today(w, 20001);
+        w.Main(World.Login());
+        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
+        var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60102");
+        w.Answer("other_reward", "{\"reward\":{\"stocks\":[{\"id\":60102,\"count\":1}]}}");
+        item.ButtonFunc();
+        Assert.True(w.Until(() => PlayerData.Instance.IsUnlock("60102")));
+        Assert.Equal("{\"value\":6,\"msg\":\"60102\",\"missionId\":\"\"}", w.Sent("other_reward").Single());
+        Assert.Equal(1, PlayerData.Instance.GetStock(60102).count);
+        Assert.Empty(w.Sent("buy_normal"));
+    }
+
+    // Mission 20001 asks for one sofa (condition 601) in room r01-0001, whose two slots take sofas or chairs;
+    // the sofa 60101 costs 30 diamonds, the chair 60201 5,000 coins. Room and models are bundles on the test server.
+    static void Room(World w)
+    {
+        Meta(w, "MissionIndex", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20001\n");
+        // The day's mission and the three bonus missions after it.
+        foreach (int id in Enumerable.Range(20001, 4))
+            Meta(w, "Mission", "a\t" + id + "\t1\t1\t0\tback" + id + "\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t1\t1\t1\t0\t0\t1\t0\t0\t"
+                + (id == 20001 ? "1\t601\t0|0\t101:102" : "0\t0\t0\t0") + "\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+        Meta(w, "Prize", "a\t1\t0\t100\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+        Meta(w, "TypeIcon", "a 1 r01-0001 1 1 101 0 601|602 0 102 0 601|602 0\n");
+        Meta(w, "FurnitureType", "a\t601\t1\t1\t1\t1\na\t602\t1\t1\t1\t2\n");
+        Furniture(w, 60101, 30, 0);
+        Furniture(w, 60201, 0, 5000, 0, 602);
+        Bundle(w, "House/r01-0001");
+        Bundle(w, "Furniture/m-3d-60101");
+        Bundle(w, "Furniture/m-3d-60201");
+    }
+
+    // A bundle file: the names of the assets it holds.
+    static void Bundle(World w, string path)
+    {
+        string file = Path.Combine(w.Data, "files", path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, Path.GetFileName(path) + "\n");
+    }
+
+    // Picks today's mission from the main screen's carousel and enters its room.
+    static ShopViewCore Design(World w)
+    {
+        ScrewImageCtrl.instance.AddScrewImage();
+        w.Frames(2);
+        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        MissionItem item = null;
+        Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
+        item.OnClickDesign();
+        ShopViewCore view = null;
+        Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewMgr>()) != null && view.slotDic != null && view.slotDic[102].bubble != null
+            && view.transform.localScale == Vector3.one));
+        return view;
+    }
+
+    static ModelGrid Cell(int id) => Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta.FurnitureId == id);
+
+    static void Place(World w, ShopViewCore view, int slot, int id)
+    {
+        view.slotDic[slot].bubble.OnButtonClick();
+        Cell(id).OnPlace();
+        Assert.True(w.Until(() => view.slotDic[slot].furnitureGo != null && !view.shopViewModel.IsLoading()));
+        w.Frames(2);
+    }
+
+    [Fact]
+    public void Design_places_moves_removes_filters_and_keeps_a_draft()
+    {
+        using var w = new World();
+        Room(w);
+        var login = World.Login();
+        login.stocks = new[] { new StockBean { id = 60101, count = 1 } };
+        w.Main(login);
+        var view = Design(w);
+        Assert.EndsWith("(0/2)", view.txtFinish.text);
+
+        // A chair does not meet the sofa need; the sofa in its place does.
+        Place(w, view, 101, 60201);
+        Assert.EndsWith("(1/2)", view.txtFinish.text);
+        Place(w, view, 101, 60101);
+        Assert.EndsWith("(2/2)", view.txtFinish.text);
+        Assert.Same(view.btnFinish, view.imgFinish.sprite);
+        // Moved to the other slot, then removed.
+        Place(w, view, 102, 60101);
+        view.slotDic[101].bubble.OnButtonClick();
+        Cell(60101).OnRemove();
+        w.Frames(2);
+        Assert.Null(view.slotDic[101].furnitureMeta);
+        Assert.EndsWith("(2/2)", view.txtFinish.text);
+        // The need's button filters the list to its furniture type.
+        view.OnClickNeed1();
+        w.Frames(2);
+        Assert.Equal(new[] { 60101 }, Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray());
+
+        // Leaving keeps the draft, and the room comes back with it.
+        view.OnBack();
+        Assert.True(w.Until(() => Object.FindObjectOfType<ShopViewMgr>() == null));
+        Assert.Contains("{\"index\":102,\"modelId\":60101}", File.ReadAllText(Path.Combine(w.Persistent, "DesignStateSave")));
+        view = Design(w);
+        Assert.True(w.Until(() => view.slotDic[102].furnitureGo != null));
+        Assert.Null(view.slotDic[101].furnitureGo);
     }
 }

@@ -205,7 +205,7 @@ public class MainDailyEventsTests
         MainUI.Instance.BackMainScene();
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
-        Assert.Contains(w.Sent("send_error"), m => m.Contains("803") && m.Contains("ord-1"));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("803") && m.Contains("ord-1"))));
         Object.FindObjectOfType<AwardsPopupMgr>().OnClickHide();
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("804"))));
         Assert.Single(w.Sent("recharge_reward"));

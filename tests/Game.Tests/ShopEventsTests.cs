@@ -123,4 +123,38 @@ public class ShopEventsTests
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
         Assert.Contains("\"value\":0,\"msg\":\"501\"", Assert.Single(w.Sent("total_reward")));
     }
+
+    static string B64(string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
+
+    static string Chat(long id, string text) =>
+        $"{{\"chatId\":{id},\"communityId\":77,\"userId\":2002,\"time\":{1700000000000 + id},\"text\":\"{B64(text)}\",\"fbid\":\"0\",\"name\":\"anna\",\"head\":\"0\",\"frameId\":0}}";
+
+    [Fact]
+    public void Community_board_posts_and_shows_the_answers_messages()
+    {
+        using var w = new World();
+        var login = Login();
+        login.communityIsOpen = 1;
+        w.Main(login);
+        // A member (job 2) of club 77 with one message on the board.
+        w.Answer("community_info", "{\"job\":2,\"communityBean\":{\"communityId\":77,\"name\":\"" + B64("Club") + "\",\"affiche\":\"" + B64("Hi") + "\",\"tarNum\":20,\"curNum\":3,"
+            + "\"proprieter\":{\"userId\":2002,\"name\":\"anna\"}},\"chats\":[" + Chat(1, "hello") + "]}");
+        w.Answer("community_chat", "{\"state\":0,\"newChats\":true,\"chats\":[" + Chat(1, "hello") + "," + Chat(2, "welcome") + "]}");
+
+        MainUI.Instance.ShowCommunityPanel(() => { });
+        CommunityPanelMgr mgr = null;
+        Assert.True(w.Until(() => (mgr = Object.FindObjectOfType<CommunityPanelMgr>()) != null));
+        // The "my club" tab, as its toggle calls it.
+        mgr.OnClickMyCommunity(true);
+        var chat = mgr.GetComponentInChildren<ChatUI>();
+        Assert.Equal(new[] { "hello" }, chat.GetComponentsInChildren<ChatCell>().Select(c => c.txtChat.text).ToArray());
+
+        chat.transform.Find("inpPost").GetComponent<InputField>().text = " hi all ";
+        chat.OnClickPost();
+        Assert.True(w.Until(() => chat.GetComponentsInChildren<ChatCell>().Length == 2));
+        Assert.Equal(new[] { "hello", "welcome" }, chat.GetComponentsInChildren<ChatCell>().Select(c => c.txtChat.text).OrderBy(t => t).ToArray());
+        string post = w.Sent("community_chat").First(s => s.Contains("\"type\":0"));
+        Assert.Contains("\"communityId\":77", post);
+        Assert.Contains("\"text\":\"" + B64("hi all") + "\"", post);
+    }
 }

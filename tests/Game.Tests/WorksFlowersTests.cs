@@ -84,7 +84,7 @@ public class WorksFlowersTests
     }
 
     [Fact]
-    public void Flowers_open_collect_on_the_timer_and_upgrade()
+    public void Flowers_open_wait_on_the_piece_timer_and_upgrade()
     {
         using var w = new World();
         Flowers(w);
@@ -99,7 +99,7 @@ public class WorksFlowersTests
         Assert.True(w.Until(() => progress.text == "1 / 1"));
         var item = panel.GetComponentInChildren<FlowerPanelItem>();
 
-        // The timer is ready: collecting starts the next wait.
+        // The timer answers that the pieces are still growing (state 1): the button waits the server's time.
         w.Answer("flower_countdown", "{\"state\":1,\"wait\":3600}");
         panel.clickTimeButton();
         Button timeButton = (Button)typeof(FlowersPanel).GetField("timeButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);

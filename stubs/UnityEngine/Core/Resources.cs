@@ -65,17 +65,20 @@ namespace UnityEngine
         // A template: an asset object (never awake) holding the listed components, its serialized fields given placeholders.
         // Lines: "Class" adds a component to the root; "child/path: Class, Class" adds a child object (and its parents)
         // holding those components; "field = Prefab/Path" points a serialized field of the object at another template,
-        // as a prefab's reference to a nested prefab; "child/path.field = Prefab/Path" does so on that child.
+        // as a prefab's reference to a nested prefab; "child/path.field = Prefab/Path" does so on that child;
+        // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field.
         static GameObject LoadPrefab(string file)
         {
             var go = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
             go.m_IsAsset = true;
             var added = new List<Component>();
             var links = new List<string[]>();
+            var calls = new List<string[]>();
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line.Contains("->")) { calls.Add(line.Split("->", 2).Select(x => x.Trim()).ToArray()); continue; }
                 if (line.Contains("=")) { links.Add(line.Split('=', 2).Select(x => x.Trim()).ToArray()); continue; }
                 GameObject owner = go;
                 string names = line;
@@ -115,6 +118,26 @@ namespace UnityEngine
                 }
             }
             foreach (Component c in added) Engine.FillSerializedFields(c);
+            // "[child/path.]field.event -> Method": a persistent listener calling Method on the component holding field.
+            foreach (string[] call in calls)
+            {
+                int dot = call[0].LastIndexOf('.');
+                string fieldPath = call[0].Substring(0, dot), eventName = call[0].Substring(dot + 1);
+                int dot2 = fieldPath.LastIndexOf('.');
+                GameObject owner = dot2 < 0 ? go : Child(go, fieldPath.Substring(0, dot2));
+                string field = fieldPath.Substring(dot2 + 1);
+                bool done = false;
+                foreach (Component c in owner.m_Components)
+                {
+                    System.Reflection.FieldInfo f = null;
+                    for (Type b = c.GetType(); f == null && b != null; b = b.BaseType)
+                        f = b.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
+                    var ev = ui.GetType().GetProperty(eventName)?.GetValue(ui) ?? ui.GetType().GetField(eventName)?.GetValue(ui);
+                    if (ev is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1]); done = true; break; }
+                }
+                if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");
+            }
             return go;
         }
 
