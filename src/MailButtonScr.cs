@@ -34,15 +34,11 @@ public class MailButtonScr : MonoBehaviour
     }
 
     /// <summary>
-    /// State 1 is unread. -1 means the mail has just been read: the unread count drops by one.
+    /// State 1 is unread; -1 means the mail has just been read (the unread count comes with the answer).
     /// </summary>
     public void ChangeStatus(int state)
     {
         unreadGo.SetActive(state == 1);
-        if (state == -1 && PlayerData.Instance.MailCount > 0)
-        {
-            PlayerData.Instance.MailCount--;
-        }
     }
 
     public void OnClick()

@@ -181,6 +181,7 @@ public class NetWork : MonoBehaviour
             sinceAnswer = Stopwatch.StartNew();
         }
         Order = back.order;
+        HandOn(back);
         // -1 kicked, -2 banned, 2 server down: communication stops and the player goes back to Login.
         if (back.state == -1 || back.state == -2 || back.state == 2)
         {
@@ -190,6 +191,22 @@ public class NetWork : MonoBehaviour
         {
             callback(back);
         }
+    }
+
+    /// <summary>
+    /// Every answer carries the player's red-dot state; PlayerData's setters pass it on to the screens.
+    /// </summary>
+    private void HandOn(BackBean back)
+    {
+        PlayerData data = PlayerData.Instance;
+        data.MailCount = back.mail;
+        data.FlowerRed = back.flower;
+        data.MsgTime = back.notice;
+        data.NewsTime = back.feed;
+        data.noticeTempTime = back.post;
+        if (!string.IsNullOrEmpty(back.honor)) data.CollectionRed = back.honor;
+        if (!string.IsNullOrEmpty(back.pass)) data.PassRed = back.pass;
+        if (back.pieces != null && back.pieces.Count > 0) data.FlowerFragment = back.pieces;
     }
 
     /// <summary>

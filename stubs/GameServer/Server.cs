@@ -13,7 +13,7 @@ namespace GameServer
 {
     /// <summary>
     /// Loopback HTTP server. POST /action answers {"state":S,"time":T,"back":"&lt;text of DIR/action.json, else {}&gt;"};
-    /// DIR/action.state gives S (else 0), DIR/action.time gives T in ms (else now). Every request is
+    /// DIR/action.state gives S (else 0), DIR/action.time gives T in ms (else now), DIR/action.envelope.json more envelope fields. Every request is
     /// logged to stdout and appended to DIR/requests.log as "action\tbody".
     /// GET/HEAD /files/path serve DIR/files/path with Range support.
     /// </summary>
@@ -103,7 +103,9 @@ namespace GameServer
             int state = File.Exists(file + ".state") ? int.Parse(File.ReadAllText(file + ".state").Trim(), CultureInfo.InvariantCulture) : 0;
             long time = File.Exists(file + ".time") ? long.Parse(File.ReadAllText(file + ".time").Trim(), CultureInfo.InvariantCulture)
                 : DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            string answer = "{\"state\":" + state + ",\"time\":" + time + ",\"back\":" + JsonSerializer.Serialize(back, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }) + "}";
+            // DIR/action.envelope.json adds its fields (order, mail, honor, pieces...) to the envelope beside back.
+            string envelope = File.Exists(file + ".envelope.json") ? File.ReadAllText(file + ".envelope.json").Trim().TrimStart('{').TrimEnd('}').Trim() : "";
+            string answer = "{\"state\":" + state + ",\"time\":" + time + (envelope.Length > 0 ? "," + envelope : "") + ",\"back\":" + JsonSerializer.Serialize(back, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }) + "}";
             ctx.Response.ContentType = "application/json";
             Answer(ctx, 200, Encoding.UTF8.GetBytes(answer));
         }

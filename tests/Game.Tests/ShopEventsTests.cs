@@ -144,8 +144,7 @@ public class ShopEventsTests
         MainUI.Instance.ShowCommunityPanel(() => { });
         CommunityPanelMgr mgr = null;
         Assert.True(w.Until(() => (mgr = Object.FindObjectOfType<CommunityPanelMgr>()) != null));
-        // The "my club" tab, as its toggle calls it.
-        mgr.OnClickMyCommunity(true);
+        // A member opens on the "my club" tab.
         var chat = mgr.GetComponentInChildren<ChatUI>();
         Assert.Equal(new[] { "hello" }, chat.GetComponentsInChildren<ChatCell>().Select(c => c.txtChat.text).ToArray());
 
