@@ -115,7 +115,7 @@ public class DesignShopVoteTests
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60101");
         // The list's shown band comes from its top and bottom marks (ShopView.prefab "t", "b").
-        Assert.Equal(300, ShopUILoopPlus<System.Collections.Generic.List<FurnitureMeta>>.topImgShowPos - (int)item.transform.parent.parent.parent.parent.Find("t").position.y);
+        Assert.Equal(300, ShopUILoopPlus<System.Collections.Generic.List<FurnitureMeta>>.topImgShowPos - (int)Object.FindObjectOfType<NewArrivalsView>().transform.Find("t").position.y);
         w.Answer("buy_normal", "{\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         item.ButtonFunc();

@@ -53,6 +53,9 @@ public sealed class World : IDisposable
 
     public void Answer(string action, string backJson) => File.WriteAllText(Path.Combine(Data, action + ".json"), backJson);
 
+    /// <summary>Fields the server adds to the envelope beside back (mail, flower, honor, pieces...).</summary>
+    public void Envelope(string action, string json) => File.WriteAllText(Path.Combine(Data, action + ".envelope.json"), json);
+
     public void State(string action, int state) => File.WriteAllText(Path.Combine(Data, action + ".state"), state.ToString());
 
     /// <summary>The send JSON of every request NetWork posted for this action, in order.</summary>
@@ -82,7 +85,7 @@ public sealed class World : IDisposable
     {
         MetaManager.Instance.Init(true);
         Scenes.RegisterAll();
-        Engine.Build(() => Engine.FillSerializedFields(new GameObject("MusicTool").AddComponent<MusicTool>()));
+        Engine.Build(() => Scenes.Music());
         PlayerData.Instance.Init(login);
         UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
         Frames(5);
