@@ -13,7 +13,7 @@ namespace GameServer
 {
     /// <summary>
     /// Loopback HTTP server. POST /action answers {"state":S,"time":T,"back":"&lt;text of DIR/action.json, else {}&gt;"};
-    /// DIR/action.state gives S (else 0), DIR/action.time gives T in ms (else now), DIR/action.envelope.json more envelope fields. Every request is
+    /// DIR/action.state gives S (else 0), DIR/action.time gives T in ms (else now), DIR/action.envelope.json more envelope fields; DIR/action.txt is answered as it is, without the envelope. Every request is
     /// logged to stdout and appended to DIR/requests.log as "action\tbody".
     /// GET/HEAD /files/path serve DIR/files/path with Range support.
     /// </summary>
@@ -99,6 +99,12 @@ namespace GameServer
                 File.AppendAllText(Path.Combine(DataDir, "requests.log"), line + "\n");
             }
             string file = Path.Combine(DataDir, action);
+            // DIR/action.txt is a plain answer, as the picture upload endpoints give ("true").
+            if (File.Exists(file + ".txt"))
+            {
+                Answer(ctx, 200, File.ReadAllBytes(file + ".txt"));
+                return;
+            }
             string back = File.Exists(file + ".json") ? File.ReadAllText(file + ".json") : "{}";
             int state = File.Exists(file + ".state") ? int.Parse(File.ReadAllText(file + ".state").Trim(), CultureInfo.InvariantCulture) : 0;
             long time = File.Exists(file + ".time") ? long.Parse(File.ReadAllText(file + ".time").Trim(), CultureInfo.InvariantCulture)

@@ -62,6 +62,29 @@ public class MainDailyEventsTests
     }
 
     [Fact]
+    public void Main_screen_red_dots_follow_the_answer_envelope()
+    {
+        using var w = new World();
+        w.Envelope("mail_list", "{\"mail\":2,\"flower\":1,\"honor\":\"100\"}");
+        w.Main(Daily(w));
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        Assert.NotEqual("2", first.txtMailCount.text);
+
+        // Any answer carries the red-dot state: here the mailbox's list.
+        first.OpenMail();
+        Assert.True(w.Until(() => first.txtMailCount.text == "2"));
+        Assert.True(first.imgMailRed.gameObject.activeSelf);
+        Assert.True(first.flowerRed.activeSelf);
+        Assert.True(first.collectionRed.activeSelf);
+
+        // The next answer says all is read: the dots go out.
+        w.Envelope("mail_list", "{\"mail\":0,\"flower\":0,\"honor\":\"000\"}");
+        first.OpenMail();
+        Assert.True(w.Until(() => first.txtMailCount.text == "0"));
+        Assert.False(first.imgMailRed.gameObject.activeSelf || first.flowerRed.activeSelf || first.collectionRed.activeSelf);
+    }
+
+    [Fact]
     public void Daily_task_claims_one_and_shows_the_reward()
     {
         using var w = new World();
