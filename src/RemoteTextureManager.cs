@@ -427,7 +427,7 @@ public class RemoteTextureManager : MonoBehaviour
                 wwwTasks.RemoveAt(0);
 
                 // Tasks whose owner has been destroyed are dropped without a callback.
-                if (task.owner == null || (task.callback != null && task.owner != curOwner))
+                if (task.owner == null || (task.callback != null && task.owner == curOwner))
                 {
 
                 }
