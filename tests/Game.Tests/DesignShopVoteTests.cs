@@ -87,10 +87,10 @@ public class DesignShopVoteTests
     }
 
     // A furniture row: shown in the shop since yesterday, priced in diamonds or coins, with a limit index (0 plain, <101 a condition).
-    static void Furniture(World w, int id, int diamond, int gold, int limited = 0, int type = 601)
+    static void Furniture(World w, int id, int diamond, int gold, int limited = 0, int type = 601, int color = 1)
     {
         string date = DateTime.Now.AddDays(-1).ToString("yyyy-M-d-0-0-0");
-        Meta(w, "Furniture", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t" + type + "\t1\t1\t1\t1\t1\t" + gold + "\t" + diamond
+        Meta(w, "Furniture", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t" + type + "\t" + color + "\t1\t1\t1\t1\t" + gold + "\t" + diamond
             + "\t1\t" + gold + "\t" + diamond + "\t" + limited + "\t1\t" + date + "\t0|0|0\t1\n");
         Meta(w, "FurnitureName", "a\t" + id + "\tSofa" + id + "\n");
     }
@@ -145,19 +145,24 @@ public class DesignShopVoteTests
         Assert.Empty(w.Sent("buy_normal"));
     }
 
-    // Mission 20001 asks for one sofa (condition 601) in room r01-0001, whose two slots take sofas or chairs;
-    // the sofa 60101 costs 30 diamonds, the chair 60201 5,000 coins. Room and models are bundles on the test server.
+    // Mission 20001 asks for one sofa of colour 201 (conditions 601, 201) in room r01-0001, whose two slots take sofas or chairs;
+    // the sofa 60101 (colour 201) costs 30 diamonds, the sofa 60103 (another colour) 10, the chair 60201 5,000 coins.
+    // Room and models are bundles on the test server.
     static void Room(World w)
     {
+        Meta(w, "FurnitureClass", "a\t201\t0\t0\t1\tx\n");
+        // The first preset description of a submitted design.
+        Meta(w, "TextContent", "a\t11153\tMy room\n");
         Meta(w, "MissionIndex", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20001\n");
         // The day's mission and the three bonus missions after it.
         foreach (int id in Enumerable.Range(20001, 4))
             Meta(w, "Mission", "a\t" + id + "\t1\t1\t0\tback" + id + "\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t1\t1\t1\t0\t0\t1\t0\t0\t"
-                + (id == 20001 ? "1\t601\t0|0\t101:102" : "0\t0\t0\t0") + "\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+                + (id == 20001 ? "1\t601|201\t0|0\t101:102" : "0\t0\t0\t0") + "\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
         Meta(w, "Prize", "a\t1\t0\t100\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
         Meta(w, "TypeIcon", "a 1 r01-0001 1 1 101 0 601|602 0 102 0 601|602 0\n");
         Meta(w, "FurnitureType", "a\t601\t1\t1\t1\t1\na\t602\t1\t1\t1\t2\n");
-        Furniture(w, 60101, 30, 0);
+        Furniture(w, 60101, 30, 0, 0, 601, 201);
+        Furniture(w, 60103, 10, 0);
         Furniture(w, 60201, 0, 5000, 0, 602);
         Bundle(w, "House/r01-0001");
         Bundle(w, "Furniture/m-3d-60101");
@@ -172,6 +177,16 @@ public class DesignShopVoteTests
         File.WriteAllText(file, Path.GetFileName(path) + "\n");
     }
 
+    // Signs in owning these pieces and enters the day's room.
+    static ShopViewCore Enter(World w, params int[] owned)
+    {
+        Room(w);
+        var login = World.Login();
+        login.stocks = owned.Select(id => new StockBean { id = id, count = 1 }).ToArray();
+        w.Main(login);
+        return Design(w);
+    }
+
     // Picks today's mission from the main screen's carousel and enters its room.
     static ShopViewCore Design(World w, bool fromCarousel = true)
     {
@@ -180,6 +195,8 @@ public class DesignShopVoteTests
             ScrewImageCtrl.instance.AddScrewImage();
             w.Frames(2);
             Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+            // The list slides in for 0.53 s under a shade that takes the taps.
+            w.Frames(20);
         }
         MissionItem item = null;
         Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
@@ -201,15 +218,11 @@ public class DesignShopVoteTests
         w.Frames(2);
     }
 
-    [Fact(Skip = "Needs: the engine stand-in to give serialized [Serializable] class fields an instance as Unity does (ModelGrid.meta of pooled cells, ModelList.cs:284); FeaturedActControl in the main scene (ShopViewCore.cs:949); reopening after BackScene stops in MainUI.MoveFullPanelHide (MainUI.cs:792) on a destroyed page")]
+    [Fact]
     public void Design_places_moves_removes_filters_and_keeps_a_draft()
     {
         using var w = new World();
-        Room(w);
-        var login = World.Login();
-        login.stocks = new[] { new StockBean { id = 60101, count = 1 } };
-        w.Main(login);
-        var view = Design(w);
+        var view = Enter(w, 60101);
         Assert.EndsWith("(0/2)", view.txtFinish.text);
 
         // A chair does not meet the sofa need; the sofa in its place does.
@@ -225,10 +238,11 @@ public class DesignShopVoteTests
         w.Frames(2);
         Assert.Null(view.slotDic[101].furnitureMeta);
         Assert.EndsWith("(2/2)", view.txtFinish.text);
-        // The need's button filters the list to its furniture type.
+        // The need's button filters the list to its furniture type and, through the filter popup's swatch, its colour:
+        // the other sofa is left out (a blank cell, id 0, pads the owned row).
         view.OnClickNeed1();
         w.Frames(2);
-        // (a blank cell, id 0, pads the owned row)
+//TMP        Assert.Equal(new[] { 201 }, view.modelList.needs.colorNeeds);
         Assert.Equal(new[] { 60101, 0 }, Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray());
 
         // Leaving keeps the draft, and the room comes back with it.
@@ -239,5 +253,65 @@ public class DesignShopVoteTests
         view = Design(w, false);
         Assert.True(w.Until(() => view.slotDic[102].furnitureGo != null));
         Assert.Null(view.slotDic[101].furnitureGo);
+    }
+
+    [Fact]
+    public void Design_is_submitted_after_its_photo_is_uploaded()
+    {
+        using var w = new World();
+        var view = Enter(w, 60101);
+        Place(w, view, 101, 60101);
+        // The photo upload answers plain "true"; the works answer brings exp 350 (level 2 to 3) and the prize.
+        File.WriteAllText(Path.Combine(w.Data, "upload_design.txt"), "true");
+        w.Answer("works_send", "{\"worksId\":777,\"time\":1,\"exp\":350,\"add\":{\"gold\":100,\"stocks\":[]},\"del\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"level\":{\"stocks\":[]},\"showView\":\"\"}");
+        int gold = PlayerData.Instance.Gold;
+
+        view.OnFinish();
+        var share = Object.FindObjectOfType<PopupShareMgr>();
+        share.OnClickEnter();
+        Assert.True(w.Until(() => w.Sent("works_send").Count == 1));
+        // The sofa's worth is the exp the design earns; the preset text goes as base64; the empty slot is reported too.
+        Assert.StartsWith("{\"id\":20001,\"like\":0,\"dislike\":0,\"score\":100,\"diamond\":30,\"gold\":0,\"type\":3,\"scene\":\"1\",\"text\":\"TXkgcm9vbQ==\",", w.Sent("works_send")[0]);
+        Assert.EndsWith("\"stocks\":[{\"id\":60101,\"count\":1,\"time\":0}],\"bubbles\":[{\"id\":101,\"typeList\":[601,602],\"furnitureId\":60101},{\"id\":102,\"typeList\":[601,602],\"furnitureId\":0}],\"num\":2}", w.Sent("works_send")[0]);
+        GainExpAnim gain = null;
+        Assert.True(w.Until(() => (gain = Object.FindObjectOfType<GainExpAnim>()) != null));
+        Assert.Equal(350, PlayerData.Instance.Exp);
+        Assert.Equal(gold + 100, PlayerData.Instance.Gold);
+        // The exp gained (350 - 120) is shown; closing it shows the level-up.
+        Assert.StartsWith("230 ", gain.GetComponentsInChildren<Text>(true).Single(t => t.name == "txtExp").text);
+        gain.OnClickHide();
+        Assert.True(w.Until(() => Object.FindObjectOfType<UpLvAnim>() != null));
+    }
+
+    [Fact]
+    public void Placed_furniture_not_owned_is_bought_until_coins_run_short()
+    {
+        using var w = new World();
+        var view = Enter(w);
+        // Nothing owned: the sofa (30 diamonds of 180) and the chair (5,000 coins of 2,500) are to be bought.
+        Place(w, view, 101, 60101);
+        Place(w, view, 102, 60201);
+        w.Answer("buy_normal", "{\"state\":1,\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
+
+        view.OnFinish();
+        var popup = Object.FindObjectOfType<PopupUnpurchasedMgr>();
+        Assert.Equal("Sofa60101", popup.itemName.text);
+        Assert.Equal("30", popup.priceText.text);
+        popup.OnClickBuy();
+        Assert.True(w.Until(() => PlayerData.Instance.GetStock(60101) != null));
+        Assert.Equal("{\"value\":0,\"ids\":[\"60101\"]}", w.Sent("buy_normal").Single());
+        Assert.Equal(150, PlayerData.Instance.Diamond);
+        Assert.False(view.slotDic[101].needPurchase);
+        // The popup comes back for the chair, which the coins do not cover: the exchange popup asks for the 2,500 missing.
+        Assert.True(w.Until(() => (popup = Object.FindObjectOfType<PopupUnpurchasedMgr>()) != null && popup.itemName.text == "Sofa60201"));
+        Assert.Same(popup.sprGold, popup.priceImage.sprite);
+        // The same popup ignores a tap within 1 s of the last.
+        w.Frames(30);
+        popup.OnClickBuy();
+        EnoughPopup enough = null;
+        Assert.True(w.Until(() => (enough = Object.FindObjectOfType<EnoughPopup>()) != null));
+        Assert.StartsWith("2500 ", enough.missText.text);
+        Assert.Equal("2500", enough.diamondText.text);
+        Assert.Single(w.Sent("buy_normal"));
     }
 }

@@ -83,26 +83,33 @@ public class WorksFlowersTests
         Meta(w, "FurnitureName.txt", "a\t900001\tRose\n");
     }
 
+    static T Field<T>(FlowersPanel panel, string name) =>
+        (T)typeof(FlowersPanel).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+
+    // The main screen's flowers entry puts the panel on the full-page root; it opens once its list is laid out.
+    static FlowersPanel OpenFlowers(World w)
+    {
+        Flowers(w);
+        w.Answer("flower_list", "{\"wait\":0,\"flowers\":[{\"id\":900001,\"star\":1,\"piece\":12,\"redpoint\":1,\"pieceneed\":10}]}");
+        w.Main(World.Login());
+        var panel = Object.Instantiate(Resources.Load<GameObject>("Prefab/Flowers/FlowersPanel"), MainUI.Instance.fullPanelRoot).GetComponent<FlowersPanel>();
+        panel.gameObject.SetActive(true);
+        panel.init(() => { });
+        Assert.True(w.Until(() => Field<Text>(panel, "unlockProgress").text == "1 / 1"));
+        return panel;
+    }
+
     [Fact]
     public void Flowers_open_wait_on_the_piece_timer_and_upgrade()
     {
         using var w = new World();
-        Flowers(w);
-        w.Answer("flower_list", "{\"wait\":0,\"flowers\":[{\"id\":900001,\"star\":1,\"piece\":12,\"redpoint\":1,\"pieceneed\":10}]}");
-        w.Main(World.Login());
-
-        // The main screen's flowers entry puts the panel on the full-page root.
-        var panel = Object.Instantiate(Resources.Load<GameObject>("Prefab/Flowers/FlowersPanel"), MainUI.Instance.fullPanelRoot).GetComponent<FlowersPanel>();
-        panel.gameObject.SetActive(true);
-        panel.init(() => { });
-        Text progress = (Text)typeof(FlowersPanel).GetField("unlockProgress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-        Assert.True(w.Until(() => progress.text == "1 / 1"));
+        var panel = OpenFlowers(w);
         var item = panel.GetComponentInChildren<FlowerPanelItem>();
 
         // The timer answers that the pieces are still growing (state 1): the button waits the server's time.
         w.Answer("flower_countdown", "{\"state\":1,\"wait\":3600}");
         panel.clickTimeButton();
-        Button timeButton = (Button)typeof(FlowersPanel).GetField("timeButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+        Button timeButton = Field<Button>(panel, "timeButton");
         Assert.True(w.Until(() => !timeButton.interactable));
         Assert.Single(w.Sent("flower_countdown"));
 
@@ -115,5 +122,64 @@ public class WorksFlowersTests
         detail.upgrade();
         Assert.True(w.Until(() => item.transform.Find("proTxt").GetComponent<Text>().text == "2 / 20"));
         Assert.Contains("\"value\":900001", w.Sent("flower_upgrade")[0]);
+    }
+
+    [Fact]
+    public void Flowers_timer_collects_pieces_onto_the_main_screen()
+    {
+        using var w = new World();
+        var panel = OpenFlowers(w);
+
+        // The pieces are ready (state 0): the answer's envelope carries two pieces of the rose, and the timer starts again.
+        w.Answer("flower_countdown", "{\"state\":0,\"wait\":3600}");
+        w.Envelope("flower_countdown", "{\"pieces\":[{\"id\":900001,\"count\":2}]}");
+        panel.clickTimeButton();
+        FlowerFragment notice = null;
+        Assert.True(w.Until(() => (notice = Object.FindObjectOfType<FlowerFragment>()) != null));
+        Assert.Equal("+2", notice.transform.Find("txtCount").GetComponent<Text>().text);
+        Assert.Equal("Rose", notice.transform.Find("txtName").GetComponent<Text>().text);
+        Assert.Equal("14 / 10", panel.GetComponentInChildren<FlowerPanelItem>().transform.Find("proTxt").GetComponent<Text>().text);
+        Assert.False(Field<Button>(panel, "timeButton").interactable);
+    }
+
+    // Careers 1-6 (Carrer.txt): each titled "Career n" (text 3000n), six furniture pieces; career 4 points at its second piece first.
+    static void Careers(World w)
+    {
+        Meta(w, "Carrer.txt", string.Concat(Enumerable.Range(1, 6).Select(id => $"a\t{id}\t{3000 + id}\tcareer{id}\tbrief{id}\t"
+            + string.Join("|", Enumerable.Range(0, 6).Select(j => 100000 + id * 10 + j)) + "\t1|1|1|1|1|1\t3|3|3|3|3|3\t1|1|1|1|1|1\t"
+            + (id == 4 ? "2|1|3|4|5|6" : "1|2|3|4|5|6") + "\n")));
+        Meta(w, "TextContent.txt", "a\t11347\tNext: \n" + string.Concat(Enumerable.Range(1, 6).Select(id => $"a\t{3000 + id}\tCareer {id}\n")));
+    }
+
+    [Fact]
+    public void Collection_book_plays_the_earned_items_and_unlocks_the_next_title()
+    {
+        using var w = new World();
+        Careers(w);
+        // Chapter 2 with all five items earned; the answer's envelope holds the honor flags.
+        w.Answer("info_honor", "{\"honorId\":2,\"current\":[3,3,3,3,3],\"target\":[3,3,3,3,3],\"showView\":\"\"}");
+        w.Envelope("info_honor", "{\"honor\":\"101\"}");
+        w.Main(World.Login());
+
+        // The main screen's collection entry puts the book on the full-page root; it asks for its state in Start.
+        var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();
+        bool opened = false;
+        book.Init(() => opened = true);
+        Assert.True(w.Until(() => opened));
+        Assert.Contains("\"value\":0", w.Sent("info_honor")[0]);
+        Assert.True(MainUI.Instance.firstUIMgr.collectionRed.activeSelf);
+
+        // Each earned item plays its unlock; then the book asks for the next chapter (3: nothing earned yet).
+        w.Answer("info_honor", "{\"honorId\":3,\"current\":[0,0,0,0,0,0],\"target\":[3,3,3,3,3,3],\"showView\":\"\"}");
+        Assert.True(w.Until(() => PlayerData.Instance.honorLv == 3));
+        Assert.Contains("\"value\":1", w.Sent("info_honor")[1]);
+        Assert.Equal("000000", PlayerPrefs.GetString("Collection_1001"));
+        Assert.Equal("Next: Career 4", book.transform.Find("NextLevel/titleText").GetComponent<Text>().text);
+
+        // The level-up clip ends (its event calls upgradeFinish): the book turns to chapter 3 and the hand points at its first piece to earn.
+        book.upgradeFinish();
+        Transform page = book.transform.Find("Scroll View/Viewport/Content/1"), hand = page.Find("hand");
+        Assert.True(w.Until(() => hand.gameObject.activeSelf));
+        Assert.Equal(page.Find("1").localPosition, hand.localPosition);
     }
 }

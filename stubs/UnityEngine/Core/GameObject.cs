@@ -138,8 +138,9 @@ namespace UnityEngine
             {
                 if (go.name != first || !go.activeInHierarchy || (rootOnly && go.transform.parent != null)) continue;
                 if (rest.Length == 0) return go;
+                // Below an active first object a path is followed as Transform.Find does, inactive children included.
                 Transform t = go.transform.Find(rest);
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                if (t != null) return t.gameObject;
             }
             return null;
         }

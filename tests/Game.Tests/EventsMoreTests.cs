@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("engine")]
+public class EventsMoreTests
+{
+    static void Meta(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, name), text);
+    }
+
+    // Events running until 2099 in ActivitySpecial.txt: id, type, price "cents|sku", pic.
+    static string Special(int id, int type, string para) => $"a\t{id}\t{type}\t0\t{para}\t1\t20200101\t0\t2000000000\tp\t20991231\t0\t900\t"
+        + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n";
+
+    // A player past the guides who has checked in every day (no popups on the main screen).
+    static LoginInfoBack Player()
+    {
+        var login = World.Login();
+        login.user.guide = new string('2', 34) + ":" + new string('1', 30) + ":222222:2222222";
+        login.user.sign = int.MaxValue;
+        return login;
+    }
+
+    static bool Msg(World w, string msg, int value) => w.Sent("send_msg").Any(m => m.Contains("\"value\":" + value + ",") && m.Contains("\"" + msg + "\""));
+
+    // The main screen with the phone SDK's object, as the boot scene leaves it.
+    static void Main(World w, LoginInfoBack login)
+    {
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        w.Main(login);
+    }
+
+    // The featured event's button on the main screen, shown again on the way back from a design (ShopViewCore.BackDaily).
+    static ActivityFeaturedMgr OpenFeatured(World w)
+    {
+        Meta(w, "ActivitySpecial.txt", Special(971, 1005, "999|t.featured"));
+        Main(w, Player());
+        var control = FeaturedActControl.Instance;
+        control.Init();
+        Assert.True(control.transform.Find("buttonGo").gameObject.activeSelf);
+        Assert.EndsWith("d", control.transform.Find("timeTxt").GetComponent<Text>().text);
+        control.OnClickOpen();
+        var featured = Object.FindObjectOfType<ActivityFeaturedMgr>();
+        Assert.True(w.Until(() => Msg(w, "featuredAct", 2)));
+        Assert.Equal("US$9.99", featured.transform.Find("enterText").GetComponent<Text>().text);
+        return featured;
+    }
+
+    [Fact]
+    public void Featured_event_opens_and_unpaid_buy_claims_nothing()
+    {
+        using var w = new World();
+        var featured = OpenFeatured(w);
+        featured.OnClickBuy();
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.True(Msg(w, "featuredAct", 3));
+        Assert.False(featured.transform.Find("shadeGo").gameObject.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
+        w.Frames(200);
+        Assert.Empty(w.Sent("special_reward"));
+        Assert.True(FeaturedActControl.Instance.transform.Find("buttonGo").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Featured_event_paid_redeems_and_hides_the_button()
+    {
+        using var w = new World();
+        var featured = OpenFeatured(w);
+        w.Answer("special_reward", "{\"state\":9527,\"extra\":\"1005:971\",\"reward\":{\"diamond\":80,\"stocks\":[]}}");
+        int diamond = PlayerData.Instance.Diamond;
+        PhoneSdk.SdkBridge.PayNextAsPaid("ord971");
+        featured.OnClickBuy();
+        Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 80, 400));
+        Assert.StartsWith("{\"value\":971,\"msg\":\"ord971\"", w.Sent("special_reward").Single());
+        Assert.True(w.Until(() => Msg(w, "featuredAct", 4)));
+        Assert.Equal(1, PlayerData.Instance.actFeaturedOpen);
+        Assert.False(FeaturedActControl.Instance.transform.Find("buttonGo").gameObject.activeSelf);
+        Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));
+    }
+
+    [Fact]
+    public void Theme_pack_unpaid_buy_shows_the_failure()
+    {
+        using var w = new World();
+        Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
+        Main(w, Player());
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        Assert.True(first.isThemeOpen);
+        first.OpenActivity();
+        var theme = Object.FindObjectOfType<ActivityThemeMgr>();
+        Assert.True(w.Until(() => Msg(w, "activity", 1)));
+        Assert.Equal("US$9.99", theme.transform.Find("enterText2").GetComponent<Text>().text);
+        theme.OnClickBuy(1);
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.True(Msg(w, "activity", 3));
+        Assert.True(w.Sent("send_error").Any(m => m.Contains("801") && m.Contains(":theme2")));
+        Assert.False(theme.transform.Find("shadeGo").gameObject.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
+        w.Frames(200);
+        Assert.Empty(w.Sent("special_reward"));
+    }
+
+    [Fact]
+    public void Help_button_of_the_level_reward_opens_the_help_popup()
+    {
+        using var w = new World();
+        Meta(w, "TextContent.txt", "a\t13166\tAbout exp\na\t13167\tDesigns give\\nexp\n");
+        Main(w, Player());
+        // The level reward screen, as PopupShareMgr shows it after a design is sent.
+        var gain = MainUI.Instance.ShowAnim<GainExpAnim>();
+        gain.Init(30, new RewardBean { gold = 10 }, false, 1);
+        gain.OnClickInfo();
+        var help = CommonPopupMgr.Instance.GetComponentInChildren<HelpPopupUI>();
+        Assert.Equal("About exp", help.transform.Find("txtTitle").GetComponent<Text>().text);
+        Assert.Equal("Designs give\nexp", help.transform.Find("txtInfo").GetComponent<Text>().text);
+        help.OnClickClose();
+        w.Frames(1);
+        Assert.True(help == null);
+    }
+
+    static void Append(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.AppendAllText(Path.Combine(dir, name), text);
+    }
+
+    // A furniture row (type 601, owned, in the shop since yesterday) and its model bundle on the test server.
+    static void Furniture(World w, int id)
+    {
+        string date = DateTime.Now.AddDays(-1).ToString("yyyy-M-d-0-0-0");
+        Append(w, "Furniture.txt", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t601\t1\t1\t1\t1\t1\t0\t0\t1\t0\t0\t0\t1\t" + date + "\t0|0|0\t1\n");
+        Append(w, "FurnitureName.txt", "a\t" + id + "\tSofa" + id + "\n");
+        Bundle(w, "Furniture/m-3d-" + id);
+    }
+
+    static void Bundle(World w, string path)
+    {
+        string file = Path.Combine(w.Data, "files", path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, Path.GetFileName(path) + "\n");
+    }
+
+    [Fact]
+    public void Collection_showroom_loads_its_exhibit_and_saves_it()
+    {
+        using var w = new World();
+        // Chapter 2's pieces are 60101-60106 (Carrer.txt row 2); the player has earned the first.
+        Meta(w, "Carrer.txt", string.Concat(Enumerable.Range(1, 6).Select(id => $"a\t{id}\t{3000 + id}\tcareer{id}\tbrief{id}\t"
+            + string.Join("|", Enumerable.Range(1, 6).Select(j => 60000 + id * 50 + j)) + "\t1|1|1|1|1|1\t3|3|3|3|3|3\t1|1|1|1|1|1\t1|2|3|4|5|6\n")));
+        // The showroom is mission 19998 in room r01-0001 (two slots for type 601).
+        Meta(w, "Mission.txt", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Meta", "Mission.txt")));
+        Append(w, "Mission.txt", "a\t19998\t1\t1\t0\tback\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
+            + "1\t0\t0\t0\t0\t0\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n");
+        Meta(w, "TypeIcon.txt", "a 1 r01-0001 1 1 101 0 601 0 102 0 601 0\n");
+        Meta(w, "FurnitureType.txt", "a\t601\t1\t1\t1\t1\n");
+        Furniture(w, 60101);
+        Bundle(w, "House/r01-0001");
+        w.Answer("info_honor", "{\"honorId\":1,\"current\":[3,0,0,0,0,0],\"target\":[3,3,3,3,3,3],\"showView\":\"\"}");
+        w.Envelope("info_honor", "{\"honor\":\"000\"}");
+        w.Main(Player());
+        // The first piece's unlock has played before.
+        PlayerPrefs.SetString("Collection_1001", "100000");
+        var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();
+        bool opened = false;
+        book.Init(() => opened = true);
+        Assert.True(w.Until(() => opened));
+        Assert.Equal(new[] { 60101 }, CollectionMgr.unlocked);
+
+        // The exhibit saved on the server has the sofa in slot 102.
+        string exhibit = "{\"target\":[{\"missionAndUserId\":\"19998_r01-0001_1001\",\"saveSlotArray\":[{\"index\":102,\"modelId\":60101}]}]}";
+        w.Answer("info_honor", "{\"exhibit\":" + System.Text.Json.JsonSerializer.Serialize(exhibit) + "}");
+        // The room button's handler.
+        book.openRoom();
+        ShopViewCore view = null;
+        bool ok = w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
+            && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one);
+        Assert.True(ok, string.Join("|", w.Sent("info_honor")) + " view=" + (view != null) + " slots=" + (view?.slotDic == null ? "null" : string.Join(",", view.slotDic.Keys)) + " scale=" + view?.transform.localScale);
+        Assert.Contains("\"value\":4", w.Sent("info_honor").Last());
+        Assert.Equal(0, CollectionMgr.inRoomStock[0][1]);
+
+        // Moved to slot 101 and saved: the server gets the showroom's draft.
+        view.SelectSlot(101);
+        Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta != null && g.meta.FurnitureId == 60101).OnPlace();
+        Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null && !view.shopViewModel.IsLoading()));
+        view.OnFinish();
+        Assert.True(w.Until(() => w.Sent("info_honor").Last().Contains("\"value\":3")));
+        Assert.Contains("{\\\"index\\\":101,\\\"modelId\\\":60101}", w.Sent("info_honor").Last());
+    }
+}
