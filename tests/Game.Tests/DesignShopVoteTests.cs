@@ -242,7 +242,7 @@ public class DesignShopVoteTests
         // the other sofa is left out (a blank cell, id 0, pads the owned row).
         view.OnClickNeed1();
         w.Frames(2);
-//TMP        Assert.Equal(new[] { 201 }, view.modelList.needs.colorNeeds);
+        Assert.Equal(new[] { 201 }, view.modelList.needs.colorNeeds);
         Assert.Equal(new[] { 60101, 0 }, Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray());
 
         // Leaving keeps the draft, and the room comes back with it.

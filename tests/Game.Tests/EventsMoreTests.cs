@@ -167,6 +167,11 @@ public class EventsMoreTests
         w.Answer("info_honor", "{\"honorId\":1,\"current\":[3,0,0,0,0,0],\"target\":[3,3,3,3,3,3],\"showView\":\"\"}");
         w.Envelope("info_honor", "{\"honor\":\"000\"}");
         w.Main(Player());
+        { // W14 EXPERIMENT
+            var f = typeof(MainUI).GetField("fullpanelGos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var arr = (GameObject[])f.GetValue(MainUI.Instance);
+            for (int i = 0; i < arr.Length; i++) if (arr[i].GetComponent<ShopViewFullMgr>() != null) arr[i] = Resources.Load<GameObject>("Prefab/W14Tmp/ShopViewFullMgr");
+        }
         // The first piece's unlock has played before.
         PlayerPrefs.SetString("Collection_1001", "100000");
         var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();

@@ -5,17 +5,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static World;
 
 [Collection("engine")]
 public class MainDailyEventsTests
 {
-    static void Meta(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, name), text);
-    }
-
     // Prize 1: 5 diamonds and 100 coins. Task 1 (design once, claimable), task 4 (vote 5 times);
     // chests at 20 and 100 activity. The player has designed once and holds 20 activity.
     static LoginInfoBack Daily(World w)

@@ -2,22 +2,16 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static World;
 
 [Collection("engine")]
 public class MetaTests
 {
-    static void Write(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, name), text);
-    }
-
     [Fact]
     public void Tables_load_rows_from_UpdateAssets_and_GetLv_follows_the_boundaries()
     {
         using var w = new World();
-        Write(w, "LevelPrize.txt", "l1\t1\t1\t0\t\tp1\t0\nl2\t2\t2\t100\t5|6\tp2\t0\nl3\t3\t3\t300\t\tp3\t9\n");
+        Meta(w, "LevelPrize.txt", "l1\t1\t1\t0\t\tp1\t0\nl2\t2\t2\t100\t5|6\tp2\t0\nl3\t3\t3\t300\t\tp3\t9\n");
         MetaManager.Instance.Init(true);
         Assert.Equal(3, LevelPrizeMeta.GetAll().Count());
         Assert.Equal(new[] { 5, 6 }, LevelPrizeMeta.Get(2).FurnitureId.ToArray());
@@ -32,8 +26,8 @@ public class MetaTests
     public void Texts_follow_the_saved_language_and_turn_backslash_n_into_newlines()
     {
         using var w = new World();
-        Write(w, "TextContent.txt", "a\t11001\tOne\\nTwo\n");
-        Write(w, "TextContent_French.txt", "a\t11001\tUn\n");
+        Meta(w, "TextContent.txt", "a\t11001\tOne\\nTwo\n");
+        Meta(w, "TextContent_French.txt", "a\t11001\tUn\n");
         MetaManager.Instance.Init(false);
         Assert.Equal("One\nTwo", TextContentMeta.GetText(11001));
         Assert.Equal("", TextContentMeta.GetText(424242));

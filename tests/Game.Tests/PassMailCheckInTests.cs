@@ -4,17 +4,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 [Collection("engine")]
 public class PassMailCheckInTests
 {
-    static void Meta(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, name), text);
-    }
-
     static string TextOf(Component c, string field) => c.transform.Find(field).GetComponent<Text>().text;
 
     // Opens the pass from the main screen on a season of three levels, 150 points, level 1's free reward claimed.

@@ -5,17 +5,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static World;
 
 [Collection("engine")]
 public class WorksFlowersTests
 {
-    static void Meta(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, name), text);
-    }
-
     static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
     // A design of the player as info_feed packs it: "worksId:userId:time:missionId:worth:text:type:score".

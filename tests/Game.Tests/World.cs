@@ -51,6 +51,14 @@ public sealed class World : IDisposable
 
     public string Url => "http://127.0.0.1:" + server.Port;
 
+    /// <summary>Writes the rows of a Meta table where a downloaded update would put them (read at the next MetaManager.Init).</summary>
+    public static void Meta(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, name), text);
+    }
+
     public void Answer(string action, string backJson) => File.WriteAllText(Path.Combine(Data, action + ".json"), backJson);
 
     /// <summary>Fields the server adds to the envelope beside back (mail, flower, honor, pieces...).</summary>
