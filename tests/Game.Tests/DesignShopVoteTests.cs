@@ -270,9 +270,11 @@ public class DesignShopVoteTests
         var share = Object.FindObjectOfType<PopupShareMgr>();
         share.OnClickEnter();
         Assert.True(w.Until(() => w.Sent("works_send").Count == 1));
+        // The room's photo went first, as the upload form names it.
+        Assert.Contains("filename=\"1001_20001.jpg\"", File.ReadAllLines(Path.Combine(w.Data, "requests.log")).Single(l => l.StartsWith("upload_design\t")));
         // The sofa's worth is the exp the design earns; the preset text goes as base64; the empty slot is reported too.
-        Assert.StartsWith("{\"id\":20001,\"like\":0,\"dislike\":0,\"score\":100,\"diamond\":30,\"gold\":0,\"type\":3,\"scene\":\"1\",\"text\":\"TXkgcm9vbQ==\",", w.Sent("works_send")[0]);
-        Assert.EndsWith("\"stocks\":[{\"id\":60101,\"count\":1,\"time\":0}],\"bubbles\":[{\"id\":101,\"typeList\":[601,602],\"furnitureId\":60101},{\"id\":102,\"typeList\":[601,602],\"furnitureId\":0}],\"num\":2}", w.Sent("works_send")[0]);
+        Assert.Equal("{\"id\":20001,\"like\":0,\"dislike\":0,\"score\":100,\"diamond\":30,\"gold\":0,\"type\":3,\"scene\":\"1\",\"text\":\"TXkgcm9vbQ==\","
+            + "\"stocks\":[{\"id\":60101,\"count\":1,\"time\":0}],\"bubbles\":[{\"id\":101,\"typeList\":[601,602],\"furnitureId\":60101},{\"id\":102,\"typeList\":[601,602],\"furnitureId\":0}],\"num\":2}", w.Sent("works_send")[0]);
         GainExpAnim gain = null;
         Assert.True(w.Until(() => (gain = Object.FindObjectOfType<GainExpAnim>()) != null));
         Assert.Equal(350, PlayerData.Instance.Exp);

@@ -133,11 +133,11 @@ public class EventsMoreTests
         File.AppendAllText(Path.Combine(dir, name), text);
     }
 
-    // A furniture row (type 601, owned, in the shop since yesterday) and its model bundle on the test server.
+    // A collection piece (FurnitureCareer.txt, the Furniture.txt columns; type 601) and its model bundle on the test server.
     static void Furniture(World w, int id)
     {
         string date = DateTime.Now.AddDays(-1).ToString("yyyy-M-d-0-0-0");
-        Append(w, "Furniture.txt", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t601\t1\t1\t1\t1\t1\t0\t0\t1\t0\t0\t0\t1\t" + date + "\t0|0|0\t1\n");
+        Append(w, "FurnitureCareer.txt", "a\t" + id + "\t" + id + "\tm-" + id + "\t1|1|1\t1\t601\t1\t1\t1\t1\t1\t0\t0\t1\t0\t0\t0\t1\t" + date + "\t0|0|0\t1\n");
         Append(w, "FurnitureName.txt", "a\t" + id + "\tSofa" + id + "\n");
         Bundle(w, "Furniture/m-3d-" + id);
     }
@@ -186,18 +186,19 @@ public class EventsMoreTests
         // The room button's handler.
         book.openRoom();
         ShopViewCore view = null;
-        bool ok = w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
-            && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one);
-        Assert.True(ok, string.Join("|", w.Sent("info_honor")) + " view=" + (view != null) + " slots=" + (view?.slotDic == null ? "null" : string.Join(",", view.slotDic.Keys)) + " scale=" + view?.transform.localScale);
+        Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
+            && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one));
         Assert.Contains("\"value\":4", w.Sent("info_honor").Last());
-        Assert.Equal(0, CollectionMgr.inRoomStock[0][1]);
+        Assert.Equal(new[] { 60101, 0, 102 }, CollectionMgr.inRoomStock[0]);
 
-        // Moved to slot 101 and saved: the server gets the showroom's draft.
+        // The piece moves to slot 101 (each piece stands once); saving sends the showroom's draft.
         view.SelectSlot(101);
-        Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta != null && g.meta.FurnitureId == 60101).OnPlace();
+        Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta?.FurnitureId == 60101).OnPlace();
         Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null && !view.shopViewModel.IsLoading()));
+        Assert.Null(view.slotDic[102].furnitureMeta);
         view.OnFinish();
         Assert.True(w.Until(() => w.Sent("info_honor").Last().Contains("\"value\":3")));
-        Assert.Contains("{\\\"index\\\":101,\\\"modelId\\\":60101}", w.Sent("info_honor").Last());
+        Assert.Contains("\\\"missionAndUserId\\\":\\\"19998_r01-0001_1001\\\",\\\"saveSlotArray\\\":[{\\\"index\\\":101,\\\"modelId\\\":60101}]", w.Sent("info_honor").Last());
+        Assert.True(w.Until(() => Object.FindObjectOfType<ShopViewFullMgr>() == null));
     }
 }
