@@ -32,7 +32,7 @@ public class EventsMoreTests
     static bool Msg(World w, string msg, int value) => w.Sent("send_msg").Any(m => m.Contains("\"value\":" + value + ",") && m.Contains("\"" + msg + "\""));
 
     // The main screen with the phone SDK's object, as the boot scene leaves it.
-    static void Main(World w, LoginInfoBack login)
+    static void Start(World w, LoginInfoBack login)
     {
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
         w.Main(login);
@@ -42,7 +42,7 @@ public class EventsMoreTests
     static ActivityFeaturedMgr OpenFeatured(World w)
     {
         Meta(w, "ActivitySpecial.txt", Special(971, 1005, "999|t.featured"));
-        Main(w, Player());
+        Start(w, Player());
         var control = FeaturedActControl.Instance;
         control.Init();
         Assert.True(control.transform.Find("buttonGo").gameObject.activeSelf);
@@ -91,7 +91,7 @@ public class EventsMoreTests
     {
         using var w = new World();
         Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
-        Main(w, Player());
+        Start(w, Player());
         var first = Object.FindObjectOfType<FirstUIMgr>();
         Assert.True(first.isThemeOpen);
         first.OpenActivity();
@@ -101,7 +101,7 @@ public class EventsMoreTests
         theme.OnClickBuy(1);
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
         Assert.True(Msg(w, "activity", 3));
-        Assert.True(w.Sent("send_error").Any(m => m.Contains("801") && m.Contains(":theme2")));
+        Assert.Contains(w.Sent("send_error"), m => m.Contains("801") && m.Contains(":theme2"));
         Assert.False(theme.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
         w.Frames(200);
@@ -113,7 +113,7 @@ public class EventsMoreTests
     {
         using var w = new World();
         Meta(w, "TextContent.txt", "a\t13166\tAbout exp\na\t13167\tDesigns give\\nexp\n");
-        Main(w, Player());
+        Start(w, Player());
         // The level reward screen, as PopupShareMgr shows it after a design is sent.
         var gain = MainUI.Instance.ShowAnim<GainExpAnim>();
         gain.Init(30, new RewardBean { gold = 10 }, false, 1);
@@ -149,6 +149,7 @@ public class EventsMoreTests
         File.WriteAllText(file, Path.GetFileName(path) + "\n");
     }
 
+    // Waits for Resources/Prefab/FullPanel/ShopViewFullMgr.prefab to hold the design screen's parts (as CoreDesign.prefab does).
     [Fact]
     public void Collection_showroom_loads_its_exhibit_and_saves_it()
     {
@@ -167,11 +168,6 @@ public class EventsMoreTests
         w.Answer("info_honor", "{\"honorId\":1,\"current\":[3,0,0,0,0,0],\"target\":[3,3,3,3,3,3],\"showView\":\"\"}");
         w.Envelope("info_honor", "{\"honor\":\"000\"}");
         w.Main(Player());
-        { // W14 EXPERIMENT
-            var f = typeof(MainUI).GetField("fullpanelGos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var arr = (GameObject[])f.GetValue(MainUI.Instance);
-            for (int i = 0; i < arr.Length; i++) if (arr[i].GetComponent<ShopViewFullMgr>() != null) arr[i] = Resources.Load<GameObject>("Prefab/W14Tmp/ShopViewFullMgr");
-        }
         // The first piece's unlock has played before.
         PlayerPrefs.SetString("Collection_1001", "100000");
         var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();
@@ -183,8 +179,8 @@ public class EventsMoreTests
         // The exhibit saved on the server has the sofa in slot 102.
         string exhibit = "{\"target\":[{\"missionAndUserId\":\"19998_r01-0001_1001\",\"saveSlotArray\":[{\"index\":102,\"modelId\":60101}]}]}";
         w.Answer("info_honor", "{\"exhibit\":" + System.Text.Json.JsonSerializer.Serialize(exhibit) + "}");
-        // The room button's handler.
-        book.openRoom();
+        // The room button.
+        book.transform.Find("room").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
             && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one));

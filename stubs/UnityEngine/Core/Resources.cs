@@ -66,7 +66,8 @@ namespace UnityEngine
         // Lines: "Class" adds a component to the root; "child/path: Class, Class" adds a child object (and its parents)
         // holding those components; "field = Prefab/Path" points a serialized field of the object at another template,
         // as a prefab's reference to a nested prefab; "child/path.field = Prefab/Path" does so on that child;
-        // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field.
+        // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field;
+        // "child/path.onClick -> Method" one on that child's button, calling the root's component.
         static GameObject LoadPrefab(string file)
         {
             var go = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
@@ -135,6 +136,17 @@ namespace UnityEngine
                     if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
                     var ev = ui.GetType().GetProperty(eventName)?.GetValue(ui) ?? ui.GetType().GetField(eventName)?.GetValue(ui);
                     if (ev is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1]); done = true; break; }
+                }
+                // "child/path.onClick -> Method": the event of a component on that child, calling Method on the root's component that has it.
+                if (!done && go.transform.Find(fieldPath) is Transform button)
+                {
+                    Component target = go.m_Components.FirstOrDefault(c => c.GetType().GetMethod(call[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+                    foreach (Component c in button.gameObject.m_Components)
+                    {
+                        if (target == null || done) break;
+                        var ev = c.GetType().GetProperty(eventName)?.GetValue(c) ?? c.GetType().GetField(eventName)?.GetValue(c);
+                        if (ev is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1]); done = true; }
+                    }
                 }
                 if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");
             }
