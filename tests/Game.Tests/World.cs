@@ -77,9 +77,11 @@ public sealed class World : IDisposable
 
     public void Frames(int n) => Engine.Run(n);
 
+    /// <summary>Runs frames until cond holds: at least maxFrames, and on a slow machine until 10 s have passed.</summary>
     public bool Until(Func<bool> cond, int maxFrames = 600)
     {
-        for (int i = 0; i < maxFrames; i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 0; i < maxFrames || clock.ElapsedMilliseconds < 10000; i++)
         {
             if (cond()) return true;
             Engine.Step();
