@@ -10,12 +10,7 @@ using Object = UnityEngine.Object;
 [Collection("engine")]
 public class DesignShopVoteTests
 {
-    static void Meta(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.AppendAllText(Path.Combine(dir, name + ".txt"), text);
-    }
+    static void Meta(World w, string name, string text) => World.Append(w, name + ".txt", text);
 
     // Today's mission list, keyed as the program keys it (the local date of the server time), and its mission rows.
     static void Today(World w, params int[] missions)

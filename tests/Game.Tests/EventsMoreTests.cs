@@ -5,17 +5,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static World;
 
 [Collection("engine")]
 public class EventsMoreTests
 {
-    static void Meta(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, name), text);
-    }
-
     // Events running until 2099 in ActivitySpecial.txt: id, type, price "cents|sku", pic.
     static string Special(int id, int type, string para) => $"a\t{id}\t{type}\t0\t{para}\t1\t20200101\t0\t2000000000\tp\t20991231\t0\t900\t"
         + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n";
@@ -124,13 +118,6 @@ public class EventsMoreTests
         help.OnClickClose();
         w.Frames(1);
         Assert.True(help == null);
-    }
-
-    static void Append(World w, string name, string text)
-    {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.AppendAllText(Path.Combine(dir, name), text);
     }
 
     // A collection piece (FurnitureCareer.txt, the Furniture.txt columns; type 601) and its model bundle on the test server.

@@ -10,9 +10,7 @@ public class GlobalToolsTests
     // Unit texts 11081..11086: minute, minutes, hour, hours, day, days.
     static void Units(World w, string extra = "")
     {
-        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "TextContent.txt"),
+        World.Meta(w, "TextContent.txt",
             "a\t11081\tmin\na\t11082\tmins\na\t11083\thour\na\t11084\thours\na\t11085\tday\na\t11086\tdays\n" + extra);
         MetaManager.Instance.Init(true);
     }

@@ -9,29 +9,16 @@ using Object = UnityEngine.Object;
 [Collection("engine")]
 public class StartTests
 {
-    // The repository's sample data folder for the host (host/data).
-    static string Sample(string name)
-    {
-        var d = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(d.FullName, "Game.sln"))) d = d.Parent;
-        return Path.Combine(d.FullName, "host", "data", name);
-    }
 
     [Fact]
     public void BootGoesThroughLoginToTheMainScreen()
     {
         using var w = new World();
-        PhoneSdk.SdkBridge.Install();
-        // The shipped url file, with this test's server in place of the fixed port; ResourceURL reads it once.
-        Directory.CreateDirectory(Path.Combine(w.Persistent, "UpdateAssets"));
-        File.WriteAllText(Path.Combine(w.Persistent, "UpdateAssets", "url-android.json"),
-            File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "url-android.json")).Replace("http://127.0.0.1:5080", w.Url));
-        typeof(ResourceURL).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Directory.CreateDirectory(Path.Combine(w.Data, "files"));
-        File.Copy(Sample("files/AssetsPack.tar.gz"), Path.Combine(w.Data, "files", "AssetsPack.tar.gz"));
-        w.Answer("check_update", File.ReadAllText(Sample("check_update.json")));
-        w.Answer("system_post", File.ReadAllText(Sample("system_post.json")));
-        w.Answer("login", File.ReadAllText(Sample("login.json")));
+        File.Copy(World.Sample("files/AssetsPack.tar.gz"), Path.Combine(w.Data, "files", "AssetsPack.tar.gz"));
+        w.Answer("check_update", File.ReadAllText(World.Sample("check_update.json")));
+        w.Answer("system_post", File.ReadAllText(World.Sample("system_post.json")));
+        w.Answer("login", File.ReadAllText(World.Sample("login.json")));
 
         Scenes.RegisterAll();
         SceneManager.LoadScene("Boot");

@@ -59,6 +59,14 @@ public sealed class World : IDisposable
         File.WriteAllText(Path.Combine(dir, name), text);
     }
 
+    /// <summary>Adds rows to a Meta table written by Meta.</summary>
+    public static void Append(World w, string name, string text)
+    {
+        string dir = Path.Combine(w.Persistent, "UpdateAssets", "Meta");
+        Directory.CreateDirectory(dir);
+        File.AppendAllText(Path.Combine(dir, name), text);
+    }
+
     public void Answer(string action, string backJson) => File.WriteAllText(Path.Combine(Data, action + ".json"), backJson);
 
     /// <summary>Fields the server adds to the envelope beside back (mail, flower, honor, pieces...).</summary>
