@@ -118,13 +118,9 @@ namespace UnityEngine
             foreach (FieldInfo f in FillableFields(c.GetType()))
             {
                 Type ft = f.FieldType;
-                // Unity's loader never leaves a serialized string, array or list null: it comes back empty.
-                if (f.GetValue(c) == null && ft == typeof(string)) { f.SetValue(c, string.Empty); continue; }
-                if (f.GetValue(c) == null && ft.IsArray) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
-                if (f.GetValue(c) == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
-                // Nor a serialized field of a [Serializable] class: it comes back as a default instance.
-                if (f.GetValue(c) == null && ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !ft.IsGenericType
-                    && ft.Assembly != Serialization.EngineAssembly && Serialization.IsSerializableType(ft)) { f.SetValue(c, Activator.CreateInstance(ft, true)); continue; }
+                // Unity's loader never leaves a serialized string, array, list or [Serializable] object null.
+                object empty = f.GetValue(c) == null ? Serialization.EmptyValue(ft) : null;
+                if (empty != null) { f.SetValue(c, empty); continue; }
                 if (!(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) || ft.IsAbstract) continue;
                 if (Object.IsAlive(f.GetValue(c) as Object)) continue;
                 // Inside a prefab, a reference to a script most likely points at the one the prefab itself holds.

@@ -154,9 +154,7 @@ namespace UnityEngine
                 object v = f.GetValue(obj);
                 if (v == null && !typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (ft == typeof(string)) v = string.Empty;
-                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                    else if (!ft.IsValueType && depth < 7) v = Activator.CreateInstance(ft, true);
+                    v = ft == typeof(string) || ft.IsArray || depth < 7 ? Serialization.EmptyValue(ft) : null;
                     f.SetValue(obj, v);
                 }
                 if (!ft.IsValueType || !ft.IsPrimitive) FillDefaults(v, depth + 1);

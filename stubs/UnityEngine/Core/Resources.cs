@@ -64,8 +64,8 @@ namespace UnityEngine
 
         // A template: an asset object (never awake) holding the listed components, its serialized fields given placeholders.
         // Lines: "Class" adds a component to the root; "child/path: Class, Class" adds a child object (and its parents)
-        // holding those components; "field = Prefab/Path" points a serialized field of the object at another template,
-        // as a prefab's reference to a nested prefab; "child/path.field = Prefab/Path" does so on that child;
+        // holding those components; "[child/path.]field = VALUE" sets a serialized field (see Value; a comma list fills
+        // an array or list);
         // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field;
         // "child/path.onClick -> Method" one on that child's button, calling the root's component.
         static GameObject LoadPrefab(string file)
@@ -102,9 +102,7 @@ namespace UnityEngine
                 string field = link[0].Substring(dot + 1);
                 foreach (Component c in owner.m_Components)
                 {
-                    System.Reflection.FieldInfo f = null;
-                    for (Type b = c.GetType(); f == null && b != null; b = b.BaseType)
-                        f = b.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    System.Reflection.FieldInfo f = FindField(c.GetType(), field);
                     if (f == null) continue;
                     Type ft = f.FieldType;
                     Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
@@ -130,12 +128,9 @@ namespace UnityEngine
                 bool done = false;
                 foreach (Component c in owner.m_Components)
                 {
-                    System.Reflection.FieldInfo f = null;
-                    for (Type b = c.GetType(); f == null && b != null; b = b.BaseType)
-                        f = b.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                    System.Reflection.FieldInfo f = FindField(c.GetType(), field);
                     if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
-                    var ev = ui.GetType().GetProperty(eventName)?.GetValue(ui) ?? ui.GetType().GetField(eventName)?.GetValue(ui);
-                    if (ev is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1]); done = true; break; }
+                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1]); done = true; break; }
                 }
                 // "child/path.onClick -> Method": the event of a component on that child, calling Method on the root's component that has it.
                 if (!done && go.transform.Find(fieldPath) is Transform button)
@@ -144,8 +139,7 @@ namespace UnityEngine
                     foreach (Component c in button.gameObject.m_Components)
                     {
                         if (target == null || done) break;
-                        var ev = c.GetType().GetProperty(eventName)?.GetValue(c) ?? c.GetType().GetField(eventName)?.GetValue(c);
-                        if (ev is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1]); done = true; }
+                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1]); done = true; }
                     }
                 }
                 if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");
@@ -174,6 +168,18 @@ namespace UnityEngine
             if (t.IsEnum) return Enum.Parse(t, v);
             return Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
         }
+
+        // A field declared on type or one of its base classes, private ones included.
+        static System.Reflection.FieldInfo FindField(Type type, string name)
+        {
+            System.Reflection.FieldInfo f = null;
+            for (Type b = type; f == null && b != null; b = b.BaseType)
+                f = b.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            return f;
+        }
+
+        // The UnityEvent member (property or field) of that name on o, if any.
+        static object EventOf(object o, string name) => o.GetType().GetProperty(name)?.GetValue(o) ?? o.GetType().GetField(name)?.GetValue(o);
 
         // The child at a slash path under root, made (with its parents) when missing.
         static GameObject Child(GameObject root, string path)

@@ -45,6 +45,18 @@ namespace UnityEngine
             return ((t.Attributes & System.Reflection.TypeAttributes.Serializable) != 0);
         }
 
+        /// <summary>What Unity's serializer gives a serialized field it holds no value for: "" for a string, an empty
+        /// array or list, a default instance of a game [Serializable] class; null for the rest (objects, components,
+        /// the engine's own classes, which start with theirs).</summary>
+        internal static object EmptyValue(Type t)
+        {
+            if (t == typeof(string)) return string.Empty;
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (IsListType(t)) return Activator.CreateInstance(t);
+            if (t.IsClass && t.Assembly != EngineAssembly && !typeof(Object).IsAssignableFrom(t) && IsSerializableType(t)) return Activator.CreateInstance(t, true);
+            return null;
+        }
+
         internal static bool IsListType(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
     }
 }
