@@ -54,7 +54,7 @@ public class EventsMoreTests
         using var w = new World();
         var featured = OpenFeatured(w);
         featured.OnClickBuy();
-        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
         Assert.True(Msg(w, "featuredAct", 3));
         Assert.False(featured.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
@@ -93,9 +93,9 @@ public class EventsMoreTests
         Assert.True(w.Until(() => Msg(w, "activity", 1)));
         Assert.Equal("US$9.99", theme.transform.Find("enterText2").GetComponent<Text>().text);
         theme.OnClickBuy(1);
-        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
         Assert.True(Msg(w, "activity", 3));
-        Assert.Contains(w.Sent("send_error"), m => m.Contains("801") && m.Contains(":theme2"));
+        Assert.Contains(w.Sent("send_error"), m => m.Contains("\"id\":801") && m.Contains(":theme2"));
         Assert.False(theme.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
         w.Frames(200);

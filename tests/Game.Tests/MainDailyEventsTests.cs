@@ -222,9 +222,9 @@ public class MainDailyEventsTests
         MainUI.Instance.BackMainScene();
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
-        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("803") && m.Contains("ord-1"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":803") && m.Contains("ord-1"))));
         Object.FindObjectOfType<AwardsPopupMgr>().OnClickHide();
-        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("804"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":804"))));
         Assert.Single(w.Sent("recharge_reward"));
     }
 
@@ -266,7 +266,7 @@ public class MainDailyEventsTests
         var gift = Object.FindObjectOfType<ActivitySpecialMgr>();
         Assert.Equal("US$1.99", gift.transform.Find("enterText").GetComponent<Text>().text);
         gift.OnClickBuy();
-        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("929"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
         Assert.False(gift.transform.Find("shadeGo").gameObject.activeSelf);
         // The failure notice has no callback of its own: its button still closes it.
         var notice = Object.FindObjectOfType<CommonPopupUI>();

@@ -49,7 +49,7 @@ public class PassMailCheckInTests
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
         w.Frames(1); // its Start gives it the name the SDK answers to
         panel.OnClickBuy(true);
-        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("929"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("\"id\":929"))));
         Assert.False(panel.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonPopupUI>());
         Assert.Empty(w.Sent("pass_reward"));

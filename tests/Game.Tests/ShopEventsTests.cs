@@ -56,7 +56,7 @@ public class ShopEventsTests
         using var w = new World();
         var r = Recharge(w);
         r.diamondUI.GetComponentInChildren<DiamondCell>().OnClick();
-        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("929"))));
+        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("\"id\":929"))));
         Assert.False(r.diamondUI.shadeGo.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
         Assert.Empty(w.Sent("recharge_reward"));
