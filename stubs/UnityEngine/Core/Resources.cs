@@ -66,8 +66,10 @@ namespace UnityEngine
         // Lines: "Class" adds a component to the root; "child/path: Class, Class" adds a child object (and its parents)
         // holding those components; "[child/path.]field = VALUE" sets a serialized field (see Value; a comma list fills
         // an array or list);
+        // "[child/path.]active = false" saves that object (or the root) inactive;
         // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field;
-        // "child/path.onClick -> Method" one on that child's button, calling the root's component.
+        // "child/path.onClick -> Method" one on that child's button, calling the root's component;
+        // "-> Method(VALUE)" passes the inspector's one fixed argument.
         static GameObject LoadPrefab(string file)
         {
             var go = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
@@ -100,6 +102,7 @@ namespace UnityEngine
                 int dot = link[0].LastIndexOf('.');
                 GameObject owner = dot < 0 ? go : Child(go, link[0].Substring(0, dot));
                 string field = link[0].Substring(dot + 1);
+                if (field == "active") { owner.m_ActiveSelf = bool.Parse(link[1]); continue; }
                 foreach (Component c in owner.m_Components)
                 {
                     System.Reflection.FieldInfo f = FindField(c.GetType(), field);
@@ -125,12 +128,14 @@ namespace UnityEngine
                 int dot2 = fieldPath.LastIndexOf('.');
                 GameObject owner = dot2 < 0 ? go : Child(go, fieldPath.Substring(0, dot2));
                 string field = fieldPath.Substring(dot2 + 1);
+                string argument = null;
+                if (call[1].EndsWith(")")) { argument = call[1].Substring(call[1].IndexOf('(') + 1).TrimEnd(')').Trim(); call[1] = call[1].Substring(0, call[1].IndexOf('(')).Trim(); }
                 bool done = false;
                 foreach (Component c in owner.m_Components)
                 {
                     System.Reflection.FieldInfo f = FindField(c.GetType(), field);
                     if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
-                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1]); done = true; break; }
+                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1], argument); done = true; break; }
                 }
                 // "child/path.onClick -> Method": the event of a component on that child, calling Method on the root's component that has it.
                 if (!done && go.transform.Find(fieldPath) is Transform button)
@@ -139,7 +144,7 @@ namespace UnityEngine
                     foreach (Component c in button.gameObject.m_Components)
                     {
                         if (target == null || done) break;
-                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1]); done = true; }
+                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1], argument); done = true; }
                     }
                 }
                 if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");

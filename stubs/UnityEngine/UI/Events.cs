@@ -15,6 +15,7 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string method;
+        public string argument;   // the inspector's one fixed argument, or null
     }
 
     // Holds listeners and calls them in the order they were added, the persistent ones first.
@@ -23,7 +24,7 @@ namespace UnityEngine.Events
         protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
         internal List<PersistentCall> persistent = new List<PersistentCall>();
 
-        internal void AddPersistentListener(Object target, string method) { persistent.Add(new PersistentCall { target = target, method = method }); }
+        internal void AddPersistentListener(Object target, string method, string argument = null) { persistent.Add(new PersistentCall { target = target, method = method, argument = argument }); }
 
         protected void InvokePersistent(params object[] args)
         {
@@ -33,9 +34,11 @@ namespace UnityEngine.Events
                 System.Reflection.MethodInfo m = null;
                 for (System.Type t = call.target.GetType(); m == null && t != null; t = t.BaseType)
                     m = System.Array.Find(t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly),
-                        x => x.Name == call.method && (x.GetParameters().Length == 0 || x.GetParameters().Length == args.Length));
+                        x => x.Name == call.method && (call.argument != null ? x.GetParameters().Length == 1 : x.GetParameters().Length == 0 || x.GetParameters().Length == args.Length));
                 if (m == null) { Debug.LogError("UnityEvent: no method " + call.method + " on " + call.target.GetType().Name); continue; }
-                m.Invoke(call.target, m.GetParameters().Length == 0 ? null : args);
+                // A fixed argument is passed in place of the event's own values, as Unity does.
+                object[] values = call.argument != null ? new[] { System.Convert.ChangeType(call.argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) } : args;
+                m.Invoke(call.target, m.GetParameters().Length == 0 ? null : values);
             }
         }
 
