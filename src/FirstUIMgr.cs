@@ -501,6 +501,21 @@ public class FirstUIMgr : MonoBehaviour {
         MainUI.Instance.ShowPanel<ShopPanelMgr>().wakeShop();
     }
 
+    public void OpenCollection() {
+        MusicTool.Instance.PlaySound();
+        (Instantiate(Resources.Load("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot) as GameObject).GetComponent<CollectionMgr>().Init(CollectionRedEvent);
+    }
+
+    public void OpenFlowers() {
+        MusicTool.Instance.PlaySound();
+        (Instantiate(Resources.Load("Prefab/Flowers/FlowersPanel"), MainUI.Instance.fullPanelRoot) as GameObject).GetComponent<FlowersPanel>().init(FlowerRedEvent);
+    }
+
+    public void OpenCommunity() {
+        MusicTool.Instance.PlaySound();
+        MainUI.Instance.ShowCommunityPanel(delegate { });
+    }
+
     /// <summary>
     /// The popup starts at zero scale and is shown only after the frame ends, so its layout is
     /// built before ShowPopup2 animates it in.
@@ -693,6 +708,12 @@ public class FirstUIMgr : MonoBehaviour {
                         PlayerPrefs.SetString("ThemeBackImg", item.LoginBg);
                     }
                 }
+            }
+        }
+        foreach (ActivityMeta item in ActivityMeta.GetAll()) {
+            if (item.IsActivityNow()) {
+                OpenEntrance(item);
+                break;
             }
         }
         iconChange.Init();

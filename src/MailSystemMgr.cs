@@ -289,11 +289,12 @@ public class MailSystemMgr : MonoBehaviour
                     CloseBtn.SetActive(false);
                 }
                 mailListScr.Init(mail_item); 
+                canClick = true;
             });
         }, () =>
         {
-            // Cancelling the dialog restores input. On confirm it stays locked until the next
-            // Init.
+            // Cancelling the dialog restores input. On confirm it stays locked until the answer
+            // has rebuilt the list.
             canClick = true;
         });
     }

@@ -955,6 +955,11 @@ public class RemoteTextureManager : MonoBehaviour
 
     public void AddFbPhotoPicTask(string picName, GameObject owner, Action<Texture2D> callback)
     {
+        picName = picName + ".jpg";
+
+        string localPath = ResourceURL.Instance.PhotoPicCache;
+        string url = ResourceURL.Instance.FBPhotoUrl;
+        AddTask(url, picName, 2, true, localPath, false, owner, callback, false);
     }
     public void AddSubmitPicTask(string picName, GameObject owner, Action<Texture2D> callback)
     {
@@ -962,8 +967,8 @@ public class RemoteTextureManager : MonoBehaviour
 
         string localPath = ResourceURL.Instance.SubmitCache;
 
-        // The cache path also serves as the url. This is the only kind of request that asks for a
-        // readable texture.
+        // The cache path also serves as the url. Only this and the Facebook photo (encoded again
+        // for its upload) ask for a readable texture.
         AddTask(localPath, picName, 2, true, localPath, false, owner, callback);
     }
     public void AddArticlesPicTask(string picName, GameObject owner, Action<Texture2D> callback)

@@ -28,8 +28,9 @@ public class WeekLeaderboard : MonoBehaviour
                 }
 
                 // The prefab must contain at least two WeekItemPrefab children. The first takes
-                // account i and the second takes account i+1.
-                var goo = go1.GetComponentsInChildren<WeekItemPrefab>();
+                // account i and the second takes account i+1. Inactive ones count: the mail is
+                // built before its popup is shown.
+                var goo = go1.GetComponentsInChildren<WeekItemPrefab>(true);
                 goo[0].Init(bean.accounts[i], i, weekly);
                 if (i >= bean.accounts.Count - 1)
                 {

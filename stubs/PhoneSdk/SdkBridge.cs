@@ -12,6 +12,11 @@ namespace PhoneSdk
         // The local test account that sign-in answers: "<account id>:<token>", kept by the game as its ticket.
         public const string TestAccount = "local-test-1001:local-test-token";
 
+        // The second local account: switching account answers the one not signed in, which sign-in then answers.
+        public const string SecondAccount = "local-test-1002:local-test-token-2";
+
+        string m_Account = TestAccount;
+
         static string s_PaidOrder;
 
         /// <summary>Registers the stand-ins of the SDK bridge, of the Unity activity and of the photo picker.</summary>
@@ -30,10 +35,9 @@ namespace PhoneSdk
 
         public void SDKInitialize(string empty) => Send("SDKInitializeState", "0");
 
-        public void StartNutsLogin(string empty) => Send("StartNutsLoginSucceed", TestAccount);
+        public void StartNutsLogin(string empty) => Send("StartNutsLoginSucceed", m_Account);
 
-        // Switching account signs in the local test account again.
-        public void SwitchAccount(string empty) => Send("SwitchAccountSucceed", TestAccount);
+        public void SwitchAccount(string empty) => Send("SwitchAccountSucceed", m_Account = m_Account == TestAccount ? SecondAccount : TestAccount);
 
         public void NutsLogout(string empty) => Send("NutsLogoutSucceed", string.Empty);
 
@@ -49,11 +53,12 @@ namespace PhoneSdk
 
         public void QuerySkuLocalPrice(string prizeId) => Send("QuerySkuLocalPriceFail", prizeId);
 
-        public void FacebookShare(string empty) => Send("FacebookShareFail", "no facebook");
+        // Sharing and linking Facebook succeed (the game reads no detail of the answer); inviting fails.
+        public void FacebookShare(string empty) => Send("FacebookShareSucceed", "shared");
 
         public void FacebookInvite(string empty) => Send("FacebookInviteFail", "no facebook");
 
-        public void Facebookbind(string empty) => Send("FacebookbindFail", "no facebook");
+        public void Facebookbind(string empty) => Send("FacebookbindSucceed", "local-fb-1001");
 
         // UnitySendMessage: delivered on a later frame to the object the game named "ZalreVexGo".
         static void Send(string method, string arg)

@@ -17,6 +17,8 @@ public class DesignShopVoteTests
     {
         string today = DateTime.Now.ToString("yyyyMMdd");
         Meta(w, "MissionIndex", "a\t" + today + "\t" + string.Join("|", missions) + "\n");
+        // No event missions: the shipped ones name shipped missions, which these rows replace.
+        Meta(w, "ActivityMission", "");
         foreach (int id in missions.Concat(Enumerable.Range(1, 3).Select(i => missions.Max() + i)))
             Meta(w, "Mission", "a\t" + id + "\t" + (id >= 30000 ? id : 1) + "\t1\t0\tback" + id + "\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
                 + "1\t0\t0\t0\t0\t0\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n");
@@ -95,6 +97,9 @@ public class DesignShopVoteTests
         Meta(w, "FurnitureType", "a\t601\t1\t1\t1\t1\n");
         // Condition 1: player level 1 or above.
         Meta(w, "LimitedCondition", "a\t1\t4\t1\t0\n");
+        // No hot items nor theme events: the shipped ones name shipped furniture, which these rows replace.
+        Meta(w, "FurnitureHotIndex", "");
+        Meta(w, "ActivitySpecial", "");
         Furniture(w, 60101, 30, 0);
         Furniture(w, 60102, 0, 0, 1);
     }
@@ -123,6 +128,26 @@ public class DesignShopVoteTests
     }
 
     [Fact]
+    public void Shop_by_type_lists_the_furniture_of_the_picked_type()
+    {
+        using var w = new World();
+        ShopMeta(w);
+        Meta(w, "FurnitureType", "a\t602\t1\t1\t1\t2\n");
+        Furniture(w, 60201, 0, 5000, 0, 602);
+        Today(w, 20001);
+        w.Main(World.Login());
+        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Object.FindObjectOfType<ShopPanelMgr>().OnClickButton(3);
+        var view = Object.FindObjectOfType<TypeView>();
+        string[] Names() => view.GetComponentsInChildren<ItemScr>().Select(i => i.GetComponentInChildren<Text>().text).ToArray();
+        Assert.True(w.Until(() => view.GetComponentsInChildren<TypeListButtonScr>().Length == 2 && Names().Length > 0));
+        Assert.DoesNotContain("Sofa60201", Names());
+        // The second type's tab.
+        view.GetComponentsInChildren<TypeListButtonScr>()[1].transform.Find("button").GetComponent<Button>().OnPointerClick(null);
+        Assert.Equal(new[] { "Sofa60201" }, Names());
+    }
+
+    [Fact]
     public void Shop_claims_an_item_whose_condition_is_met()
     {
         using var w = new World();
@@ -146,6 +171,9 @@ public class DesignShopVoteTests
     static void Room(World w)
     {
         Meta(w, "FurnitureClass", "a\t201\t0\t0\t1\tx\n");
+        // No theme events nor event missions: the shipped ones name shipped furniture and missions, which these rows replace.
+        Meta(w, "ActivitySpecial", "");
+        Meta(w, "ActivityMission", "");
         // The first preset description of a submitted design.
         Meta(w, "TextContent", "a\t11153\tMy room\n");
         Meta(w, "MissionIndex", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20001\n");
@@ -187,8 +215,6 @@ public class DesignShopVoteTests
     {
         if (fromCarousel)
         {
-            ScrewImageCtrl.instance.AddScrewImage();
-            w.Frames(2);
             Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
             // The list slides in for 0.53 s under a shade that takes the taps.
             w.Frames(20);
@@ -219,6 +245,12 @@ public class DesignShopVoteTests
         using var w = new World();
         var view = Enter(w, 60101);
         Assert.EndsWith("(0/2)", view.txtFinish.text);
+        // Finishing with the needs unmet lists them as the design screen does: the sofa need and the furniture count.
+        view.OnFinish();
+        var needs = Object.FindObjectOfType<PopupDesignNeedMgr>();
+        Assert.Equal(new[] { true, false, true }, new[] { "Need1", "Need2", "Need3" }.Select(n => needs.transform.Find("Needs/" + n).gameObject.activeSelf).ToArray());
+        needs.OnClickClose();
+        w.Frames(20);
 
         // A chair does not meet the sofa need; the sofa in its place does.
         Place(w, view, 101, 60201);
@@ -277,7 +309,11 @@ public class DesignShopVoteTests
         // The exp gained (350 - 120) is shown; closing it shows the level-up.
         Assert.StartsWith("230 ", gain.GetComponentsInChildren<Text>(true).Single(t => t.name == "txtExp").text);
         gain.OnClickHide();
-        Assert.True(w.Until(() => Object.FindObjectOfType<UpLvAnim>() != null));
+        UpLvAnim up = null;
+        Assert.True(w.Until(() => (up = Object.FindObjectOfType<UpLvAnim>()) != null));
+        // The new level in digit pictures, and its reward first.
+        Assert.True(w.Until(() => up.transform.Find("imgTwo").GetComponent<Image>().sprite.name == "num3"));
+        Assert.Equal("num3", up.GetComponentInChildren<UpLvRect>().transform.Find("twoImg").GetComponent<Image>().sprite.name);
     }
 
     [Fact]

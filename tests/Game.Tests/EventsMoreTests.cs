@@ -32,13 +32,27 @@ public class EventsMoreTests
         w.Main(login);
     }
 
-    // The featured event's button on the main screen, shown again on the way back from a design (ShopViewCore.BackDaily).
+    // The featured event's button on the main screen, shown again on the way back from a design: today's mission 29001 (room r01-0001),
+    // entered from the carousel's mission list and left.
     static ActivityFeaturedMgr OpenFeatured(World w)
     {
         Meta(w, "ActivitySpecial.txt", Special(971, 1005, "999|t.featured"));
+        Meta(w, "MissionIndex.txt", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t29001\n");
+        Meta(w, "Mission.txt", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Meta", "Mission.txt")));
+        Append(w, "Mission.txt", string.Concat(Enumerable.Range(29001, 4).Select(id => "a\t" + id + "\t1\t0\t0\tback\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
+            + "1\t1\t1\t0\t0\t1\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n")));
+        Meta(w, "Prize.txt", "a\t1\t0\t100\t0\t0\t0\t0\t0\t0\t0\t0\t0\n");
+        Meta(w, "TypeIcon.txt", "a 1 r01-0001 1 0\n");
+        Bundle(w, "House/r01-0001");
         Start(w, Player());
+        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        MissionItem item = null;
+        Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
+        item.OnClickDesign();
+        ShopViewCore view = null;
+        Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewMgr>()) != null && view.transform.localScale == Vector3.one));
+        view.OnBack();
         var control = FeaturedActControl.Instance;
-        control.Init();
         Assert.True(control.transform.Find("buttonGo").gameObject.activeSelf);
         Assert.EndsWith("d", control.transform.Find("timeTxt").GetComponent<Text>().text);
         control.OnClickOpen();
@@ -85,6 +99,8 @@ public class EventsMoreTests
     {
         using var w = new World();
         Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
+        // No event pack runs (the main screen would open it first).
+        Meta(w, "Activity.txt", "");
         Start(w, Player());
         var first = Object.FindObjectOfType<FirstUIMgr>();
         Assert.True(first.isThemeOpen);
@@ -157,10 +173,10 @@ public class EventsMoreTests
         w.Main(Player());
         // The first piece's unlock has played before.
         PlayerPrefs.SetString("Collection_1001", "100000");
-        var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();
-        bool opened = false;
-        book.Init(() => opened = true);
-        Assert.True(w.Until(() => opened));
+        // The main screen's collection button; the book has slid in when the shade is gone.
+        MainUI.Instance.firstUIMgr.OpenCollection();
+        var book = Object.FindObjectOfType<CollectionMgr>();
+        Assert.True(w.Until(() => w.Sent("info_honor").Count == 1 && book.transform.localScale == Vector3.one && !MainUI.Instance.shadeGo.activeSelf));
         Assert.Equal(new[] { 60101 }, CollectionMgr.unlocked);
 
         // The exhibit saved on the server has the sofa in slot 102.

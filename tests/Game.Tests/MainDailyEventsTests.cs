@@ -241,8 +241,8 @@ public class MainDailyEventsTests
         w.Answer("total_reward", "{\"state\":9527,\"reward\":{\"gold\":300,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         var first = Object.FindObjectOfType<FirstUIMgr>();
-        // The entrance the main screen opens for a running event.
-        first.OpenEntrance(ActivityMeta.Get(1));
+        // The main screen opens the running event's entrance.
+        Assert.True(first.isActivityOpen);
         first.OpenActivity();
         var pack = Object.FindObjectOfType<ActivityMgr>();
         Assert.Equal("$5/5.00", pack.transform.Find("coinNum").GetComponent<Text>().text);
@@ -302,13 +302,17 @@ public class MainDailyEventsTests
     public void Event_challenge_levels_open_and_claim_their_prize()
     {
         using var w = new World();
-        Meta(w, "ActivityMission.txt", "a\t601\t20200101\t0\t2000000000\tp\t20991231\t0\t0\tenter\t10000\n");
+        // The event's three levels, missions 20101-20103 in room r07-0001.
+        Meta(w, "ActivityMission.txt", "a\t601\t20200101\t0\t2000000000\tp\t20991231\t0\t0\tenter\t20101|20102|20103\n");
+        Meta(w, "Mission.txt", string.Concat(Enumerable.Range(20101, 3).Select(id => "a\t" + id + "\t1\t1\t0\tback\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
+            + "1\t0\t0\t0\t0\t0\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n")));
         Meta(w, "TypeIcon.txt", "a\t1\tr07-0001\t1\t0\n");
         w.Main(Daily(w));
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"power\":5,\"stocks\":[]}}");
         int heart = PlayerData.Instance.Heart;
         Object.FindObjectOfType<FirstUIMgr>().OpenActMission();
         Assert.NotNull(Object.FindObjectOfType<RoomActivityPopupMgr>());
+        Assert.Equal(3, Object.FindObjectsOfType<RoomActivityItem>().Length);
         Assert.True(w.Until(() => PlayerData.Instance.Heart == heart + 5));
         Assert.StartsWith("{\"value\":8,", w.Sent("other_reward").Single());
         Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));

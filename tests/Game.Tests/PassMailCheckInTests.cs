@@ -85,6 +85,138 @@ public class PassMailCheckInTests
         UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 1));
         Assert.Contains("\"value\":1", w.Sent("mail_edit").Last());
+        // The mail left opens.
+        UnityEngine.Object.FindObjectOfType<MailButtonScr>().OnClick();
+        Assert.True(w.Until(() => w.Sent("mail_edit").Last().Contains("\"msg\":\"12\"")));
+    }
+
+    // A mail of the mailbox, an hour old and unread; text is the mail's text (JSON of its own for a questionnaire).
+    static string Mail(int id, int type, string title, string value, string text) =>
+        $"{{\"mailId\":{id},\"time\":{DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000},\"type\":{type},\"state\":1,\"reward\":\"0\"," +
+        $"\"title\":\"{title}\",\"value\":\"{value}\",\"path\":\"0\",\"text\":{System.Text.Json.JsonSerializer.Serialize(text)}}}";
+
+    static string Player(long id, string name) => $"{{\"userId\":{id},\"name\":\"{name}\",\"head\":\"0\",\"exp\":120,\"value\":240}}";
+
+    // The main screen, then the mailbox holding this one mail: its row, as the player clicks it.
+    static MailButtonScr OpenMail(World w, string mail)
+    {
+        w.Answer("mail_list", "{\"mails\":[" + mail + "]}");
+        if (MainUI.Instance == null) w.Main(World.Login());
+        UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenMail();
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<MailButtonScr>() != null));
+        var row = UnityEngine.Object.FindObjectOfType<MailButtonScr>();
+        row.OnClick();
+        return row;
+    }
+
+    [Fact]
+    public void Questionnaire_mail_sends_the_picked_option()
+    {
+        using var w = new World();
+        w.Answer("answer_question", "{\"resultCode\":1}");
+        var row = OpenMail(w, Mail(21, 6, "Survey", "0",
+            "{\"questionId\":\"q7\",\"type\":1,\"text\":\"Tell us\",\"question\":\"Which room?\",\"options\":[\"Bedroom\",\"\",\"Kitchen\"]}"));
+        var mail = UnityEngine.Object.FindObjectOfType<QuestionMail>();
+        var options = mail.GetComponentsInChildren<QuestionItem>();
+        Assert.Equal(new[] { "Bedroom", "Kitchen" }, options.Select(o => o.Option));
+        options[1].GetComponentInChildren<Toggle>().isOn = true;
+        mail.OnCheckSend();
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<CommonPopupUI>() != null));
+        // The second listed option: empty options take no place.
+        Assert.Contains("\"questionId\":\"q7\",\"type\":1,\"answerText\":\"\",\"answerList\":[\"2\"]", w.Sent("answer_question")[0]);
+        UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickEnter();
+        Assert.Equal("1", row.saveBean.value);
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<QuestionMail>() == null));
+    }
+
+    [Fact]
+    public void Ticket_mail_reply_uploads_its_photo_and_is_sent()
+    {
+        using var w = new World();
+        File.WriteAllText(Path.Combine(w.Data, "upload_report.txt"), "true");
+        w.Answer("trace_send", "{\"state\":0}");
+        // A picture file: a PNG header of 64x64.
+        string photo = Path.Combine(w.Persistent, "picked.png");
+        File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 64, 0, 0, 0, 64, 8, 2, 0, 0, 0 });
+        PhoneSdk.PhotoPicker.File = photo;
+        try
+        {
+            OpenMail(w, Mail(22, 7, "Your report", "77", "We looked into it"));
+            var mail = UnityEngine.Object.FindObjectOfType<TrackingMail>();
+            mail.OnClickInfo();
+            Assert.True(PhoneSdk.UnityPlayer.currentActivity.Type("It happened again"));
+            var first = mail.transform.Find("photosGo/photo0").GetComponent<SubmitPhotoItem>();
+            Assert.False(mail.transform.Find("photosGo/photo1").gameObject.activeSelf);
+            w.Frames(10); // a slot takes no tap in the game's first ten frames
+            first.OnClickAddPhoto();
+            // A filled slot shows the next one.
+            Assert.True(w.Until(() => mail.transform.Find("photosGo/photo1").gameObject.activeSelf));
+            string name = first.PhotoName;
+            mail.OnClickSubmit();
+            Assert.True(w.Until(() => w.Sent("trace_send").Count == 1));
+            Assert.Contains($"\"reportId\":77,\"reportBean\":{{\"type\":0,\"device\":\"{SystemInfo.deviceModel}\",\"name\":\"Tester\",\"info\":\"It happened again\",\"imagefiles\":[\"{name}\"]}}", w.Sent("trace_send")[0]);
+            Assert.Contains($"filename=\"{name}.jpg\"", File.ReadAllText(Path.Combine(w.Data, "requests.log")));
+            Assert.True(w.Until(() => PlayerPrefs.GetInt("1001_22") == 1));
+        }
+        finally
+        {
+            PhoneSdk.PhotoPicker.File = null;
+        }
+    }
+
+    [Fact]
+    public void Vote_result_mail_buys_the_prize_likes_and_opens_a_top_design()
+    {
+        using var w = new World();
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        string room = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("my room"));
+        // 70 points: three and a half stars, on mission 20001 (its prize is furniture 1002); one top design by anna.
+        w.Answer("mail_edit", $"{{\"state\":9527,\"works\":{{\"worksId\":900,\"userId\":1001,\"time\":{now - 86400000},\"missionId\":20001,\"score\":70}}," +
+            $"\"feeds\":[{{\"worksId\":901,\"like\":3,\"liked\":0,\"info\":\"901:2002:{now - 60000}:20001:10:{room}:1:80\"}}],\"accounts\":[{Player(2002, "anna")}]}}");
+        w.Answer("buy_normal", "{\"state\":1,\"add\":{\"stocks\":[]},\"del\":{\"gold\":160}}");
+        w.Answer("reply_edit", "{\"state\":1}");
+        w.Answer("info_stocks", "{\"stocks\":[{\"id\":1001,\"count\":1}]}");
+        var row = OpenMail(w, Mail(23, 4, "Vote result", "0:0:0", "0"));
+        // The screen shows once the room's picture is in (here: none).
+        Assert.True(w.Until(() => MailListScr.isPopup == 0));
+        var score = UnityEngine.Object.FindObjectOfType<MailScore>();
+        Assert.Equal("3.50", TextOf(score, "starsum"));
+        Assert.Equal("3.50", TextOf(row, "txtScore"));
+
+        int gold = PlayerData.Instance.Gold;
+        score.BuyBtn();
+        Assert.True(w.Until(() => score.transform.Find("game_BtnChange").gameObject.activeSelf));
+        Assert.Contains("\"value\":4,\"ids\":[\"23\"]", w.Sent("buy_normal")[0]);
+        Assert.Equal(gold - 160, PlayerData.Instance.Gold);
+
+        score.OnClickLike(0);
+        Assert.True(w.Until(() => DataCache.Instance.GetWorks(901).liked == 1));
+        Assert.Contains("\"worksId\":901,\"replyId\":0,\"authorId\":2002,\"subId\":0,\"subAuthorId\":0,\"type\":7", w.Sent("reply_edit")[0]);
+
+        // The top design's picture opens it with its furniture.
+        score.transform.Find("TOPDesignsPrefab/design0").GetComponent<Button>().onClick.Invoke();
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<ModelXiangqing>() != null));
+        Assert.Contains("\"msg\":\"901\"", w.Sent("info_stocks")[0]);
+        Assert.Equal("anna", TextOf(UnityEngine.Object.FindObjectOfType<MailDesign>(), "text_name"));
+    }
+
+    [Fact]
+    public void Weekly_end_mail_lists_the_leaderboard_and_gives_its_reward()
+    {
+        using var w = new World();
+        // Contests 3 and 4 (the end mail names the next one).
+        Meta(w, "Weekly.txt", "w\t3\t20200101\t0\t604800" + string.Concat(Enumerable.Repeat("\t1\t0\t0", 5)) + "\n"
+            + "w\t4\t20200108\t0\t604800" + string.Concat(Enumerable.Repeat("\t1\t0\t0", 5)) + "\n");
+        w.Answer("mail_edit", $"{{\"state\":9527,\"reward\":{{\"gold\":50,\"stocks\":[]}},\"accounts\":[{Player(2002, "anna")},{Player(2003, "bob")},{Player(2004, "cid")}],\"stars\":[]}}");
+        w.Main(World.Login());
+        int gold = PlayerData.Instance.Gold;
+        OpenMail(w, Mail(25, 13, "Weekly end", "3:2", "0"));
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<WeekLeaderboard>() != null));
+        // Two players a row: the last row's second place is hidden.
+        var places = UnityEngine.Object.FindObjectOfType<WeekLeaderboard>().GetComponentsInChildren<WeekItemPrefab>();
+        Assert.Equal(new[] { "anna", "bob", "cid" }, places.Select(p => TextOf(p, "nameText")));
+        Assert.Equal(gold + 50, PlayerData.Instance.Gold);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AwardsPopupMgr>());
     }
 
     [Fact]

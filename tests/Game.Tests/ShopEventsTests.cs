@@ -38,15 +38,19 @@ public class ShopEventsTests
         using var w = new World();
         var r = Recharge(w);
         Assert.True(r.diamondGo.activeSelf);
+        Assert.False(r.cardGo.activeSelf);
         Assert.Single(r.diamondUI.GetComponentsInChildren<DiamondCell>());
 
-        r.OnClickCard(true);
+        // The tab toggles, one on at a time.
+        r.togCard.OnPointerClick(null);
         Assert.True(r.cardGo.activeSelf);
         Assert.False(r.diamondGo.activeSelf);
+        Assert.False(r.togDiam.isOn);
         Assert.Equal("US$4.99", r.cardUI.txtPrize.text);
 
-        r.OnClickCash(true);
+        r.togCash.OnPointerClick(null);
         Assert.True(r.cashGo.activeSelf);
+        Assert.False(r.togCard.isOn);
         Assert.Equal("1,000 " + TextContentMeta.GetText(11052), r.cashUI.GetComponentInChildren<CashCell>().txtName.text);
     }
 
@@ -98,6 +102,8 @@ public class ShopEventsTests
         // Event 501 of type 1004, running until 2099, tiers at 1 and 3 designs.
         Meta(w, "ActivitySpecial.txt", "a\t501\t1004\t0\t1|3\t1|2\t20200101\t0\t2000000000\tp\t20991231\t0\t0\t"
             + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n");
+        // No event pack runs (the main screen would open it first).
+        Meta(w, "Activity.txt", "");
         var login = Login();
         login.rooms = "2:0000";
         w.Main(login);
@@ -111,8 +117,9 @@ public class ShopEventsTests
         first.OpenActivity();
         var ev = Object.FindObjectOfType<ActivityCumulativeMgr>();
         Assert.NotNull(ev);
-        ev.OnClickReceive(1);
-        ev.OnClickReceive(0);
+        // Only the reached tier's claim button shows.
+        Assert.False(ev.transform.Find("Tier1/get").gameObject.activeSelf);
+        ev.transform.Find("Tier0/get").GetComponent<Button>().OnPointerClick(null);
         Assert.True(w.Until(() => PlayerData.Instance.GetRoomRecNum(0)));
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
         Assert.Contains("\"value\":0,\"msg\":\"501\"", Assert.Single(w.Sent("total_reward")));
@@ -135,7 +142,7 @@ public class ShopEventsTests
             + "\"proprieter\":{\"userId\":2002,\"name\":\"anna\"}},\"chats\":[" + Chat(1, "hello") + "]}");
         w.Answer("community_chat", "{\"state\":0,\"newChats\":true,\"chats\":[" + Chat(1, "hello") + "," + Chat(2, "welcome") + "]}");
 
-        MainUI.Instance.ShowCommunityPanel(() => { });
+        Object.FindObjectOfType<FirstUIMgr>().OpenCommunity();
         CommunityPanelMgr mgr = null;
         Assert.True(w.Until(() => (mgr = Object.FindObjectOfType<CommunityPanelMgr>()) != null));
         // A member opens on the "my club" tab.

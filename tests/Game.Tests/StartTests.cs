@@ -40,4 +40,26 @@ public class StartTests
         Assert.Equal(180.ToString("N0"), first.txtDiamondCount.text);
         Assert.Equal(LevelPrizeMeta.GetLv(120).ToString(), first.txtLv.text);
     }
+
+    [Fact]
+    public void Debug_tool_keeps_the_server_and_encryption_it_was_set_to()
+    {
+        using var w = new World();
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Login");
+        w.Frames(2);
+        // The debug panel: test server 3, encryption on.
+        var tool = Object.FindObjectOfType<DebugTool>();
+        tool.openDebug();
+        tool.servers[3].OnPointerClick(null);
+        tool.encry.OnPointerClick(null);
+        Assert.Equal("3:1", PlayerPrefs.GetString("DebugInfo"));
+
+        // The next launch shows them as saved.
+        SceneManager.LoadScene("Login");
+        w.Frames(2);
+        tool = Object.FindObjectOfType<DebugTool>();
+        Assert.Equal("3:1", PlayerPrefs.GetString("DebugInfo"));
+        Assert.True(tool.servers[3].isOn && tool.encry.isOn);
+    }
 }

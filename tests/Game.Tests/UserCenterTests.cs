@@ -97,6 +97,22 @@ public class UserCenterTests
     }
 
     [Fact]
+    public void Facebook_player_without_a_photo_gets_the_facebook_picture_uploaded()
+    {
+        using var w = new World();
+        // The player's Facebook picture where FBPhotoUrl points: a JPEG header of 64x64.
+        Directory.CreateDirectory(Path.Combine(w.Data, "files", "FBPhoto"));
+        File.WriteAllBytes(Path.Combine(w.Data, "files", "FBPhoto", "fb777.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 64, 0, 64, 1, 1, 0x11, 0, 0xFF, 0xD9 });
+        var login = World.Login();
+        login.account.fbId = "fb777";
+        w.Main(login);
+        Assert.True(w.Until(() => PlayerData.Instance.UserPhoto == "1001_1"));
+        Assert.Contains("filename=\"1001_1.jpg\"", File.ReadAllLines(Path.Combine(w.Data, "requests.log")).Single(l => l.StartsWith("upload_photo\t")));
+        Assert.Contains("\"value\":1,\"msg\":\"1001_1\"", w.Sent("edit_face").Single());
+        Assert.Equal(64, Find<FirstUIMgr>().rimUserPhoto.texture.width);
+    }
+
+    [Fact]
     public void Followers_list_shows_who_follows_me()
     {
         using var w = new World();

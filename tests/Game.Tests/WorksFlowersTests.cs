@@ -57,9 +57,6 @@ public class WorksFlowersTests
         using var w = new World();
         Today(w);
         w.Main(World.Login());
-        // The main screen's carousel, as the program builds it again after a design room.
-        ScrewImageCtrl.instance.AddScrewImage();
-        w.Frames(2);
 
         Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
         MissionItem[] items = null;
@@ -80,16 +77,15 @@ public class WorksFlowersTests
     static T Field<T>(FlowersPanel panel, string name) =>
         (T)typeof(FlowersPanel).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
 
-    // The main screen's flowers entry puts the panel on the full-page root; it opens once its list is laid out.
+    // The main screen's flowers button puts the panel on the full-page root; it opens once its list is laid out.
     static FlowersPanel OpenFlowers(World w)
     {
         Flowers(w);
         w.Answer("flower_list", "{\"wait\":0,\"flowers\":[{\"id\":900001,\"star\":1,\"piece\":12,\"redpoint\":1,\"pieceneed\":10}]}");
         w.Main(World.Login());
-        var panel = Object.Instantiate(Resources.Load<GameObject>("Prefab/Flowers/FlowersPanel"), MainUI.Instance.fullPanelRoot).GetComponent<FlowersPanel>();
-        panel.gameObject.SetActive(true);
-        panel.init(() => { });
-        Assert.True(w.Until(() => Field<Text>(panel, "unlockProgress").text == "1 / 1"));
+        Object.FindObjectOfType<FirstUIMgr>().OpenFlowers();
+        FlowersPanel panel = null;
+        Assert.True(w.Until(() => (panel = Object.FindObjectOfType<FlowersPanel>()) != null && Field<Text>(panel, "unlockProgress").text == "1 / 1"));
         return panel;
     }
 
@@ -155,11 +151,10 @@ public class WorksFlowersTests
         w.Envelope("info_honor", "{\"honor\":\"101\"}");
         w.Main(World.Login());
 
-        // The main screen's collection entry puts the book on the full-page root; it asks for its state in Start.
-        var book = Object.Instantiate(Resources.Load<GameObject>("Prefab/Collection/CollectionPanel"), MainUI.Instance.fullPanelRoot).GetComponent<CollectionMgr>();
-        bool opened = false;
-        book.Init(() => opened = true);
-        Assert.True(w.Until(() => opened));
+        // The main screen's collection button puts the book on the full-page root; it asks for its state in Start.
+        MainUI.Instance.firstUIMgr.OpenCollection();
+        var book = Object.FindObjectOfType<CollectionMgr>();
+        Assert.True(w.Until(() => w.Sent("info_honor").Count == 1 && book.transform.localScale == Vector3.one && !MainUI.Instance.shadeGo.activeSelf));
         Assert.Contains("\"value\":0", w.Sent("info_honor")[0]);
         Assert.True(MainUI.Instance.firstUIMgr.collectionRed.activeSelf);
 

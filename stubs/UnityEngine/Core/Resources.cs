@@ -68,8 +68,8 @@ namespace UnityEngine
         // an array or list);
         // "[child/path.]active = false" saves that object (or the root) inactive;
         // "field.onClick -> Method" is a button's (toggle's…) persistent listener on the component holding field;
-        // "child/path.onClick -> Method" one on that child's button, calling the root's component;
-        // "-> Method(VALUE)" passes the inspector's one fixed argument.
+        // "child/path.onClick -> Method" one on that child's button, calling the component above it (or the root's) that has Method;
+        // "-> Method(VALUE)" passes the inspector's one fixed argument (a child path: that object).
         static GameObject LoadPrefab(string file)
         {
             var go = new GameObject(Path.GetFileNameWithoutExtension(file), typeof(RectTransform));
@@ -130,21 +130,25 @@ namespace UnityEngine
                 string field = fieldPath.Substring(dot2 + 1);
                 string argument = null;
                 if (call[1].EndsWith(")")) { argument = call[1].Substring(call[1].IndexOf('(') + 1).TrimEnd(')').Trim(); call[1] = call[1].Substring(0, call[1].IndexOf('(')).Trim(); }
+                GameObject objectArgument = argument != null && argument.Length > 0 ? go.transform.Find(argument)?.gameObject : null;
                 bool done = false;
                 foreach (Component c in owner.m_Components)
                 {
                     System.Reflection.FieldInfo f = FindField(c.GetType(), field);
                     if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
-                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1], argument); done = true; break; }
+                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1], argument); e.persistent[^1].objectArgument = objectArgument; done = true; break; }
                 }
-                // "child/path.onClick -> Method": the event of a component on that child, calling Method on the root's component that has it.
+                // "child/path.onClick -> Method": the event of a component on that child, calling Method on the nearest component
+                // above it (up to the root) that has it.
                 if (!done && go.transform.Find(fieldPath) is Transform button)
                 {
-                    Component target = go.m_Components.FirstOrDefault(c => c.GetType().GetMethod(call[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+                    Component target = null;
+                    for (Transform up = button.parent; target == null && up != null; up = up == go.transform ? null : up.parent)
+                        target = up.gameObject.m_Components.FirstOrDefault(c => c.GetType().GetMethod(call[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
                     foreach (Component c in button.gameObject.m_Components)
                     {
                         if (target == null || done) break;
-                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1], argument); done = true; }
+                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1], argument); e.persistent[^1].objectArgument = objectArgument; done = true; }
                     }
                 }
                 if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");

@@ -16,6 +16,7 @@ namespace UnityEngine.Events
         public Object target;
         public string method;
         public string argument;   // the inspector's one fixed argument, or null
+        public GameObject objectArgument;   // the object it names, when it names one (its component of the parameter's type is passed)
     }
 
     // Holds listeners and calls them in the order they were added, the persistent ones first.
@@ -37,7 +38,9 @@ namespace UnityEngine.Events
                         x => x.Name == call.method && (call.argument != null ? x.GetParameters().Length == 1 : x.GetParameters().Length == 0 || x.GetParameters().Length == args.Length));
                 if (m == null) { Debug.LogError("UnityEvent: no method " + call.method + " on " + call.target.GetType().Name); continue; }
                 // A fixed argument is passed in place of the event's own values, as Unity does.
-                object[] values = call.argument != null ? new[] { System.Convert.ChangeType(call.argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) } : args;
+                System.Type p = call.argument != null ? m.GetParameters()[0].ParameterType : null;
+                object[] values = call.objectArgument != null ? new object[] { p == typeof(GameObject) ? call.objectArgument : call.objectArgument.GetComponent(p) }
+                    : call.argument != null ? new[] { System.Convert.ChangeType(call.argument, p, System.Globalization.CultureInfo.InvariantCulture) } : args;
                 m.Invoke(call.target, m.GetParameters().Length == 0 ? null : values);
             }
         }
