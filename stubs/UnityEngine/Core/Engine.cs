@@ -23,6 +23,9 @@ namespace UnityEngine
         static int s_DeferDepth;
         static bool s_InStep;
 
+        // As in Unity, an exception that escapes a worker thread of the scripts is logged and the program goes on.
+        static Engine() => System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Debug.LogException(e); return true; });
+
         internal static string ActiveSceneName = "";
         internal static int ActiveSceneIndex = -1;
 
