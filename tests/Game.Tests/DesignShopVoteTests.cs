@@ -24,6 +24,9 @@ public class DesignShopVoteTests
                 + "1\t0\t0\t0\t0\t0\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n");
     }
 
+    // A button of the main screen's right column.
+    static void Press(string name) => GameObject.Find("MainCanvas/MainPanel/FirstUI/RightPanel/" + name).GetComponent<Button>().OnPointerClick(null);
+
     [Fact]
     public void Diamonds_exchange_for_hearts()
     {
@@ -37,9 +40,9 @@ public class DesignShopVoteTests
         w.Answer("buy_normal", "{\"add\":{\"power\":5,\"stocks\":[]},\"del\":{\"diamond\":20,\"stocks\":[]}}");
         int power = PlayerData.Instance.Heart, diamond = PlayerData.Instance.Diamond;
 
-        Object.FindObjectOfType<FirstUIMgr>().OpenRecharge();
+        Press("Recharge");
         var r = Object.FindObjectOfType<RechargeMgr>();
-        r.OnClickPower(true);
+        r.togPower.OnPointerClick(null);
         var cell = r.powerUI.GetComponentInChildren<PowerCell>();
         Assert.Equal(20.ToString("N0"), cell.txtValue1.text);
         cell.OnClick();
@@ -64,7 +67,7 @@ public class DesignShopVoteTests
         w.Main(World.Login());
         Assert.True(w.Until(() => FirstUIMgr.Instance.voteWorks != null));
 
-        Object.FindObjectOfType<FirstUIMgr>().OpenComment();
+        Press("Vote");
         var vote = Object.FindObjectOfType<VoteMgr>();
         Assert.NotNull(vote);
         Assert.Single(w.Sent("vote_works"));
@@ -111,7 +114,7 @@ public class DesignShopVoteTests
         ShopMeta(w);
         Today(w, 20001);
         w.Main(World.Login());
-        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Press("Shop");
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60101");
         // The list's shown band comes from its top and bottom marks (ShopView.prefab "t", "b").
@@ -136,7 +139,7 @@ public class DesignShopVoteTests
         Furniture(w, 60201, 0, 5000, 0, 602);
         Today(w, 20001);
         w.Main(World.Login());
-        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Press("Shop");
         Object.FindObjectOfType<ShopPanelMgr>().OnClickButton(3);
         var view = Object.FindObjectOfType<TypeView>();
         string[] Names() => view.GetComponentsInChildren<ItemScr>().Select(i => i.GetComponentInChildren<Text>().text).ToArray();
@@ -154,7 +157,7 @@ public class DesignShopVoteTests
         ShopMeta(w);
         Today(w, 20001);
         w.Main(World.Login());
-        Object.FindObjectOfType<FirstUIMgr>().OpenShop();
+        Press("Shop");
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60102");
         w.Answer("other_reward", "{\"reward\":{\"stocks\":[{\"id\":60102,\"count\":1}]}}");
@@ -260,7 +263,7 @@ public class DesignShopVoteTests
         Assert.Same(view.btnFinish, view.imgFinish.sprite);
         // Moved to the other slot, then removed.
         Place(w, view, 102, 60101);
-        view.SelectSlot(101);
+        view.slotDic[101].bubble.OnButtonClick();
         Cell(60101).OnRemove();
         w.Frames(2);
         Assert.Null(view.slotDic[101].furnitureMeta);
@@ -286,6 +289,7 @@ public class DesignShopVoteTests
     public void Design_is_submitted_after_its_photo_is_uploaded()
     {
         using var w = new World();
+        World.Append(w, "TextContent.txt", "a\t13166\tAbout exp\n");
         var view = Enter(w, 60101);
         Place(w, view, 101, 60101);
         // The photo upload answers plain "true"; the works answer brings exp 350 (level 2 to 3) and the prize.
@@ -308,6 +312,11 @@ public class DesignShopVoteTests
         Assert.Equal(gold + 100, PlayerData.Instance.Gold);
         // The exp gained (350 - 120) is shown; closing it shows the level-up.
         Assert.StartsWith("230 ", gain.GetComponentsInChildren<Text>(true).Single(t => t.name == "txtExp").text);
+        // Its help button explains the exp.
+        gain.OnClickInfo();
+        var help = CommonPopupMgr.Instance.GetComponentInChildren<HelpPopupUI>();
+        Assert.Equal("About exp", help.transform.Find("txtTitle").GetComponent<Text>().text);
+        help.OnClickClose();
         gain.OnClickHide();
         UpLvAnim up = null;
         Assert.True(w.Until(() => (up = Object.FindObjectOfType<UpLvAnim>()) != null));

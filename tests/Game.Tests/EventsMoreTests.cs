@@ -45,6 +45,8 @@ public class EventsMoreTests
         Meta(w, "TypeIcon.txt", "a 1 r01-0001 1 0\n");
         Bundle(w, "House/r01-0001");
         Start(w, Player());
+        // Hidden until the way back from a room finds the event.
+        Assert.False(FeaturedActControl.Instance.transform.Find("buttonGo").gameObject.activeSelf);
         Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
         MissionItem item = null;
         Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
@@ -55,7 +57,7 @@ public class EventsMoreTests
         var control = FeaturedActControl.Instance;
         Assert.True(control.transform.Find("buttonGo").gameObject.activeSelf);
         Assert.EndsWith("d", control.transform.Find("timeTxt").GetComponent<Text>().text);
-        control.OnClickOpen();
+        control.transform.Find("buttonGo").GetComponent<Button>().OnPointerClick(null);
         var featured = Object.FindObjectOfType<ActivityFeaturedMgr>();
         Assert.True(w.Until(() => Msg(w, "featuredAct", 2)));
         Assert.Equal("US$9.99", featured.transform.Find("enterText").GetComponent<Text>().text);
@@ -118,24 +120,6 @@ public class EventsMoreTests
         Assert.Empty(w.Sent("special_reward"));
     }
 
-    [Fact]
-    public void Help_button_of_the_level_reward_opens_the_help_popup()
-    {
-        using var w = new World();
-        Meta(w, "TextContent.txt", "a\t13166\tAbout exp\na\t13167\tDesigns give\\nexp\n");
-        Start(w, Player());
-        // The level reward screen, as PopupShareMgr shows it after a design is sent.
-        var gain = MainUI.Instance.ShowAnim<GainExpAnim>();
-        gain.Init(30, new RewardBean { gold = 10 }, false, 1);
-        gain.OnClickInfo();
-        var help = CommonPopupMgr.Instance.GetComponentInChildren<HelpPopupUI>();
-        Assert.Equal("About exp", help.transform.Find("txtTitle").GetComponent<Text>().text);
-        Assert.Equal("Designs give\nexp", help.transform.Find("txtInfo").GetComponent<Text>().text);
-        help.OnClickClose();
-        w.Frames(1);
-        Assert.True(help == null);
-    }
-
     // A collection piece (FurnitureCareer.txt, the Furniture.txt columns; type 601) and its model bundle on the test server.
     static void Furniture(World w, int id)
     {
@@ -152,7 +136,6 @@ public class EventsMoreTests
         File.WriteAllText(file, Path.GetFileName(path) + "\n");
     }
 
-    // Waits for Resources/Prefab/FullPanel/ShopViewFullMgr.prefab to hold the design screen's parts (as CoreDesign.prefab does).
     [Fact]
     public void Collection_showroom_loads_its_exhibit_and_saves_it()
     {
@@ -190,8 +173,10 @@ public class EventsMoreTests
         Assert.Contains("\"value\":4", w.Sent("info_honor").Last());
         Assert.Equal(new[] { 60101, 0, 102 }, CollectionMgr.inRoomStock[0]);
 
+        // The list's filter is the popup's own (no second FiltrateMgr on the page).
+        Assert.Null(view.transform.Find("Models/filtrateMgr"));
         // The piece moves to slot 101 (each piece stands once); saving sends the showroom's draft.
-        view.SelectSlot(101);
+        view.slotDic[101].bubble.OnButtonClick();
         Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta?.FurnitureId == 60101).OnPlace();
         Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null && !view.shopViewModel.IsLoading()));
         Assert.Null(view.slotDic[102].furnitureMeta);

@@ -51,8 +51,6 @@ public class MainDailyEventsTests
         // Task 1 and the 20-activity chest are claimable.
         Assert.True(first.imgMisRed.gameObject.activeSelf);
         Assert.False(first.imgActRed.gameObject.activeSelf);
-        PlayerData.Instance.ReceiveRewardBackdata(new RewardBean { gold = 50 });
-        Assert.Equal("2,550", first.txtGoldCount.text);
     }
 
     [Fact]
@@ -88,6 +86,7 @@ public class MainDailyEventsTests
         var cell = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.getGo.activeSelf);
         cell.OnClickGet();
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
+        Assert.Equal("2,600", MainUI.Instance.firstUIMgr.txtGoldCount.text);
         Assert.StartsWith("{\"value\":2,\"msg\":\"1\"", w.Sent("other_reward").Single());
         Assert.True(cell.finishGo.activeSelf);
         Assert.Equal(40, PlayerData.Instance.GetActivityNum());
@@ -214,12 +213,11 @@ public class MainDailyEventsTests
     public void Main_screen_recovers_a_paid_order()
     {
         using var w = new World();
-        w.Main(Daily(w));
+        // The main screen's first answer (the work to vote on) carries a paid order not yet claimed ("type:goodsId:orderId").
+        w.Envelope("vote_works", "{\"order\":\"0:7:ord-1\"}");
         w.Answer("recharge_reward", "{\"state\":9527,\"reward\":{\"diamond\":100,\"stocks\":[]}}");
-        int diamond = PlayerData.Instance.Diamond;
-        // An answer's envelope carried a paid order not yet claimed ("type:goodsId:orderId").
-        NetWork.Instance.Order = "0:7:ord-1";
-        MainUI.Instance.BackMainScene();
+        int diamond = World.Login().user.diamond;
+        w.Main(Daily(w));
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":803") && m.Contains("ord-1"))));
@@ -299,22 +297,26 @@ public class MainDailyEventsTests
     }
 
     [Fact]
-    public void Event_challenge_levels_open_and_claim_their_prize()
+    public void Event_challenge_levels_open_show_a_level_and_claim_their_prize()
     {
         using var w = new World();
-        // The event's three levels, missions 20101-20103 in room r07-0001.
-        Meta(w, "ActivityMission.txt", "a\t601\t20200101\t0\t2000000000\tp\t20991231\t0\t0\tenter\t20101|20102|20103\n");
-        Meta(w, "Mission.txt", string.Concat(Enumerable.Range(20101, 3).Select(id => "a\t" + id + "\t1\t1\t0\tback\t0\t0\t20240101\t0\t315360000\t20240101\t0\t315360000\t"
-            + "1\t0\t0\t0\t0\t0\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n")));
-        Meta(w, "TypeIcon.txt", "a\t1\tr07-0001\t1\t0\n");
-        w.Main(Daily(w));
+        // The shipped event 601 (its three levels are missions 20101-20103), for a player past its guide who has checked in today.
+        var login = World.Login();
+        login.user.guide = new string('2', 34) + ":" + new string('1', 30) + ":222222:2222222";
+        login.user.sign = int.MaxValue;
+        w.Main(login);
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"power\":5,\"stocks\":[]}}");
         int heart = PlayerData.Instance.Heart;
         Object.FindObjectOfType<FirstUIMgr>().OpenActMission();
-        Assert.NotNull(Object.FindObjectOfType<RoomActivityPopupMgr>());
-        Assert.Equal(3, Object.FindObjectsOfType<RoomActivityItem>().Length);
+        var levels = Object.FindObjectOfType<RoomActivityPopupMgr>().GetComponentsInChildren<RoomActivityItem>();
+        Assert.Equal(3, levels.Length);
         Assert.True(w.Until(() => PlayerData.Instance.Heart == heart + 5));
         Assert.StartsWith("{\"value\":8,", w.Sent("other_reward").Single());
         Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));
+        // The first level's details: mission 20101 pays 500 coins, a lamp at four stars.
+        levels[0].OnClickInfo();
+        var info = Object.FindObjectOfType<RoomInfoPopupMgr>();
+        Assert.Equal("+500", info.transform.Find("txtGold").GetComponent<Text>().text);
+        Assert.Equal("Lamp", info.transform.Find("prize4/name").GetComponent<Text>().text);
     }
 }

@@ -66,10 +66,6 @@ public class PassMailCheckInTests
         w.Answer("mail_edit", "{\"state\":9527,\"reward\":{\"gold\":50,\"stocks\":[]}}");
         w.Main(World.Login());
         int gold = PlayerData.Instance.Gold;
-        // Until the engine stand-in points a serialized RectTransform at the child of its name that the
-        // prefab description declares, give the placeholders the LayoutElement that SystemMail.prefab lists.
-        foreach (Transform t in MainUI.Instance.GetPopup<SystemMail>().GetComponentsInChildren<Transform>(true))
-            if ((t.name == "content" || t.name == "parent") && t.GetComponent<LayoutElement>() == null) t.gameObject.AddComponent<LayoutElement>();
         UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenMail();
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 2));
         var first = UnityEngine.Object.FindObjectsOfType<MailButtonScr>().First(b => b.saveBean.mailId == 11);
@@ -79,7 +75,7 @@ public class PassMailCheckInTests
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 50));
         Assert.Contains("\"msg\":\"11\"", w.Sent("mail_edit")[0]);
         Assert.Equal(0, first.saveBean.state);
-        Assert.Contains(MainUI.Instance.GetPopup<SystemMail>().GetComponentsInChildren<Text>(true), t => t.text == "Thanks");
+        Assert.Contains(UnityEngine.Object.FindObjectOfType<SystemMail>().GetComponentsInChildren<Text>(), t => t.text == "Thanks");
 
         MailSystemMgr.Instance.DeleteBtn();
         UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
@@ -119,7 +115,7 @@ public class PassMailCheckInTests
         var mail = UnityEngine.Object.FindObjectOfType<QuestionMail>();
         var options = mail.GetComponentsInChildren<QuestionItem>();
         Assert.Equal(new[] { "Bedroom", "Kitchen" }, options.Select(o => o.Option));
-        options[1].GetComponentInChildren<Toggle>().isOn = true;
+        options[1].GetComponentInChildren<Toggle>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         mail.OnCheckSend();
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<CommonPopupUI>() != null));
         // The second listed option: empty options take no place.
@@ -164,15 +160,21 @@ public class PassMailCheckInTests
         }
     }
 
+    // The vote result of my design on this mission: 70 points (three and a half stars), one top design by anna.
+    static string VoteResult(int mission)
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        string room = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("my room"));
+        return $"{{\"state\":9527,\"works\":{{\"worksId\":900,\"userId\":1001,\"time\":{now - 86400000},\"missionId\":{mission},\"score\":70}}," +
+            $"\"feeds\":[{{\"worksId\":901,\"like\":3,\"liked\":0,\"info\":\"901:2002:{now - 60000}:{mission}:10:{room}:1:80\"}}],\"accounts\":[{Player(2002, "anna")}]}}";
+    }
+
     [Fact]
     public void Vote_result_mail_buys_the_prize_likes_and_opens_a_top_design()
     {
         using var w = new World();
-        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        string room = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("my room"));
-        // 70 points: three and a half stars, on mission 20001 (its prize is furniture 1002); one top design by anna.
-        w.Answer("mail_edit", $"{{\"state\":9527,\"works\":{{\"worksId\":900,\"userId\":1001,\"time\":{now - 86400000},\"missionId\":20001,\"score\":70}}," +
-            $"\"feeds\":[{{\"worksId\":901,\"like\":3,\"liked\":0,\"info\":\"901:2002:{now - 60000}:20001:10:{room}:1:80\"}}],\"accounts\":[{Player(2002, "anna")}]}}");
+        // Mission 20001: its prize is furniture 1002.
+        w.Answer("mail_edit", VoteResult(20001));
         w.Answer("buy_normal", "{\"state\":1,\"add\":{\"stocks\":[]},\"del\":{\"gold\":160}}");
         w.Answer("reply_edit", "{\"state\":1}");
         w.Answer("info_stocks", "{\"stocks\":[{\"id\":1001,\"count\":1}]}");
@@ -198,6 +200,22 @@ public class PassMailCheckInTests
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<ModelXiangqing>() != null));
         Assert.Contains("\"msg\":\"901\"", w.Sent("info_stocks")[0]);
         Assert.Equal("anna", TextOf(UnityEngine.Object.FindObjectOfType<MailDesign>(), "text_name"));
+    }
+
+    [Fact]
+    public void Vote_result_mail_of_a_full_screen_room_shows_its_score_and_opens_a_top_design()
+    {
+        using var w = new World();
+        // Mission 20010's room is scene 30001: the full-screen score and design screens.
+        w.Answer("mail_edit", VoteResult(20010));
+        w.Answer("info_stocks", "{\"stocks\":[{\"id\":1001,\"count\":1}]}");
+        OpenMail(w, Mail(24, 4, "Vote result", "0:0:0", "0"));
+        Assert.True(w.Until(() => MailListScr.isPopup == 0));
+        var score = UnityEngine.Object.FindObjectOfType<MailScoreFull>();
+        Assert.Equal("3.50", TextOf(score, "starsum"));
+        score.transform.Find("TOPDesignsPrefab/design0").GetComponent<Button>().onClick.Invoke();
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<ModelXiangqing>() != null));
+        Assert.Equal("anna", TextOf(UnityEngine.Object.FindObjectOfType<MailDesignFull>(), "text_name"));
     }
 
     [Fact]

@@ -27,7 +27,8 @@ public class ShopEventsTests
         w.Main(Login());
         // The boot scene's phone SDK object, which the main scene alone does not build.
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
-        Object.FindObjectOfType<FirstUIMgr>().OpenRecharge();
+        // The main screen's recharge button.
+        GameObject.Find("MainCanvas/MainPanel/FirstUI/RightPanel/Recharge").GetComponent<Button>().OnPointerClick(null);
         w.Frames(3);
         return Object.FindObjectOfType<RechargeMgr>();
     }
@@ -87,7 +88,7 @@ public class ShopEventsTests
         var r = Recharge(w);
         w.Answer("buy_normal", "{\"add\":{\"gold\":1000,\"stocks\":[]},\"del\":{\"diamond\":10,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
-        r.OnClickCash(true);
+        r.togCash.OnPointerClick(null);
         r.cashUI.GetComponentInChildren<CashCell>().OnClick();
         Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 1000));

@@ -38,14 +38,20 @@ public class UserCenterTests
     }
 
     [Fact]
-    public void Another_players_centre_opens_from_a_like_cell_and_follows_them()
+    public void Another_players_centre_opens_from_a_likes_list_and_follows_them()
     {
         using var w = new World();
         Start(w);
-        // A row of the likes list, as LikeUI makes it from its cell template.
-        var cell = Object.Instantiate(Resources.Load<GameObject>("Prefab/Cell/LikeCell")).GetComponent<LikeCell>();
-        cell.Init(new AccountBean { userId = 2002, name = "anna", exp = 120, works = 3, fans = 4, head = "0" });
-        cell.OnClickCenter();
+        // A work of anna's in the feed (info "worksId:userId:time:missionId:worth:text:type:score"), liked by her alone.
+        long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        string anna = "{\"userId\":2002,\"name\":\"anna\",\"head\":\"0\",\"exp\":120,\"works\":3,\"fans\":4}";
+        w.Answer("info_feed", $"{{\"index\":1,\"feeds\":[{{\"worksId\":501,\"like\":1,\"liked\":0,\"info\":\"501:2002:{now - 60000}:20001:10:{System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("room"))}:1:80\"}}],\"recs\":[],\"accounts\":[{anna}]}}");
+        w.Answer("info_ids", $"{{\"index\":0,\"accounts\":[{anna}]}}");
+        Find<FirstUIMgr>().OpenNews();
+        Assert.True(w.Until(() => Find<NewsCell>() != null));
+        Find<NewsCell>().OnClickLikeCount();
+        Assert.True(w.Until(() => Find<LikeCell>() != null));
+        Find<LikeCell>().OnClickCenter();
         Assert.True(w.Until(() => Find<OtherUserInfoUI>() != null));
         var other = Find<OtherUserInfoUI>();
         Assert.Equal("anna", TextOf(other, "txtName"));

@@ -65,6 +65,24 @@ public class WorksFlowersTests
         Assert.Equal("+100", items[0].transform.Find("gold/txtGold").GetComponent<Text>().text);
     }
 
+    [Fact]
+    public void A_weekly_mission_card_shows_its_series_prizes_and_steps()
+    {
+        using var w = new World();
+        // Today's list holds the shipped weekly mission 20101 (series 101: 1,000 coins, 20 diamonds, then the bed); the bonus
+        // missions after it are 20102, 20103 and one more.
+        Meta(w, "MissionIndex.txt", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20101\n");
+        Meta(w, "Mission.txt", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Meta", "Mission.txt")));
+        Append(w, "Mission.txt", "m\t20104\t1\t0\t1\tr01-0001\t10\t15041\t20240101\t0\t315360000\t20240101\t0\t315360000\t1\t2\t0\t1002\t1\t7\t0\t1\t0\t0\t0|0\t0:0\t0\t0\t0|0\t0:0\t0\t0\t0|0\t0:0\t0\n");
+        w.Main(World.Login());
+
+        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        MissionItem card = null;
+        Assert.True(w.Until(() => (card = Object.FindObjectsOfType<MissionItem>().FirstOrDefault(i => i.MissionId == 20101)) != null));
+        Assert.Equal(new[] { "Coins", "Diamonds", "Bed" }, Enumerable.Range(0, 3).Select(i => card.transform.Find("Weekly/Prize" + i + "/txtName").GetComponent<Text>().text).ToArray());
+        Assert.Equal("1", card.transform.Find("Weekly/Step0/txtNum").GetComponent<Text>().text);
+    }
+
     // Flower 900001 is the only one on show; the others of the catalogue's 170 are not active.
     static void Flowers(World w)
     {

@@ -67,7 +67,8 @@ namespace UnityEngine.UI
         }
 
         // Setting a new value invokes onValueChanged; within an active group, turning one on turns
-        // the others off, and the last one on stays on unless the group allows all off.
+        // the others off, and the last one on stays on unless the group allows all off (and, as in
+        // Unity, still sends its event, true: a click on the selected tab selects it again).
         public bool isOn
         {
             get { return m_IsOn; }
@@ -75,7 +76,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 bool grouped = m_Group != null && m_Group.isActiveAndEnabled && IsActive();
-                if (!value && grouped && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
+                if (!value && grouped && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) { onValueChanged.Invoke(true); return; }
                 m_IsOn = value;
                 if (value && grouped) m_Group.TurnOthersOff(this);
                 onValueChanged.Invoke(m_IsOn);
