@@ -16,9 +16,7 @@ public class StartTests
         using var w = new World();
         Directory.CreateDirectory(Path.Combine(w.Data, "files"));
         File.Copy(World.Sample("files/AssetsPack.tar.gz"), Path.Combine(w.Data, "files", "AssetsPack.tar.gz"));
-        w.Answer("check_update", File.ReadAllText(World.Sample("check_update.json")));
-        w.Answer("system_post", File.ReadAllText(World.Sample("system_post.json")));
-        w.Answer("login", File.ReadAllText(World.Sample("login.json")));
+        w.SampleStart();
 
         Scenes.RegisterAll();
         SceneManager.LoadScene("Boot");

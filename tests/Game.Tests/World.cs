@@ -67,6 +67,15 @@ public sealed class World : IDisposable
         File.AppendAllText(Path.Combine(dir, name), text);
     }
 
+    /// <summary>The sample server's start answers (host/data): no update, the start-up notice, the login.</summary>
+    public void SampleStart()
+    {
+        foreach (string action in new[] { "check_update", "system_post", "login" }) Answer(action, File.ReadAllText(Sample(action + ".json")));
+    }
+
+    /// <summary>A finger on a button or a tab (its listeners run only if it is active and interactable).</summary>
+    public static void Press(object s) => ((UnityEngine.EventSystems.IPointerClickHandler)s).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
     public void Answer(string action, string backJson) => File.WriteAllText(Path.Combine(Data, action + ".json"), backJson);
 
     /// <summary>Fields the server adds to the envelope beside back (mail, flower, honor, pieces...).</summary>

@@ -136,7 +136,7 @@ namespace UnityEngine
                 {
                     System.Reflection.FieldInfo f = FindField(c.GetType(), field);
                     if (f == null || !(f.GetValue(c) is Object ui) || ui == null) continue;
-                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1], argument); e.persistent[^1].objectArgument = objectArgument; done = true; break; }
+                    if (EventOf(ui, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(c, call[1], argument, objectArgument); done = true; break; }
                 }
                 // "child/path.onClick -> Method": the event of a component on that child, calling Method on the nearest component
                 // above it (up to the root) that has it.
@@ -148,7 +148,7 @@ namespace UnityEngine
                     foreach (Component c in button.gameObject.m_Components)
                     {
                         if (target == null || done) break;
-                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1], argument); e.persistent[^1].objectArgument = objectArgument; done = true; }
+                        if (EventOf(c, eventName) is UnityEngine.Events.UnityEventBase e) { e.AddPersistentListener(target, call[1], argument, objectArgument); done = true; }
                     }
                 }
                 if (!done) Debug.LogError($"Resources: no event '{call[0]}' for {file}");

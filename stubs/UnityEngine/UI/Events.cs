@@ -25,7 +25,8 @@ namespace UnityEngine.Events
         protected readonly List<System.Delegate> listeners = new List<System.Delegate>();
         internal List<PersistentCall> persistent = new List<PersistentCall>();
 
-        internal void AddPersistentListener(Object target, string method, string argument = null) { persistent.Add(new PersistentCall { target = target, method = method, argument = argument }); }
+        internal void AddPersistentListener(Object target, string method, string argument = null, GameObject objectArgument = null) =>
+            persistent.Add(new PersistentCall { target = target, method = method, argument = argument, objectArgument = objectArgument });
 
         protected void InvokePersistent(params object[] args)
         {
