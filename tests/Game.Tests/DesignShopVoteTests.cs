@@ -46,7 +46,7 @@ public class DesignShopVoteTests
         var cell = r.powerUI.GetComponentInChildren<PowerCell>();
         Assert.Equal(20.ToString("N0"), cell.txtValue1.text);
         cell.OnClick();
-        Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
+        World.Dialog("btnConfirm");
         Assert.True(w.Until(() => PlayerData.Instance.Heart == power + 5));
         Assert.Equal(diamond - 20, PlayerData.Instance.Diamond);
         Assert.Equal("{\"value\":1,\"ids\":[\"21\"]}", w.Sent("buy_normal").Single());
@@ -316,7 +316,7 @@ public class DesignShopVoteTests
         gain.OnClickInfo();
         var help = CommonPopupMgr.Instance.GetComponentInChildren<HelpPopupUI>();
         Assert.Equal("About exp", help.transform.Find("txtTitle").GetComponent<Text>().text);
-        help.OnClickClose();
+        World.Press(help, "OnClickClose");
         gain.OnClickHide();
         UpLvAnim up = null;
         Assert.True(w.Until(() => (up = Object.FindObjectOfType<UpLvAnim>()) != null));

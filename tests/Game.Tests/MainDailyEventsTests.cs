@@ -268,7 +268,7 @@ public class MainDailyEventsTests
         Assert.False(gift.transform.Find("shadeGo").gameObject.activeSelf);
         // The failure notice has no callback of its own: its button still closes it.
         var notice = Object.FindObjectOfType<CommonPopupUI>();
-        notice.OnClickEnter();
+        World.Dialog("btnEnter");
         Assert.False(notice.gameObject.activeSelf);
         w.Frames(200);
         Assert.Empty(w.Sent("special_reward"));

@@ -78,7 +78,7 @@ public class PassMailCheckInTests
         Assert.Contains(UnityEngine.Object.FindObjectOfType<SystemMail>().GetComponentsInChildren<Text>(), t => t.text == "Thanks");
 
         MailSystemMgr.Instance.DeleteBtn();
-        UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
+        World.Dialog("btnConfirm");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 1));
         Assert.Contains("\"value\":1", w.Sent("mail_edit").Last());
         // The mail left opens.
@@ -120,7 +120,7 @@ public class PassMailCheckInTests
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<CommonPopupUI>() != null));
         // The second listed option: empty options take no place.
         Assert.Contains("\"questionId\":\"q7\",\"type\":1,\"answerText\":\"\",\"answerList\":[\"2\"]", w.Sent("answer_question")[0]);
-        UnityEngine.Object.FindObjectOfType<CommonPopupUI>().OnClickEnter();
+        World.Dialog("btnEnter");
         Assert.Equal("1", row.saveBean.value);
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<QuestionMail>() == null));
     }

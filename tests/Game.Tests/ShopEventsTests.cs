@@ -90,7 +90,7 @@ public class ShopEventsTests
         int gold = PlayerData.Instance.Gold;
         r.togCash.OnPointerClick(null);
         r.cashUI.GetComponentInChildren<CashCell>().OnClick();
-        Object.FindObjectOfType<CommonPopupUI>().OnClickConfirm();
+        World.Dialog("btnConfirm");
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 1000));
         Assert.Contains("\"value\":1", w.Sent("buy_normal")[0]);
         Assert.Contains("\"11\"", w.Sent("buy_normal")[0]);

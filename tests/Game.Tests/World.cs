@@ -76,6 +76,23 @@ public sealed class World : IDisposable
     /// <summary>A finger on a button or a tab (its listeners run only if it is active and interactable).</summary>
     public static void Press(object s) => ((UnityEngine.EventSystems.IPointerClickHandler)s).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 
+    /// <summary>A finger on the object at that path under c, as the host's press: its button or toggle, or its nearest parent's.</summary>
+    public static void Press(Component c, string path)
+    {
+        Transform t = c.transform.Find(path);
+        Assert.True(t != null && t.gameObject.activeInHierarchy, "nothing shown at " + path);
+        while (t.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length == 0) t = t.parent;
+        foreach (var h in t.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) Press(h);
+    }
+
+    /// <summary>A finger on the shared dialog's button: "btnEnter" (OK), "btnConfirm" or "btnCancel".</summary>
+    public static void Dialog(string button)
+    {
+        var ui = UnityEngine.Object.FindObjectOfType<CommonPopupUI>();
+        Assert.NotNull(ui);
+        Press(typeof(CommonPopupUI).GetField(button).GetValue(ui));
+    }
+
     public void Answer(string action, string backJson) => File.WriteAllText(Path.Combine(Data, action + ".json"), backJson);
 
     /// <summary>Fields the server adds to the envelope beside back (mail, flower, honor, pieces...).</summary>
