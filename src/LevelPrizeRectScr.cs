@@ -76,7 +76,7 @@ public class LevelPrizeRectScr : MonoBehaviour
         MainUI.Instance.PassUpgrade = data.showView;
         if (data.state < 0)
         {
-            CommonPopupMgr.Instance.ShowPopup(13070, 13073, 12001);
+            CommonPopupMgr.Instance.ShowPopup(11273, 13073, 12001);
             return;
         }
         int index = meta.Levels - 2;

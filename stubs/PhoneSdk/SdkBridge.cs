@@ -1,13 +1,14 @@
 // Stand-in for the phone SDK's Java bridge behind ZalreVexAndriodMgr (sign-in, billing, local prices, Facebook); answers through UnitySendMessage to "ZalreVexGo".
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 namespace PhoneSdk
 {
     public class SdkBridge
     {
-        // The Java class that ZalreVexAndriodMgr creates.
-        public const string JavaClass = "com.aldazo.myshoppingmall.ZalreVexMgr";
+        // The Java class that ZalreVexAndriodMgr creates, by its simple name.
+        public const string JavaClass = "ZalreVexMgr";
 
         // The local test account that sign-in answers: "<account id>:<token>", kept by the game as its ticket.
         public const string TestAccount = "local-test-1001:local-test-token";
@@ -51,7 +52,16 @@ namespace PhoneSdk
             else Send("StartNutsPaySucceed", parts[0] + "-" + (parts.Length > 1 ? parts[1] : "") + "-" + order);
         }
 
-        public void QuerySkuLocalPrice(string prizeId) => Send("QuerySkuLocalPriceFail", prizeId);
+        // prizeId is "id-id-...". The store's prices are the setting GAME_STORE_PRICES, "id=price;id=price": the answer is
+        // "price:id-price:id" for the ids it holds; unset, or holding none of them, the query fails.
+        public void QuerySkuLocalPrice(string prizeId)
+        {
+            var prices = (System.Environment.GetEnvironmentVariable("GAME_STORE_PRICES") ?? "").Split(';')
+                .Select(p => p.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0].Trim(), p => p[1].Trim());
+            string held = string.Join("-", prizeId.Split('-').Where(prices.ContainsKey).Select(id => prices[id] + ":" + id));
+            if (held.Length == 0) Send("QuerySkuLocalPriceFail", prizeId);
+            else Send("QuerySkuLocalPriceSucceed", held);
+        }
 
         // Sharing and linking Facebook succeed (the game reads no detail of the answer); inviting fails.
         public void FacebookShare(string empty) => Send("FacebookShareSucceed", "shared");

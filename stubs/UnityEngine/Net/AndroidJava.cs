@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, object> s_StandIns = new Dictionary<string, object>();
 
-        // Stand-in only: target's public methods, fields and properties answer for the Java class of that name.
+        // Stand-in only: target's public methods, fields and properties answer for the Java class of that name (full, or the part after the last dot).
         public static void RegisterStandIn(string javaClassName, object target)
         {
             lock (s_StandIns) s_StandIns[javaClassName] = target;
@@ -22,7 +22,8 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args)
         {
             m_ClassName = className;
-            lock (s_StandIns) s_StandIns.TryGetValue(className, out m_Target);
+            lock (s_StandIns)
+                if (!s_StandIns.TryGetValue(className, out m_Target)) s_StandIns.TryGetValue(className.Substring(className.LastIndexOf('.') + 1), out m_Target);
         }
 
         // Wraps an object that a stand-in handed back.
