@@ -54,6 +54,29 @@ public class MainDailyEventsTests
     }
 
     [Fact]
+    public void Main_screen_currency_buttons_open_their_screens()
+    {
+        using var w = new World();
+        w.Main(Daily(w));
+        var first = Object.FindObjectOfType<FirstUIMgr>();
+        // Stars: what they are; hearts and coins: the shop on their tab; check-in: the month's calendar.
+        Press(first, "txtStarCount");
+        Assert.Equal(TextContentMeta.GetText(13099), Object.FindObjectOfType<CommonPopupUI>().txtInfo.text);
+        Dialog("btnEnter");
+        Press(first, "txtHeart2Count");
+        Assert.True(Object.FindObjectOfType<RechargeMgr>().transform.Find("Tabs/Power").GetComponent<Toggle>().isOn);
+        Press(first, "txtGoldCount");
+        Assert.True(Object.FindObjectOfType<RechargeMgr>().transform.Find("Tabs/Cash").GetComponent<Toggle>().isOn);
+        Press(first, "OpenCheckin");
+        Assert.NotNull(Object.FindObjectOfType<CheckInList>());
+        // Medals: confirmed, the player's designs by level.
+        Press(first, "txtMedalCount");
+        Dialog("btnConfirm");
+        Assert.True(w.Until(() => Object.FindObjectOfType<GameLevelMgr>() != null));
+        Assert.StartsWith("{\"value\":1,\"msg\":\"1001:", w.Sent("info_feed").Last());
+    }
+
+    [Fact]
     public void Main_screen_red_dots_follow_the_answer_envelope()
     {
         using var w = new World();
@@ -63,7 +86,7 @@ public class MainDailyEventsTests
         Assert.NotEqual("2", first.txtMailCount.text);
 
         // Any answer carries the red-dot state: here the mailbox's list.
-        first.OpenMail();
+        Press(first, "LeftPanel/BtnMail/Button");
         Assert.True(w.Until(() => first.txtMailCount.text == "2"));
         Assert.True(first.imgMailRed.gameObject.activeSelf);
         Assert.True(first.flowerRed.activeSelf);
@@ -71,7 +94,7 @@ public class MainDailyEventsTests
 
         // The next answer says all is read: the dots go out.
         w.Envelope("mail_list", "{\"mail\":0,\"flower\":0,\"honor\":\"000\"}");
-        first.OpenMail();
+        Press(first, "LeftPanel/BtnMail/Button");
         Assert.True(w.Until(() => first.txtMailCount.text == "0"));
         Assert.False(first.imgMailRed.gameObject.activeSelf || first.flowerRed.activeSelf || first.collectionRed.activeSelf);
     }
@@ -151,8 +174,10 @@ public class MainDailyEventsTests
         w.Answer("system_post", "{\"posts\":[" +
             $"{{\"postId\":1,\"start\":{now - 7200000},\"title\":\"Sale\",\"text\":\"Half price\"}}," +
             $"{{\"postId\":2,\"start\":{now - 3600000},\"title\":\"Event\",\"text\":\"New rooms\"}}]}}");
+        // The sign-in answer's envelope named a post: the board's button shows.
+        PlayerData.Instance.noticeTempTime = now;
         w.Main(Daily(w));
-        Object.FindObjectOfType<FirstUIMgr>().OpenNotice();
+        Press(Object.FindObjectOfType<FirstUIMgr>(), "LeftPanel/BtnNotice/Button");
         var notice = Object.FindObjectOfType<NoticeMgr>();
         Assert.True(w.Until(() => notice.GetComponentsInChildren<NoticRect>().Length == 2));
         Assert.StartsWith("{\"value\":1,\"msg\":\"0\"", w.Sent("system_post").Last());
@@ -160,10 +185,12 @@ public class MainDailyEventsTests
         // The first post opens by itself; the second is unread.
         Assert.True(slots[1].redPointOn);
         Assert.True(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
-        slots[1].ButtonFunc();
+        Press(notice, "Post1");
         Assert.False(slots[1].redPointOn);
         Assert.False(MainUI.Instance.firstUIMgr.noticeRed.gameObject.activeSelf);
         Assert.Equal("New rooms", notice.transform.Find("content").GetComponent<Text>().text);
+        Press(notice, "CloseButtonFunc");
+        Assert.True(w.Until(() => Object.FindObjectOfType<NoticeMgr>() == null));
     }
 
     [Fact]
@@ -221,7 +248,7 @@ public class MainDailyEventsTests
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.StartsWith("{\"value\":7,\"msg\":\"ord-1\"", w.Sent("recharge_reward").Single());
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":803") && m.Contains("ord-1"))));
-        Object.FindObjectOfType<AwardsPopupMgr>().OnClickHide();
+        Press(Object.FindObjectOfType<AwardsPopupMgr>(), "btnRt");
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":804"))));
         Assert.Single(w.Sent("recharge_reward"));
     }

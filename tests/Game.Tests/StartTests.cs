@@ -24,12 +24,12 @@ public class StartTests
         Assert.True(w.Until(() => Object.FindObjectOfType<UserAgreementMgr>() != null, 3000));
         Assert.True(File.Exists(Path.Combine(w.Persistent, "AssetsPack", "RimBack", "Room1_001.jpg")));
         Assert.Single(w.Sent("check_update"));
-        Object.FindObjectOfType<UserAgreementMgr>().OnClickAgree();
+        World.Press(Object.FindObjectOfType<UserAgreementMgr>(), "OnClickAgree");
         Assert.Equal(1, PlayerPrefs.GetInt("UserAgreement"));
 
         // The start-up notice shows; closing it signs in through the SDK and sends the login.
         Assert.True(w.Until(() => Object.FindObjectOfType<NoticeMgr>() != null));
-        Object.FindObjectOfType<NoticeMgr>().CloseButtonFunc();
+        World.Press(Object.FindObjectOfType<NoticeMgr>(), "CloseButtonFunc");
         Assert.True(w.Until(() => Object.FindObjectOfType<FirstUIMgr>() != null, 3000));
         Assert.Contains("local-test-1001", w.Sent("login")[0]);
 
@@ -40,24 +40,27 @@ public class StartTests
     }
 
     [Fact]
-    public void Debug_tool_keeps_the_server_and_encryption_it_was_set_to()
+    public void Debug_panel_signs_in_by_id_on_the_server_it_was_set_to()
     {
         using var w = new World();
+        w.SampleStart();
+        // A test build (the debugMall pref) that has shown the agreement: the panel opens after the start-up notice.
+        PlayerPrefs.SetString("debugMall", "1");
+        PlayerPrefs.SetInt("UserAgreement", 1);
         Scenes.RegisterAll();
         SceneManager.LoadScene("Login");
-        w.Frames(2);
-        // The debug panel: test server 3, encryption on.
+        Assert.True(w.Until(() => Object.FindObjectOfType<NoticeMgr>() != null));
+        World.Press(Object.FindObjectOfType<NoticeMgr>(), "CloseButtonFunc");
         var tool = Object.FindObjectOfType<DebugTool>();
-        tool.openDebug();
-        tool.servers[3].OnPointerClick(null);
-        tool.encry.OnPointerClick(null);
+        Assert.True(w.Until(() => tool.debugPanel.activeSelf));
+        // Test server 3, encryption on, user 2002.
+        World.Press(tool, "DebugPanel/Server3");
+        World.Press(tool, "DebugPanel/Encry");
+        tool.input.text = "2002";
+        World.Press(tool, "DebugPanel/submitID");
+        Assert.True(w.Until(() => w.Sent("login").Count > 0));
+        Assert.Contains("\"otherId\":\"2002\"", w.Sent("login")[0]);
         Assert.Equal("3:1", PlayerPrefs.GetString("DebugInfo"));
-
-        // The next launch shows them as saved.
-        SceneManager.LoadScene("Login");
-        w.Frames(2);
-        tool = Object.FindObjectOfType<DebugTool>();
-        Assert.Equal("3:1", PlayerPrefs.GetString("DebugInfo"));
-        Assert.True(tool.servers[3].isOn && tool.encry.isOn);
+        Assert.False(tool.servers[0].isOn);
     }
 }
