@@ -20,7 +20,7 @@ public class UserCenterTests
 
     static UserInfoUI OpenMine(World w)
     {
-        Find<FirstUIMgr>().OpenUserCenter();
+        World.Press(Find<FirstUIMgr>(), "RightPanel/UserCenter");
         Assert.True(w.Until(() => w.Sent("info_feed").Count > 0));
         return Find<UserInfoUI>();
     }
@@ -34,7 +34,13 @@ public class UserCenterTests
         Assert.Equal("Tester", TextOf(info, "txtName"));
         Assert.Equal("2", TextOf(info, "txtLv"));
         Assert.Null(Find<OtherUserInfoUI>());
-        Assert.Contains("\"msg\":\"1001:0:0\"", w.Sent("info_feed")[0]);
+        Assert.Contains("\"value\":1,\"msg\":\"1001:0:0\"", w.Sent("info_feed")[0]);
+
+        // The mission works tab asks for list type 3.
+        World.Press(Find<UserCenterMgr>(), "typeGo/mission");
+        Assert.True(w.Until(() => w.Sent("info_feed").Count == 2));
+        Assert.Contains("\"value\":3,", w.Sent("info_feed")[1]);
+        Assert.Equal(2, Find<UserCenterMgr>().type);
     }
 
     [Fact]
@@ -70,10 +76,10 @@ public class UserCenterTests
         using var w = new World();
         Start(w);
         var info = OpenMine(w);
-        info.OnClickName();
+        World.Press(info, "OnClickName");
         var popup = Find<PopupRenameMgr>();
         popup.input.text = "newname";
-        popup.OnClickSure();
+        World.Press(popup, "OnClickSure");
         Assert.True(w.Until(() => PlayerData.Instance.UserName == "newname"));
         Assert.Contains("\"msg\":\"newname\"", w.Sent("edit_face")[0]);
         Assert.Equal("newname", TextOf(info, "txtName"));
@@ -91,7 +97,7 @@ public class UserCenterTests
         try
         {
             var info = OpenMine(w);
-            info.OnClickPhoto();
+            World.Press(info, "OnClickPhoto");
             Assert.True(w.Until(() => PlayerData.Instance.UserPhoto == "1001_1"));
             Assert.Contains("\"value\":1,\"msg\":\"1001_1\"", w.Sent("edit_face")[0]);
             Assert.Equal(64, info.rimPhoto.texture.width);
@@ -124,9 +130,40 @@ public class UserCenterTests
         using var w = new World();
         Start(w);
         w.Answer("info_ids", "{\"index\":0,\"accounts\":[{\"userId\":3003,\"name\":\"bob\",\"works\":1},{\"userId\":3004,\"name\":\"cid\",\"works\":2}]}");
-        OpenMine(w).OnClickFollowCount();
+        World.Press(OpenMine(w), "OnClickFollowCount");
         Assert.True(w.Until(() => Object.FindObjectsOfType<FollowerCell>().Count(c => c.txtName.text == "bob" || c.txtName.text == "cid") == 2));
         Assert.Contains("\"value\":3,\"msg\":\"1001:0\"", w.Sent("info_ids")[0]);
+
+        var bob = Object.FindObjectsOfType<FollowerCell>().Single(c => c.txtName.text == "bob");
+        World.Press(bob, "followGo");
+        Assert.True(w.Until(() => PlayerData.Instance.IsFriend(3003)));
+        Assert.Contains("\"value\":0,\"msg\":\"3003\"", w.Sent("friend_edit")[0]);
+        Assert.True(bob.followedGo.activeSelf);
+    }
+
+    [Fact]
+    public void Another_players_centre_opens_from_the_friends_list_follows_then_unfollows()
+    {
+        using var w = new World();
+        Start(w);
+        w.Answer("info_ids", "{\"ids\":[],\"accounts\":[{\"userId\":2002,\"fbId\":\"0\",\"name\":\"anna\",\"head\":\"0\",\"exp\":120,\"fans\":4}]}");
+        World.Press(Find<FirstUIMgr>(), "RightPanel/Friends");
+        Assert.True(w.Until(() => Find<PersonLabel>() != null));
+        World.Press(Find<PersonLabel>(), "ToCenter");
+        Assert.True(w.Until(() => Find<OtherUserInfoUI>() != null));
+        var other = Find<OtherUserInfoUI>();
+        Assert.Equal("anna", TextOf(other, "txtName"));
+        Assert.True(w.Until(() => w.Sent("info_feed").Any(s => s.Contains("\"msg\":\"2002:0:0\""))));
+
+        World.Press(other, "followGo");
+        Assert.True(w.Until(() => PlayerData.Instance.IsFriend(2002)));
+        Assert.StartsWith("5 ", TextOf(other, "txtFollower"));
+        World.Press(other, "followedGo");
+        World.Dialog("btnConfirm");
+        Assert.True(w.Until(() => !PlayerData.Instance.IsFriend(2002)));
+        Assert.Contains("\"value\":1,\"msg\":\"2002\"", w.Sent("friend_edit")[1]);
+        Assert.StartsWith("4 ", TextOf(other, "txtFollower"));
+        Assert.True(other.followGo.activeSelf);
     }
 
     [Fact]
@@ -136,13 +173,13 @@ public class UserCenterTests
         Start(w);
         w.Answer("other_reward", "{\"state\":1,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
-        OpenMine(w).OnClickExp();
+        World.Press(OpenMine(w), "OnClickExp");
         Assert.True(w.Until(() => Object.FindObjectsOfType<LevelPrizeRectScr>().Any(r => TextOf(r, "txtLv") == "3")));
         var rows = Object.FindObjectsOfType<LevelPrizeRectScr>().Where(r => TextOf(r, "txtLv") != "").ToDictionary(r => TextOf(r, "txtLv"));
         Assert.True(rows["3"].transform.Find("lockGo").gameObject.activeSelf);
         Assert.True(rows["2"].transform.Find("getGo").gameObject.activeSelf);
 
-        rows["2"].OnClickGet();
+        World.Press(rows["2"], "getGo");
         Assert.True(w.Until(() => PlayerData.Instance.levelPrizePro[0] == '1'));
         Assert.Contains("\"value\":4,\"msg\":\"2\"", w.Sent("other_reward")[0]);
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
