@@ -47,17 +47,17 @@ public class UserCenterTests
         string anna = "{\"userId\":2002,\"name\":\"anna\",\"head\":\"0\",\"exp\":120,\"works\":3,\"fans\":4}";
         w.Answer("info_feed", $"{{\"index\":1,\"feeds\":[{{\"worksId\":501,\"like\":1,\"liked\":0,\"info\":\"501:2002:{now - 60000}:20001:10:{System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("room"))}:1:80\"}}],\"recs\":[],\"accounts\":[{anna}]}}");
         w.Answer("info_ids", $"{{\"index\":0,\"accounts\":[{anna}]}}");
-        Find<FirstUIMgr>().OpenNews();
+        World.Press(Find<FirstUIMgr>(), "RightPanel/News");
         Assert.True(w.Until(() => Find<NewsCell>() != null));
-        Find<NewsCell>().OnClickLikeCount();
+        World.Press(Find<NewsCell>(), "infoPanel/like");
         Assert.True(w.Until(() => Find<LikeCell>() != null));
-        Find<LikeCell>().OnClickCenter();
+        World.Press(Find<LikeCell>(), "OnClickCenter");
         Assert.True(w.Until(() => Find<OtherUserInfoUI>() != null));
         var other = Find<OtherUserInfoUI>();
         Assert.Equal("anna", TextOf(other, "txtName"));
         Assert.StartsWith("4 ", TextOf(other, "txtFollower"));
 
-        other.OnClickFollow();
+        World.Press(other, "followGo");
         Assert.True(w.Until(() => PlayerData.Instance.IsFriend(2002)));
         Assert.Contains("\"value\":0,\"msg\":\"2002\"", w.Sent("friend_edit")[0]);
         Assert.StartsWith("5 ", TextOf(other, "txtFollower"));
