@@ -32,7 +32,7 @@ public class MainDailyEventsTests
     static DailyTaskMgr OpenDaily(World w)
     {
         w.Main(Daily(w));
-        Object.FindObjectOfType<FirstUIMgr>().OpenMission();
+        World.Press(Object.FindObjectOfType<FirstUIMgr>(), "LeftPanel/BtnMission/Button");
         w.Frames(2);
         return Object.FindObjectOfType<DailyTaskMgr>();
     }
@@ -84,7 +84,7 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":20,\"reward\":{\"diamond\":5,\"gold\":100,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         var cell = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.getGo.activeSelf);
-        cell.OnClickGet();
+        World.Press(cell, "getGo");
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
         Assert.Equal("2,600", MainUI.Instance.firstUIMgr.txtGoldCount.text);
         Assert.StartsWith("{\"value\":2,\"msg\":\"1\"", w.Sent("other_reward").Single());
@@ -104,15 +104,19 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":20,\"reward\":{\"gold\":100,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         Assert.True(daily.getAllGo.activeSelf);
-        daily.OnClickGetAll();
+        World.Press(daily, "getAllGo");
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 100));
         Assert.StartsWith("{\"value\":2,\"msg\":\"-1\"", w.Sent("other_reward")[0]);
         // Task 1 and the 20 chest are claimed; 40 activity now, the 100 chest is still out of reach.
         Assert.True(PlayerData.Instance.GetTaskFinish(1));
         Assert.True(PlayerData.Instance.GetActivityFinish(1));
         Assert.Equal(40, PlayerData.Instance.GetActivityNum());
-        Assert.True(daily.getNullGo.activeSelf);
         Assert.Equal(0, PlayerData.Instance.TaskCount);
+        // Nothing left: its button says why; then the screen closes.
+        World.Press(daily, "getNullGo");
+        World.Dialog("btnEnter");
+        World.Press(daily, "OnClickClose");
+        Assert.True(w.Until(() => daily == null));
     }
 
     [Fact]
@@ -123,7 +127,7 @@ public class MainDailyEventsTests
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         var chest = Object.FindObjectsOfType<DailyActivityCell>().Single(c => c.IsGet);
-        chest.OnClick();
+        World.Press(chest, "OnClick");
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 5));
         Assert.StartsWith("{\"value\":3,\"msg\":\"1\"", w.Sent("other_reward").Single());
         Assert.False(chest.redGo.activeSelf);
@@ -137,7 +141,7 @@ public class MainDailyEventsTests
         var daily = OpenDaily(w);
         var vote = Object.FindObjectsOfType<DailyTaskCell>().Single(c => c.gotoGo.activeSelf);
         Assert.Equal("(0/5)", vote.txtProgress.text);
-        vote.OnClickGoto();
+        World.Press(vote, "gotoGo");
         w.Frames(30);
         Assert.True(daily == null || !daily.gameObject.activeInHierarchy);
         Assert.NotNull(Object.FindObjectOfType<VoteMgr>());
@@ -170,16 +174,22 @@ public class MainDailyEventsTests
     public void Help_opens_the_faq_on_its_topic()
     {
         using var w = new World();
-        // Two topics, the second with two questions.
-        Meta(w, "TextFaq.txt", "a\t10600\t0\tShop\tAbout the shop\t1\na\t10701\t0\tTasks\tAbout tasks\t2\n"
+        // Two topics with their questions.
+        Meta(w, "TextFaq.txt", "a\t10600\t0\tShop\tAbout the shop\t1\na\t10701\t0\tTasks\tAbout tasks\t2\na\t20003\t10600\tPrices\tIn coins\t1\n"
             + "a\t20001\t10701\tDaily\tDo them daily\\nfor chests\t1\na\t20002\t10701\tChests\tOpen at 20\t2\n");
         var daily = OpenDaily(w);
-        daily.OnClickHelp();
+        World.Press(daily, "OnClickHelp");
         var faq = Object.FindObjectOfType<FaqPopupMgr>();
         Assert.NotNull(faq);
         Assert.Equal("Daily", faq.txtTitle.text);
         Assert.Equal("Do them daily\nfor chests", faq.txtInfo.text);
-        faq.OnClickBack();
+        // The topic's second question, then the other topic (its first question).
+        var topics = faq.GetComponentsInChildren<FaqBigTitleCell>();
+        World.Press(topics[1].GetComponentsInChildren<FaqTitleCell>()[1].toggle);
+        Assert.Equal("Open at 20", faq.txtInfo.text);
+        World.Press(topics[0].toggle);
+        Assert.Equal("Prices", faq.txtTitle.text);
+        World.Press(faq, "OnClickBack");
         Assert.False(faq.gameObject.activeSelf);
     }
 

@@ -55,54 +55,66 @@ public class PassMailCheckInTests
         Assert.Empty(w.Sent("pass_reward"));
     }
 
-    [Fact]
-    public void Mailbox_lists_mails_claims_a_system_mail_and_deletes_read_ones()
-    {
-        using var w = new World();
-        long sent = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000;
-        w.Answer("mail_list", "{\"mails\":[" +
-            $"{{\"mailId\":11,\"time\":{sent},\"type\":0,\"state\":1,\"reward\":\"{{\\\"gold\\\":50,\\\"stocks\\\":[]}}\",\"title\":\"Gift\",\"value\":\"0\",\"path\":\"0\",\"text\":\"Thanks\"}}," +
-            $"{{\"mailId\":12,\"time\":{sent},\"type\":0,\"state\":1,\"reward\":\"0\",\"title\":\"News\",\"value\":\"0\",\"path\":\"0\",\"text\":\"0\"}}]}}");
-        w.Answer("mail_edit", "{\"state\":9527,\"reward\":{\"gold\":50,\"stocks\":[]}}");
-        w.Main(World.Login());
-        int gold = PlayerData.Instance.Gold;
-        UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenMail();
-        Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 2));
-        var first = UnityEngine.Object.FindObjectsOfType<MailButtonScr>().First(b => b.saveBean.mailId == 11);
-        Assert.Equal("Gift", TextOf(first, "txtTitle"));
-
-        first.OnClick();
-        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 50));
-        Assert.Contains("\"msg\":\"11\"", w.Sent("mail_edit")[0]);
-        Assert.Equal(0, first.saveBean.state);
-        Assert.Contains(UnityEngine.Object.FindObjectOfType<SystemMail>().GetComponentsInChildren<Text>(), t => t.text == "Thanks");
-
-        MailSystemMgr.Instance.DeleteBtn();
-        World.Dialog("btnConfirm");
-        Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == 1));
-        Assert.Contains("\"value\":1", w.Sent("mail_edit").Last());
-        // The mail left opens.
-        UnityEngine.Object.FindObjectOfType<MailButtonScr>().OnClick();
-        Assert.True(w.Until(() => w.Sent("mail_edit").Last().Contains("\"msg\":\"12\"")));
-    }
-
-    // A mail of the mailbox, an hour old and unread; text is the mail's text (JSON of its own for a questionnaire).
-    static string Mail(int id, int type, string title, string value, string text) =>
-        $"{{\"mailId\":{id},\"time\":{DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000},\"type\":{type},\"state\":1,\"reward\":\"0\"," +
+    // A mail of the mailbox, an hour old (state 1: unread); text is the mail's text (JSON of its own for a questionnaire).
+    static string Mail(int id, int type, string title, string value, string text, int state = 1, string reward = "0") =>
+        $"{{\"mailId\":{id},\"time\":{DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000},\"type\":{type},\"state\":{state},\"reward\":{System.Text.Json.JsonSerializer.Serialize(reward)}," +
         $"\"title\":\"{title}\",\"value\":\"{value}\",\"path\":\"0\",\"text\":{System.Text.Json.JsonSerializer.Serialize(text)}}}";
 
     static string Player(long id, string name) => $"{{\"userId\":{id},\"name\":\"{name}\",\"head\":\"0\",\"exp\":120,\"value\":240}}";
 
-    // The main screen, then the mailbox holding this one mail: its row, as the player clicks it.
+    // The main screen, then its mail button: the mailbox listing these mails.
+    static MailSystemMgr OpenMailbox(World w, params string[] mails)
+    {
+        w.Answer("mail_list", "{\"mails\":[" + string.Join(",", mails) + "]}");
+        if (MainUI.Instance == null) w.Main(World.Login());
+        World.Press(UnityEngine.Object.FindObjectOfType<FirstUIMgr>(), "LeftPanel/BtnMail/Button");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Length == mails.Length));
+        return MailSystemMgr.Instance;
+    }
+
+    // The mailbox holding this one mail: its row, pressed.
     static MailButtonScr OpenMail(World w, string mail)
     {
-        w.Answer("mail_list", "{\"mails\":[" + mail + "]}");
-        if (MainUI.Instance == null) w.Main(World.Login());
-        UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenMail();
-        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<MailButtonScr>() != null));
+        OpenMailbox(w, mail);
         var row = UnityEngine.Object.FindObjectOfType<MailButtonScr>();
-        row.OnClick();
+        World.Press(row, "Button");
         return row;
+    }
+
+    [Fact]
+    public void Mailbox_deletes_read_mails_once_confirmed_and_closes()
+    {
+        using var w = new World();
+        var box = OpenMailbox(w, Mail(11, 0, "Old", "0", "Read", state: 0), Mail(12, 0, "New", "0", "Unread"));
+        World.Press(box, "CloseBtn/DeleteBtn");
+        World.Dialog("btnConfirm");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<MailButtonScr>().Select(r => r.saveBean.mailId).SequenceEqual(new[] { 12 })));
+        Assert.Contains("\"value\":1,\"msg\":\"0\"", w.Sent("mail_edit").Single());
+        World.Press(box, "CloseButton");
+        Assert.True(w.Until(() => MailSystemMgr.Instance == null));
+    }
+
+    [Fact]
+    public void System_mail_claims_its_reward_and_shows_its_furniture()
+    {
+        using var w = new World();
+        const string reward = "{\"gold\":50,\"stocks\":[{\"id\":1001,\"count\":2}]}";
+        w.Answer("mail_edit", "{\"state\":9527,\"reward\":" + reward + "}");
+        w.Main(World.Login());
+        int gold = PlayerData.Instance.Gold;
+        var row = OpenMail(w, Mail(11, 0, "Gift", "0", "Thanks", reward: reward));
+        Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 50));
+        Assert.Contains("\"msg\":\"11\"", w.Sent("mail_edit").Single());
+        Assert.Equal(0, row.saveBean.state);
+        var mail = UnityEngine.Object.FindObjectOfType<SystemMail>();
+        Assert.Contains(mail.GetComponentsInChildren<Text>(), t => t.text == "Thanks");
+        // The furniture's cell, pressed, opens its purchase popup.
+        var furniture = mail.GetComponentInChildren<MailModelItem>();
+        Assert.Equal("Sofa", TextOf(furniture, "m_text"));
+        World.Press(furniture, "Btn");
+        Assert.Equal("Sofa", TextOf(UnityEngine.Object.FindObjectOfType<BuyItemPanelMgr>(), "nameText"));
+        World.Press(mail, "CloseBtn");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<SystemMail>() == null));
     }
 
     [Fact]
@@ -115,8 +127,8 @@ public class PassMailCheckInTests
         var mail = UnityEngine.Object.FindObjectOfType<QuestionMail>();
         var options = mail.GetComponentsInChildren<QuestionItem>();
         Assert.Equal(new[] { "Bedroom", "Kitchen" }, options.Select(o => o.Option));
-        options[1].GetComponentInChildren<Toggle>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-        mail.OnCheckSend();
+        World.Press(options[1].GetComponentInChildren<Toggle>());
+        World.Press(mail, "sendGo");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<CommonPopupUI>() != null));
         // The second listed option: empty options take no place.
         Assert.Contains("\"questionId\":\"q7\",\"type\":1,\"answerText\":\"\",\"answerList\":[\"2\"]", w.Sent("answer_question")[0]);
@@ -139,16 +151,16 @@ public class PassMailCheckInTests
         {
             OpenMail(w, Mail(22, 7, "Your report", "77", "We looked into it"));
             var mail = UnityEngine.Object.FindObjectOfType<TrackingMail>();
-            mail.OnClickInfo();
+            World.Press(mail, "inpReportGo");
             Assert.True(PhoneSdk.UnityPlayer.currentActivity.Type("It happened again"));
             var first = mail.transform.Find("photosGo/photo0").GetComponent<SubmitPhotoItem>();
             Assert.False(mail.transform.Find("photosGo/photo1").gameObject.activeSelf);
             w.Frames(10); // a slot takes no tap in the game's first ten frames
-            first.OnClickAddPhoto();
+            World.Press(first, "addPhotoGo");
             // A filled slot shows the next one.
             Assert.True(w.Until(() => mail.transform.Find("photosGo/photo1").gameObject.activeSelf));
             string name = first.PhotoName;
-            mail.OnClickSubmit();
+            World.Press(mail, "sumbitBtnGo");
             Assert.True(w.Until(() => w.Sent("trace_send").Count == 1));
             Assert.Contains($"\"reportId\":77,\"reportBean\":{{\"type\":0,\"device\":\"{SystemInfo.deviceModel}\",\"name\":\"Tester\",\"info\":\"It happened again\",\"imagefiles\":[\"{name}\"]}}", w.Sent("trace_send")[0]);
             Assert.Contains($"filename=\"{name}.jpg\"", File.ReadAllText(Path.Combine(w.Data, "requests.log")));
@@ -186,20 +198,26 @@ public class PassMailCheckInTests
         Assert.Equal("3.50", TextOf(row, "txtScore"));
 
         int gold = PlayerData.Instance.Gold;
-        score.BuyBtn();
-        Assert.True(w.Until(() => score.transform.Find("game_BtnChange").gameObject.activeSelf));
+        World.Press(score, "furniture_three/game_Btn");
+        Assert.True(w.Until(() => score.transform.Find("furniture_three/game_BtnChange").gameObject.activeSelf));
         Assert.Contains("\"value\":4,\"ids\":[\"23\"]", w.Sent("buy_normal")[0]);
         Assert.Equal(gold - 160, PlayerData.Instance.Gold);
 
-        score.OnClickLike(0);
+        World.Press(score, "TOPDesignsPrefab/design0/like");
         Assert.True(w.Until(() => DataCache.Instance.GetWorks(901).liked == 1));
         Assert.Contains("\"worksId\":901,\"replyId\":0,\"authorId\":2002,\"subId\":0,\"subAuthorId\":0,\"type\":7", w.Sent("reply_edit")[0]);
 
-        // The top design's picture opens it with its furniture.
-        score.transform.Find("TOPDesignsPrefab/design0").GetComponent<Button>().onClick.Invoke();
+        // The top design's picture opens it with its furniture; it is shared.
+        World.Press(score, "TOPDesignsPrefab/design0");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<ModelXiangqing>() != null));
         Assert.Contains("\"msg\":\"901\"", w.Sent("info_stocks")[0]);
-        Assert.Equal("anna", TextOf(UnityEngine.Object.FindObjectOfType<MailDesign>(), "text_name"));
+        var design = UnityEngine.Object.FindObjectOfType<MailDesign>();
+        Assert.Equal("anna", TextOf(design, "text_name"));
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        w.Frames(1); // its Start gives it the name the SDK answers to
+        World.Press(design, "Share");
+        Assert.True(w.Until(() => w.Sent("reply_edit").Count == 2));
+        Assert.Contains("\"worksId\":901,\"replyId\":0,\"authorId\":2002,\"subId\":0,\"subAuthorId\":0,\"type\":4", w.Sent("reply_edit")[1]);
     }
 
     [Fact]
@@ -213,9 +231,16 @@ public class PassMailCheckInTests
         Assert.True(w.Until(() => MailListScr.isPopup == 0));
         var score = UnityEngine.Object.FindObjectOfType<MailScoreFull>();
         Assert.Equal("3.50", TextOf(score, "starsum"));
-        score.transform.Find("TOPDesignsPrefab/design0").GetComponent<Button>().onClick.Invoke();
+        World.Press(score, "TOPDesignsPrefab/design0");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<ModelXiangqing>() != null));
-        Assert.Equal("anna", TextOf(UnityEngine.Object.FindObjectOfType<MailDesignFull>(), "text_name"));
+        var design = UnityEngine.Object.FindObjectOfType<MailDesignFull>();
+        Assert.Equal("anna", TextOf(design, "text_name"));
+        World.Press(design, "CloseBtn");
+        // The prize (furniture 1001) shows its details; the score screen closes.
+        World.Press(score, "furniture_three/SeeBtn");
+        Assert.Equal("Sofa", TextOf(UnityEngine.Object.FindObjectOfType<BuyItemPanelMgr>(), "nameText"));
+        World.Press(score, "BackBtn");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<MailScoreFull>() == null && UnityEngine.Object.FindObjectOfType<MailDesignFull>() == null));
     }
 
     [Fact]
@@ -235,10 +260,12 @@ public class PassMailCheckInTests
         Assert.Equal(new[] { "anna", "bob", "cid" }, places.Select(p => TextOf(p, "nameText")));
         Assert.Equal(gold + 50, PlayerData.Instance.Gold);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<AwardsPopupMgr>());
+        World.Press(UnityEngine.Object.FindObjectOfType<MailOfWeekly>(), "closeBtn");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<MailOfWeekly>() == null));
     }
 
     [Fact]
-    public void Checkin_claims_today()
+    public void Checkin_shows_itself_claims_today_and_closes()
     {
         using var w = new World();
         string rows = string.Concat(Enumerable.Range(1, 31).Select(d => $"a\t{d}\t10\t0\n"));
@@ -249,12 +276,14 @@ public class PassMailCheckInTests
         w.Main(World.Login());
         int diamond = PlayerData.Instance.Diamond;
 
-        UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OpenCheckin();
+        // Today unclaimed: the main screen shows the check-in by itself.
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectsOfType<CheckInRect>().Length > 27));
         int today = NetWork.Instance.SystemTime.Day;
-        UnityEngine.Object.FindObjectsOfType<CheckInRect>().First(r => TextOf(r, "txtDay") == today.ToString()).OnClickGet();
+        World.Press(UnityEngine.Object.FindObjectsOfType<CheckInRect>().First(r => TextOf(r, "txtDay") == today.ToString()), "getGo");
         Assert.True(w.Until(() => PlayerData.Instance.GetCheckInGet(today)));
         Assert.Equal(diamond + 10, PlayerData.Instance.Diamond);
         Assert.Contains($"\"value\":1,\"msg\":\"{today}\"", w.Sent("other_reward")[0]);
+        World.Press(CheckInList.Instance, "CloseButtong");
+        Assert.True(w.Until(() => CheckInList.Instance == null));
     }
 }
