@@ -218,6 +218,9 @@ public class PassMailCheckInTests
         World.Press(design, "Share");
         Assert.True(w.Until(() => w.Sent("reply_edit").Count == 2));
         Assert.Contains("\"worksId\":901,\"replyId\":0,\"authorId\":2002,\"subId\":0,\"subAuthorId\":0,\"type\":4", w.Sent("reply_edit")[1]);
+        // Its furniture opens the purchase popup.
+        World.Press(design.GetComponentInChildren<ModelXiangqing>(), "OnClickInfo");
+        Assert.Equal("Sofa", TextOf(UnityEngine.Object.FindObjectOfType<BuyItemPanelMgr>(), "nameText"));
     }
 
     [Fact]
