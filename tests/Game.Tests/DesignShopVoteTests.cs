@@ -45,7 +45,7 @@ public class DesignShopVoteTests
         r.togPower.OnPointerClick(null);
         var cell = r.powerUI.GetComponentInChildren<PowerCell>();
         Assert.Equal(20.ToString("N0"), cell.txtValue1.text);
-        cell.OnClick();
+        World.Press(cell, "OnClick");
         World.Dialog("btnConfirm");
         Assert.True(w.Until(() => PlayerData.Instance.Heart == power + 5));
         Assert.Equal(diamond - 20, PlayerData.Instance.Diamond);
@@ -121,13 +121,15 @@ public class DesignShopVoteTests
         Assert.Equal(300, ShopUILoopPlus<System.Collections.Generic.List<FurnitureMeta>>.topImgShowPos - (int)Object.FindObjectOfType<NewArrivalsView>().transform.Find("t").position.y);
         w.Answer("buy_normal", "{\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
-        item.ButtonFunc();
-        // The popup's buy panel (the shop panel holds one more of its own).
-        var buy = Object.FindObjectsOfType<BuyItemPanelMgr>().Single(b => b.GetComponentInParent<ShopPanelMgr>() == null);
-        buy.BuyButton();
+        World.Press(item, "ButtonFunc");
+        // The buy popup (the shop's own buy panel stays hidden).
+        var buy = Object.FindObjectOfType<BuyItemPanelMgr>();
+        World.Press(buy, "Buttons/Buy");
         Assert.True(w.Until(() => PlayerData.Instance.GetStock(60101) != null));
         Assert.Equal("{\"value\":0,\"ids\":[\"60101\"]}", w.Sent("buy_normal").Single());
         Assert.Equal(diamond - 30, PlayerData.Instance.Diamond);
+        World.Press(buy, "CloseButton");
+        Assert.True(w.Until(() => Object.FindObjectOfType<BuyItemPanelMgr>() == null));
     }
 
     [Fact]
@@ -140,7 +142,8 @@ public class DesignShopVoteTests
         Today(w, 20001);
         w.Main(World.Login());
         Press("Shop");
-        Object.FindObjectOfType<ShopPanelMgr>().OnClickButton(3);
+        var shop = Object.FindObjectOfType<ShopPanelMgr>();
+        World.Press(shop, "topBtnType");
         var view = Object.FindObjectOfType<TypeView>();
         string[] Names() => view.GetComponentsInChildren<ItemScr>().Select(i => i.GetComponentInChildren<Text>().text).ToArray();
         Assert.True(w.Until(() => view.GetComponentsInChildren<TypeListButtonScr>().Length == 2 && Names().Length > 0));
@@ -148,6 +151,13 @@ public class DesignShopVoteTests
         // The second type's tab.
         view.GetComponentsInChildren<TypeListButtonScr>()[1].transform.Find("button").GetComponent<Button>().OnPointerClick(null);
         Assert.Equal(new[] { "Sofa60201" }, Names());
+        // The filter, the help, then the shop closed.
+        World.Press(view, "searchButton");
+        Assert.NotNull(Object.FindObjectOfType<FiltrateMgr>());
+        World.Press(shop, "OnClickHelp");
+        Assert.NotNull(Object.FindObjectOfType<FaqPopupMgr>());
+        World.Press(shop, "OnClickClose");
+        Assert.True(w.Until(() => Object.FindObjectOfType<ShopPanelMgr>() == null));
     }
 
     [Fact]
@@ -161,11 +171,43 @@ public class DesignShopVoteTests
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60102");
         w.Answer("other_reward", "{\"reward\":{\"stocks\":[{\"id\":60102,\"count\":1}]}}");
-        item.ButtonFunc();
+        World.Press(item, "ButtonFunc");
         Assert.True(w.Until(() => PlayerData.Instance.IsUnlock("60102")));
         Assert.Equal("{\"value\":6,\"msg\":\"60102\",\"missionId\":\"\"}", w.Sent("other_reward").Single());
         Assert.Equal(1, PlayerData.Instance.GetStock(60102).count);
         Assert.Empty(w.Sent("buy_normal"));
+    }
+
+    [Fact]
+    public void Not_enough_hearts_to_send_a_design_offers_diamonds_and_the_daily_tasks()
+    {
+        using var w = new World();
+        Room(w);
+        var login = World.Login();
+        login.user.power = 0;
+        login.user.diamond = 0;
+        login.stocks = new[] { new StockBean { id = 60101, count = 1 } };
+        w.Main(login);
+        // The boot scene's phone SDK object, which the main scene alone does not build.
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        var view = Design(w);
+        Place(w, view, 101, 60101);
+        view.OnFinish();
+        var share = Object.FindObjectOfType<PopupShareMgr>();
+        share.OnClickEnter();
+        // The mission takes a heart: 5 diamonds, and none held.
+        var enough = Object.FindObjectOfType<EnoughPopup>();
+        World.Press(enough, "BuyBtn");
+        var diamonds = Object.FindObjectOfType<EnoughDiamondsPopup>();
+        Assert.Equal("5", diamonds.missTxt.text);
+        World.Press(diamonds, "CloseBtn");
+        World.Press(enough, "CloseBtn");
+        Assert.True(w.Until(() => Object.FindObjectOfType<EnoughDiamondsPopup>() == null && Object.FindObjectOfType<EnoughPopup>() == null));
+        share.OnClickEnter();
+        World.Press(Object.FindObjectOfType<EnoughPopup>(), "dailyBtn");
+        Assert.True(w.Until(() => Object.FindObjectOfType<DailyTaskMgr>() != null));
+        Assert.Contains(w.Sent("send_msg"), m => m.Contains("\"value\":2,") && m.Contains("\"power\""));
+        Assert.Empty(w.Sent("works_send"));
     }
 
     // Mission 20001 asks for one sofa of colour 201 (conditions 601, 201) in room r01-0001, whose two slots take sofas or chairs;

@@ -69,7 +69,7 @@ public class EventsMoreTests
     {
         using var w = new World();
         var featured = OpenFeatured(w);
-        featured.OnClickBuy();
+        World.Press(featured, "rawButton");
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
         Assert.True(Msg(w, "featuredAct", 3));
         Assert.False(featured.transform.Find("shadeGo").gameObject.activeSelf);
@@ -77,6 +77,8 @@ public class EventsMoreTests
         w.Frames(200);
         Assert.Empty(w.Sent("special_reward"));
         Assert.True(FeaturedActControl.Instance.transform.Find("buttonGo").gameObject.activeSelf);
+        World.Press(featured, "OnClickClose");
+        Assert.True(w.Until(() => Object.FindObjectOfType<ActivityFeaturedMgr>() == null));
     }
 
     [Fact]
@@ -87,7 +89,7 @@ public class EventsMoreTests
         w.Answer("special_reward", "{\"state\":9527,\"extra\":\"1005:971\",\"reward\":{\"diamond\":80,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         PhoneSdk.SdkBridge.PayNextAsPaid("ord971");
-        featured.OnClickBuy();
+        World.Press(featured, "rawButton");
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 80, 400));
         Assert.StartsWith("{\"value\":971,\"msg\":\"ord971\"", w.Sent("special_reward").Single());
         Assert.True(w.Until(() => Msg(w, "featuredAct", 4)));
@@ -103,21 +105,27 @@ public class EventsMoreTests
         Meta(w, "ActivitySpecial.txt", Special(701, 1003, "499|t.theme1") + Special(702, 1003, "999|t.theme2"));
         // No event pack runs (the main screen would open it first).
         Meta(w, "Activity.txt", "");
-        Start(w, Player());
-        var first = Object.FindObjectOfType<FirstUIMgr>();
-        Assert.True(first.isThemeOpen);
-        first.OpenActivity();
-        var theme = Object.FindObjectOfType<ActivityThemeMgr>();
-        Assert.True(w.Until(() => Msg(w, "activity", 1)));
+        // The main screen shows the event by itself, with its "don't show again" toggle (guide flag 4:6).
+        var login = Player();
+        login.actViewIsOpen = 1;
+        login.user.guide = login.user.guide.Substring(0, login.user.guide.Length - 1) + "0";
+        Start(w, login);
+        ActivityThemeMgr theme = null;
+        Assert.True(w.Until(() => (theme = Object.FindObjectOfType<ActivityThemeMgr>()) != null && Msg(w, "activity", 4)));
         Assert.Equal("US$9.99", theme.transform.Find("enterText2").GetComponent<Text>().text);
-        theme.OnClickBuy(1);
+        World.Press(theme, "checkLabel/checkTog");
+        Assert.Equal('1', PlayerData.Instance.guideDate4[6]);
+        World.Press(theme, "enterBtnImg2");
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
-        Assert.True(Msg(w, "activity", 3));
+        Assert.True(Msg(w, "activity", 6));
         Assert.Contains(w.Sent("send_error"), m => m.Contains("\"id\":801") && m.Contains(":theme2"));
         Assert.False(theme.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
         w.Frames(200);
         Assert.Empty(w.Sent("special_reward"));
+        // Closed for good: the toggle's flag is reported.
+        World.Press(theme, "CloseBtn");
+        Assert.True(w.Until(() => Msg(w, "activity", 7)));
     }
 
     // A collection piece (FurnitureCareer.txt, the Furniture.txt columns; type 601) and its model bundle on the test server.

@@ -241,14 +241,19 @@ public class MainDailyEventsTests
         var first = Object.FindObjectOfType<FirstUIMgr>();
         // The main screen opens the running event's entrance.
         Assert.True(first.isActivityOpen);
-        first.OpenActivity();
+        World.Press(first, "LeftPanel/BtnActTheme/Button");
         var pack = Object.FindObjectOfType<ActivityMgr>();
         Assert.Equal("$5/5.00", pack.transform.Find("coinNum").GetComponent<Text>().text);
-        pack.OnClickReceive();
+        World.Press(pack, "PanelTwo/ReceiveButton");
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 300));
         Assert.StartsWith("{\"value\":0,\"msg\":\"801\"", w.Sent("total_reward").Single());
         Assert.Equal(1, PlayerData.Instance.GetActivitySum);
         Assert.Equal(0, PlayerData.Instance.GetAccruingCoin);
+        // The next tier ($10) is not reached: its button goes to the diamonds.
+        World.Press(pack, "PanelTwo/PurchaseButton");
+        Assert.True(w.Until(() => Object.FindObjectOfType<RechargeMgr>() != null));
+        World.Press(pack, "OnClickClose");
+        Assert.True(w.Until(() => Object.FindObjectOfType<ActivityMgr>() == null));
     }
 
     [Fact]
@@ -260,10 +265,10 @@ public class MainDailyEventsTests
         login.spes = DateTimeOffset.UtcNow.AddHours(-1).ToUnixTimeMilliseconds() + ":0";
         Sdk();
         w.Main(login);
-        Object.FindObjectOfType<FirstUIMgr>().OpenGift();
+        World.Press(FirstUIMgr.Instance, "LeftPanel/BtnGift/Button");
         var gift = Object.FindObjectOfType<ActivitySpecialMgr>();
         Assert.Equal("US$1.99", gift.transform.Find("enterText").GetComponent<Text>().text);
-        gift.OnClickBuy();
+        World.Press(gift, "OnClickBuy");
         Assert.True(w.Until(() => w.Sent("send_error").Any(m => m.Contains("\"id\":929"))));
         Assert.False(gift.transform.Find("shadeGo").gameObject.activeSelf);
         // The failure notice has no callback of its own: its button still closes it.
@@ -273,6 +278,8 @@ public class MainDailyEventsTests
         w.Frames(200);
         Assert.Empty(w.Sent("special_reward"));
         Assert.Equal(0, PlayerData.Instance.SpecReceiveNum);
+        World.Press(gift, "CloseBtn");
+        Assert.True(w.Until(() => Object.FindObjectOfType<ActivitySpecialMgr>() == null));
     }
 
     [Fact]
@@ -286,10 +293,10 @@ public class MainDailyEventsTests
         w.Main(login);
         w.Answer("special_reward", "{\"state\":9527,\"reward\":{\"diamond\":60,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
-        Object.FindObjectOfType<FirstUIMgr>().OpenLimit();
+        World.Press(FirstUIMgr.Instance, "LeftPanel/BtnLimit/Button");
         var offer = Object.FindObjectOfType<ActivityLimitMgr>();
         PhoneSdk.SdkBridge.PayNextAsPaid("ord951");
-        offer.OnClickBuy();
+        World.Press(offer, "enterBtnImg");
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 60, 400));
         Assert.StartsWith("{\"value\":951,\"msg\":\"ord951\"", w.Sent("special_reward").Single());
         Assert.Equal(1, PlayerData.Instance.LimitReceiveNum);
@@ -307,16 +314,19 @@ public class MainDailyEventsTests
         w.Main(login);
         w.Answer("other_reward", "{\"state\":9527,\"reward\":{\"power\":5,\"stocks\":[]}}");
         int heart = PlayerData.Instance.Heart;
-        Object.FindObjectOfType<FirstUIMgr>().OpenActMission();
+        World.Press(FirstUIMgr.Instance, "LeftPanel/BtnActMission/Button");
         var levels = Object.FindObjectOfType<RoomActivityPopupMgr>().GetComponentsInChildren<RoomActivityItem>();
         Assert.Equal(3, levels.Length);
         Assert.True(w.Until(() => PlayerData.Instance.Heart == heart + 5));
         Assert.StartsWith("{\"value\":8,", w.Sent("other_reward").Single());
         Assert.True(w.Until(() => Object.FindObjectOfType<AwardsPopupMgr>() != null));
         // The first level's details: mission 20101 pays 500 coins, a lamp at four stars.
-        levels[0].OnClickInfo();
+        World.Press(levels[0], "OnClickInfo");
         var info = Object.FindObjectOfType<RoomInfoPopupMgr>();
         Assert.Equal("+500", info.transform.Find("txtGold").GetComponent<Text>().text);
         Assert.Equal("Lamp", info.transform.Find("prize4/name").GetComponent<Text>().text);
+        // The level's play opens its room.
+        World.Press(levels[0], "designBtnGo");
+        Assert.NotNull(Object.FindObjectOfType<ShopViewCore>());
     }
 }

@@ -22,7 +22,7 @@ public class PassMailCheckInTests
         w.Answer("pass_info", "{\"clover\":7,\"point\":150,\"unlock\":false,\"state1\":[1,0,0],\"state2\":[0,0,0]}");
         w.Main(World.Login());
 
-        UnityEngine.Object.FindObjectOfType<FirstUIMgr>().OnClickOpenPass();
+        World.Press(FirstUIMgr.Instance, "LeftPanel/BtnPass/Button");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<PassPanelMgr>() != null));
         return UnityEngine.Object.FindObjectOfType<PassPanelMgr>();
     }
@@ -38,6 +38,8 @@ public class PassMailCheckInTests
         Assert.Equal(new[] { "1", "2", "3" }, cells.Select(c => TextOf(c, "txtLevel")).ToArray());
         Assert.True(cells[0].Find("freeDoneGo").gameObject.activeSelf);
         Assert.True(cells[2].Find("lockGo").gameObject.activeSelf);
+        World.Press(panel, "OnClickClose");
+        Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<PassPanelMgr>() == null));
     }
 
     [Fact]
@@ -48,11 +50,37 @@ public class PassMailCheckInTests
         // The boot scene's phone SDK object, which the main scene alone does not build.
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
         w.Frames(1); // its Start gives it the name the SDK answers to
-        panel.OnClickBuy(true);
+        World.Press(panel, "buyGo/Advanced");
         Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("\"id\":929"))));
         Assert.False(panel.transform.Find("shadeGo").gameObject.activeSelf);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonPopupUI>());
         Assert.Empty(w.Sent("pass_reward"));
+        Assert.Contains(w.Sent("send_error"), s => s.Contains("\"id\":801") && s.EndsWith(":2\",\"level\":2}"));
+    }
+
+    [Fact]
+    public void Pass_upgrade_popup_after_a_reward_goes_to_the_pass()
+    {
+        using var w = new World();
+        // A claim of the room event (501, its first tier reached) whose answer says the pass went from level 2 to 3.
+        Meta(w, "Activity.txt", "");
+        Meta(w, "ActivitySpecial.txt", "a\t501\t1004\t0\t1|3\t1|2\t20200101\t0\t2000000000\tp\t20991231\t0\t0\t"
+            + string.Join("\t", Enumerable.Repeat("0", 16)) + "\tbg\tbtn\n");
+        w.Answer("total_reward", "{\"state\":9527,\"showView\":\"2:3\",\"reward\":{\"diamond\":5,\"stocks\":[]}}");
+        var login = ShopEventsTests.Login();
+        login.rooms = "2:0000";
+        w.Main(login);
+        World.Press(FirstUIMgr.Instance, "LeftPanel/BtnActTheme/Button");
+        World.Press(UnityEngine.Object.FindObjectOfType<ActivityCumulativeMgr>(), "Tier0/get");
+        AwardsPopupMgr awards = null;
+        Assert.True(w.Until(() => (awards = UnityEngine.Object.FindObjectOfType<AwardsPopupMgr>()) != null));
+        awards.OnClickHide();
+        PassUpgradePopup up = null;
+        Assert.True(w.Until(() => (up = UnityEngine.Object.FindObjectOfType<PassUpgradePopup>()) != null));
+        Assert.Equal("3", TextOf(up, "txtLevel"));
+        World.Press(up, "OnClickGo");
+        Assert.True(w.Until(() => w.Sent("send_msg").Any(m => m.Contains("\"value\":2,\"msg\":\"pass\""))));
+        Assert.Single(w.Sent("pass_info"));
     }
 
     [Fact]

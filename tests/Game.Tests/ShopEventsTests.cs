@@ -53,6 +53,10 @@ public class ShopEventsTests
         Assert.True(r.cashGo.activeSelf);
         Assert.False(r.togCard.isOn);
         Assert.Equal("1,000 " + TextContentMeta.GetText(11052), r.cashUI.GetComponentInChildren<CashCell>().txtName.text);
+        World.Press(r, "OnClickHelp");
+        Assert.NotNull(Object.FindObjectOfType<FaqPopupMgr>());
+        World.Press(r, "OnClickClose");
+        Assert.True(w.Until(() => Object.FindObjectOfType<RechargeMgr>() == null));
     }
 
     [Fact]
@@ -60,7 +64,7 @@ public class ShopEventsTests
     {
         using var w = new World();
         var r = Recharge(w);
-        r.diamondUI.GetComponentInChildren<DiamondCell>().OnClick();
+        World.Press(r.diamondUI.GetComponentInChildren<DiamondCell>(), "OnClick");
         Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("\"id\":929"))));
         Assert.False(r.diamondUI.shadeGo.activeSelf);
         Assert.NotNull(Object.FindObjectOfType<CommonPopupUI>());
@@ -75,10 +79,22 @@ public class ShopEventsTests
         w.Answer("recharge_reward", "{\"state\":9527,\"reward\":{\"diamond\":100,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
         PhoneSdk.SdkBridge.PayNextAsPaid("GPA.3301");
-        r.diamondUI.GetComponentInChildren<DiamondCell>().OnClick();
+        World.Press(r.diamondUI.GetComponentInChildren<DiamondCell>(), "OnClick");
         Assert.True(w.Until(() => PlayerData.Instance.Diamond == diamond + 100));
         Assert.Contains("\"value\":1,\"msg\":\"GPA.3301\"", Assert.Single(w.Sent("recharge_reward")));
         Assert.NotNull(Object.FindObjectOfType<AwardsPopupMgr>());
+    }
+
+    [Fact]
+    public void Monthly_card_unpaid_buys_nothing()
+    {
+        using var w = new World();
+        var r = Recharge(w);
+        r.togCard.OnPointerClick(null);
+        World.Press(r.cardUI, "buyGo");
+        Assert.True(w.Until(() => w.Sent("send_error").Any(s => s.Contains("\"id\":929"))));
+        Assert.False(r.cardUI.shadeGo.activeSelf);
+        Assert.Empty(w.Sent("recharge_reward"));
     }
 
     [Fact]
@@ -89,7 +105,7 @@ public class ShopEventsTests
         w.Answer("buy_normal", "{\"add\":{\"gold\":1000,\"stocks\":[]},\"del\":{\"diamond\":10,\"stocks\":[]}}");
         int gold = PlayerData.Instance.Gold;
         r.togCash.OnPointerClick(null);
-        r.cashUI.GetComponentInChildren<CashCell>().OnClick();
+        World.Press(r.cashUI.GetComponentInChildren<CashCell>(), "OnClick");
         World.Dialog("btnConfirm");
         Assert.True(w.Until(() => PlayerData.Instance.Gold == gold + 1000));
         Assert.Contains("\"value\":1", w.Sent("buy_normal")[0]);
@@ -115,7 +131,7 @@ public class ShopEventsTests
         var first = Object.FindObjectOfType<FirstUIMgr>();
         Assert.True(first.isRoomOpen);
         Assert.Equal(2, PlayerData.Instance.GetRoomCount);
-        first.OpenActivity();
+        World.Press(first, "LeftPanel/BtnActTheme/Button");
         var ev = Object.FindObjectOfType<ActivityCumulativeMgr>();
         Assert.NotNull(ev);
         // Only the reached tier's claim button shows.
@@ -124,6 +140,8 @@ public class ShopEventsTests
         Assert.True(w.Until(() => PlayerData.Instance.GetRoomRecNum(0)));
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
         Assert.Contains("\"value\":0,\"msg\":\"501\"", Assert.Single(w.Sent("total_reward")));
+        World.Press(ev, "OnClickClose");
+        Assert.True(w.Until(() => Object.FindObjectOfType<ActivityCumulativeMgr>() == null));
     }
 
     static string B64(string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
