@@ -143,15 +143,16 @@ public class ShopEventsTests
             + "\"proprieter\":{\"userId\":2002,\"name\":\"anna\"}},\"chats\":[" + Chat(1, "hello") + "]}");
         w.Answer("community_chat", "{\"state\":0,\"newChats\":true,\"chats\":[" + Chat(1, "hello") + "," + Chat(2, "welcome") + "]}");
 
-        Object.FindObjectOfType<FirstUIMgr>().OpenCommunity();
+        World.Press(Object.FindObjectOfType<FirstUIMgr>(), "RightPanel/communityIcon");
         CommunityPanelMgr mgr = null;
         Assert.True(w.Until(() => (mgr = Object.FindObjectOfType<CommunityPanelMgr>()) != null));
         // A member opens on the "my club" tab.
         var chat = mgr.GetComponentInChildren<ChatUI>();
         Assert.Equal(new[] { "hello" }, chat.GetComponentsInChildren<ChatCell>().Select(c => c.txtChat.text).ToArray());
 
+        World.Press(chat, "inpPost/OnClickInput");
         chat.transform.Find("inpPost").GetComponent<InputField>().text = " hi all ";
-        chat.OnClickPost();
+        World.Press(chat, "OnClickPost");
         Assert.True(w.Until(() => chat.GetComponentsInChildren<ChatCell>().Length == 2));
         Assert.Equal(new[] { "hello", "welcome" }, chat.GetComponentsInChildren<ChatCell>().Select(c => c.txtChat.text).OrderBy(t => t).ToArray());
         string post = w.Sent("community_chat").First(s => s.Contains("\"type\":0"));
