@@ -157,7 +157,7 @@ public class EventsMoreTests
         // The first piece's unlock has played before.
         PlayerPrefs.SetString("Collection_1001", "100000");
         // The main screen's collection button; the book has slid in when the shade is gone.
-        MainUI.Instance.firstUIMgr.OpenCollection();
+        Press(MainUI.Instance.firstUIMgr, "RightPanel/Collection");
         var book = Object.FindObjectOfType<CollectionMgr>();
         Assert.True(w.Until(() => w.Sent("info_honor").Count == 1 && book.transform.localScale == Vector3.one && !MainUI.Instance.shadeGo.activeSelf));
         Assert.Equal(new[] { 60101 }, CollectionMgr.unlocked);
@@ -166,7 +166,7 @@ public class EventsMoreTests
         string exhibit = "{\"target\":[{\"missionAndUserId\":\"19998_r01-0001_1001\",\"saveSlotArray\":[{\"index\":102,\"modelId\":60101}]}]}";
         w.Answer("info_honor", "{\"exhibit\":" + System.Text.Json.JsonSerializer.Serialize(exhibit) + "}");
         // The room button.
-        book.transform.Find("room").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Press(book, "room");
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
             && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one));
@@ -176,11 +176,20 @@ public class EventsMoreTests
         // The list's filter is the popup's own (no second FiltrateMgr on the page).
         Assert.Null(view.transform.Find("Models/filtrateMgr"));
         // The piece moves to slot 101 (each piece stands once); saving sends the showroom's draft.
-        view.slotDic[101].bubble.OnButtonClick();
-        Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta?.FurnitureId == 60101).OnPlace();
+        Press(view.slotDic[101].bubble, "OnButtonClick");
+        var piece = Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta?.FurnitureId == 60101);
+        Press(piece, "OnPlace");
         Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null && !view.shopViewModel.IsLoading()));
         Assert.Null(view.slotDic[102].furnitureMeta);
-        view.OnFinish();
+        // The piece's details: the book's popup shows it large; its close.
+        Press(piece, "detailsBtn");
+        Transform detail = null;
+        Assert.True(w.Until(() => (detail = MainUI.Instance.fullPanelRoot.Find("FurnitureDetail(Clone)")) != null));
+        Assert.Equal("Sofa60101", detail.Find("BackImg/NameText").GetComponent<Text>().text);
+        w.Frames(40);
+        Press(detail, "closePopup");
+        Assert.True(w.Until(() => detail == null));
+        Press(view, "Finish");
         Assert.True(w.Until(() => w.Sent("info_honor").Last().Contains("\"value\":3")));
         Assert.Contains("\\\"missionAndUserId\\\":\\\"19998_r01-0001_1001\\\",\\\"saveSlotArray\\\":[{\\\"index\\\":101,\\\"modelId\\\":60101}]", w.Sent("info_honor").Last());
         Assert.True(w.Until(() => Object.FindObjectOfType<ShopViewFullMgr>() == null));

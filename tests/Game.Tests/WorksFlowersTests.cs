@@ -95,59 +95,50 @@ public class WorksFlowersTests
     static T Field<T>(FlowersPanel panel, string name) =>
         (T)typeof(FlowersPanel).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
 
-    // The main screen's flowers button puts the panel on the full-page root; it opens once its list is laid out.
-    static FlowersPanel OpenFlowers(World w)
+    [Fact]
+    public void Flowers_open_collect_pieces_sort_upgrade_and_close()
     {
+        using var w = new World();
         Flowers(w);
         w.Answer("flower_list", "{\"wait\":0,\"flowers\":[{\"id\":900001,\"star\":1,\"piece\":12,\"redpoint\":1,\"pieceneed\":10}]}");
         w.Main(World.Login());
-        Object.FindObjectOfType<FirstUIMgr>().OpenFlowers();
+        // The main screen's flowers button puts the panel on the full-page root; it opens once its list is laid out.
+        Press(Object.FindObjectOfType<FirstUIMgr>(), "RightPanel/Flowers");
         FlowersPanel panel = null;
         Assert.True(w.Until(() => (panel = Object.FindObjectOfType<FlowersPanel>()) != null && Field<Text>(panel, "unlockProgress").text == "1 / 1"));
-        return panel;
-    }
-
-    [Fact]
-    public void Flowers_open_wait_on_the_piece_timer_and_upgrade()
-    {
-        using var w = new World();
-        var panel = OpenFlowers(w);
-        var item = panel.GetComponentInChildren<FlowerPanelItem>();
-
-        // The timer answers that the pieces are still growing (state 1): the button waits the server's time.
-        w.Answer("flower_countdown", "{\"state\":1,\"wait\":3600}");
-        panel.clickTimeButton();
-        Button timeButton = Field<Button>(panel, "timeButton");
-        Assert.True(w.Until(() => !timeButton.interactable));
-        Assert.Single(w.Sent("flower_countdown"));
-
-        // 12 pieces of 10: the detail upgrades the flower to two stars.
-        w.Answer("flower_upgrade", "{\"state\":0,\"flower\":{\"id\":900001,\"star\":2,\"piece\":2,\"redpoint\":0,\"pieceneed\":20},\"reward\":{\"stocks\":[]}}");
-        item.OnClick();
-        FlowerDetail detail = null;
-        Assert.True(w.Until(() => (detail = panel.GetComponentInChildren<FlowerDetail>()) != null));
-        w.Frames(3);
-        detail.upgrade();
-        Assert.True(w.Until(() => item.transform.Find("proTxt").GetComponent<Text>().text == "2 / 20"));
-        Assert.Contains("\"value\":900001", w.Sent("flower_upgrade")[0]);
-    }
-
-    [Fact]
-    public void Flowers_timer_collects_pieces_onto_the_main_screen()
-    {
-        using var w = new World();
-        var panel = OpenFlowers(w);
 
         // The pieces are ready (state 0): the answer's envelope carries two pieces of the rose, and the timer starts again.
         w.Answer("flower_countdown", "{\"state\":0,\"wait\":3600}");
         w.Envelope("flower_countdown", "{\"pieces\":[{\"id\":900001,\"count\":2}]}");
-        panel.clickTimeButton();
+        Press(panel, "timeBtn");
         FlowerFragment notice = null;
         Assert.True(w.Until(() => (notice = Object.FindObjectOfType<FlowerFragment>()) != null));
         Assert.Equal("+2", notice.transform.Find("txtCount").GetComponent<Text>().text);
         Assert.Equal("Rose", notice.transform.Find("txtName").GetComponent<Text>().text);
-        Assert.Equal("14 / 10", panel.GetComponentInChildren<FlowerPanelItem>().transform.Find("proTxt").GetComponent<Text>().text);
+        var item = panel.GetComponentInChildren<FlowerPanelItem>();
+        Assert.Equal("14 / 10", item.transform.Find("proTxt").GetComponent<Text>().text);
         Assert.False(Field<Button>(panel, "timeButton").interactable);
+
+        // Star order.
+        Press(panel, "orderBtn");
+        Assert.Equal("order_star", Field<Image>(panel, "orderBtn").sprite.name);
+
+        // 14 pieces of 10: the cell's detail upgrades the flower to two stars.
+        w.Answer("flower_upgrade", "{\"state\":0,\"flower\":{\"id\":900001,\"star\":2,\"piece\":4,\"redpoint\":0,\"pieceneed\":20},\"reward\":{\"stocks\":[]}}");
+        Press(item, "OnClick");
+        FlowerDetail detail = null;
+        Assert.True(w.Until(() => (detail = panel.GetComponentInChildren<FlowerDetail>()) != null));
+        w.Frames(3);
+        Press(detail, "upgrade");
+        Assert.True(w.Until(() => item.transform.Find("proTxt").GetComponent<Text>().text == "4 / 20"));
+        Assert.Contains("\"value\":900001", w.Sent("flower_upgrade")[0]);
+        Press(detail, "close");
+        Assert.True(w.Until(() => detail == null));
+
+        // Closing keeps the star order for next time.
+        Press(panel, "closePanel");
+        Assert.True(w.Until(() => panel == null));
+        Assert.Equal(1, PlayerPrefs.GetInt("FlowerSort"));
     }
 
     // Careers 1-6 (Carrer.txt): each titled "Career n" (text 3000n), six furniture pieces; career 4 points at its second piece first.
@@ -170,7 +161,7 @@ public class WorksFlowersTests
         w.Main(World.Login());
 
         // The main screen's collection button puts the book on the full-page root; it asks for its state in Start.
-        MainUI.Instance.firstUIMgr.OpenCollection();
+        Press(MainUI.Instance.firstUIMgr, "RightPanel/Collection");
         var book = Object.FindObjectOfType<CollectionMgr>();
         Assert.True(w.Until(() => w.Sent("info_honor").Count == 1 && book.transform.localScale == Vector3.one && !MainUI.Instance.shadeGo.activeSelf));
         Assert.Contains("\"value\":0", w.Sent("info_honor")[0]);
@@ -188,5 +179,26 @@ public class WorksFlowersTests
         Transform page = book.transform.Find("Scroll View/Viewport/Content/1"), hand = page.Find("hand");
         Assert.True(w.Until(() => hand.gameObject.activeSelf));
         Assert.Equal(page.Find("1").localPosition, hand.localPosition);
+
+        // That piece's progress popup; Go closes it.
+        Press(page, "1/Button");
+        Transform popup = null;
+        Assert.True(w.Until(() => (popup = book.transform.Find("Popup_progress(Clone)")) != null && popup.localScale == Vector3.one));
+        Assert.Equal("(0/3)", popup.Find("bg/progress/text").GetComponent<Text>().text);
+        Assert.False(hand.gameObject.activeSelf);
+        Press(popup, "bg/GOTO");
+        Assert.True(w.Until(() => popup == null));
+        // The title's note, then the manual (its red dot is cleared on the server) and its close.
+        Press(book, "titleImg");
+        Assert.True(w.Until(() => Object.FindObjectOfType<CommonPopupUI>() != null));
+        Dialog("btnEnter");
+        Press(book, "bookObj");
+        Assert.True(w.Until(() => (popup = book.transform.Find("Popup_book(Clone)")) != null && w.Sent("info_honor").Count == 3));
+        Assert.Contains("\"value\":2", w.Sent("info_honor")[2]);
+        w.Frames(40);
+        Press(popup, "closePopup");
+        Assert.True(w.Until(() => popup == null));
+        Press(book, "closePanel");
+        Assert.True(w.Until(() => book == null));
     }
 }
