@@ -60,6 +60,34 @@ public class ShopEventsTests
     }
 
     [Fact]
+    public void Recharge_shows_the_stores_local_prices_from_its_next_opening()
+    {
+        using var w = new World();
+        Meta(w, "ShopRecharge.txt", "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t2\t4.99\t500\t0\tx\t0\tcom.t.d2\tx\tx\t2\na\t3\t9.99\t1000\t0\tx\t0\tcom.t.d3\tx\tx\t3\n");
+        Environment.SetEnvironmentVariable("GAME_STORE_PRICES", "com.t.d1=0,99 €;com.t.d3=9,99 €");
+        try
+        {
+            w.Main(Login());
+            new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+            w.Frames(2);
+            var first = Object.FindObjectOfType<FirstUIMgr>();
+            Press(first, "RightPanel/Recharge");
+            w.Frames(3);
+            // The store answers after the list is built: its prices are kept and shown from the next opening.
+            Press(Object.FindObjectOfType<RechargeMgr>(), "OnClickClose");
+            Assert.True(w.Until(() => Object.FindObjectOfType<RechargeMgr>() == null));
+            Press(first, "RightPanel/Recharge");
+            w.Frames(3);
+            Assert.Equal(new[] { "0,99 €", "US$4.99", "9,99 €" },
+                Object.FindObjectOfType<RechargeMgr>().diamondUI.GetComponentsInChildren<DiamondCell>().Select(c => c.txtValue.text));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_STORE_PRICES", null);
+        }
+    }
+
+    [Fact]
     public void Buying_diamonds_unpaid_shows_the_failure_popup()
     {
         using var w = new World();

@@ -185,4 +185,20 @@ public class UserCenterTests
         Assert.Equal(diamond + 5, PlayerData.Instance.Diamond);
         Assert.True(rows["2"].transform.Find("gotGo").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void A_refused_level_reward_is_told_under_the_level_rewards_title()
+    {
+        using var w = new World();
+        Start(w);
+        w.Answer("other_reward", "{\"state\":-1}");
+        World.Press(OpenMine(w), "OnClickExp");
+        LevelPrizeRectScr row = null;
+        Assert.True(w.Until(() => (row = Object.FindObjectsOfType<LevelPrizeRectScr>().FirstOrDefault(r => TextOf(r, "txtLv") == "2")) != null));
+        World.Press(row, "getGo");
+        CommonPopupUI dialog = null;
+        Assert.True(w.Until(() => (dialog = Object.FindObjectOfType<CommonPopupUI>()) != null));
+        Assert.Equal("Level rewards", dialog.txtTitle.text);
+        Assert.Equal('0', PlayerData.Instance.levelPrizePro[0]);
+    }
 }
