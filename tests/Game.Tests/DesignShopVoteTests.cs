@@ -73,14 +73,14 @@ public class DesignShopVoteTests
         Assert.Single(w.Sent("vote_works"));
         // The answer to a vote is the next work.
         w.Answer("vote_works", Work(502, 2002, 20001));
-        vote.OnClickLike();
+        World.Press(vote, "showBtn/canBtn/OnClickLike");
         Assert.True(w.Until(() => w.Sent("vote_works").Count == 2));
         Assert.Equal("{\"value\":0,\"msg\":\"501:2001:0:20001\",\"missionId\":\"\"}", w.Sent("vote_works")[1]);
         Assert.True(w.Until(() => vote.txtName.text == "P2001"));
         // After the stars and the slide the next work is shown and voted on.
         w.Frames(120);
         w.Answer("vote_works", Work(503, 2003, 20001));
-        vote.OnClickUnlike();
+        World.Press(vote, "showBtn/canBtn/OnClickUnlike");
         Assert.True(w.Until(() => w.Sent("vote_works").Count == 3));
         Assert.Equal("{\"value\":1,\"msg\":\"502:2002:0:20001\",\"missionId\":\"\"}", w.Sent("vote_works")[2]);
         Assert.True(vote.gameObject.activeInHierarchy);
@@ -218,13 +218,13 @@ public class DesignShopVoteTests
     {
         if (fromCarousel)
         {
-            Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+            World.Press(Object.FindObjectOfType<ScrewImageMgr>(), "mask");
             // The list slides in for 0.53 s under a shade that takes the taps.
             w.Frames(20);
         }
         MissionItem item = null;
         Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
-        item.OnClickDesign();
+        World.Press(item, "designBtnGo");
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewMgr>()) != null && view.slotDic != null && view.slotDic[102].bubble != null
             && view.transform.localScale == Vector3.one));
@@ -236,8 +236,8 @@ public class DesignShopVoteTests
     static void Place(World w, ShopViewCore view, int slot, int id)
     {
         // A tap on the slot's bubble selects it; then a tap on the furniture's cell places it.
-        if (view.CurrentSlot != slot) view.slotDic[slot].bubble.OnButtonClick();
-        Cell(id).OnPlace();
+        if (view.CurrentSlot != slot) World.Press(view.slotDic[slot].bubble, "bubbleTf");
+        World.Press(Cell(id), "OnPlace");
         Assert.True(w.Until(() => view.slotDic[slot].furnitureMeta?.FurnitureId == id && view.slotDic[slot].furnitureGo != null && !view.shopViewModel.IsLoading()));
         w.Frames(2);
     }
@@ -249,10 +249,10 @@ public class DesignShopVoteTests
         var view = Enter(w, 60101);
         Assert.EndsWith("(0/2)", view.txtFinish.text);
         // Finishing with the needs unmet lists them as the design screen does: the sofa need and the furniture count.
-        view.OnFinish();
+        World.Press(view, "Finish");
         var needs = Object.FindObjectOfType<PopupDesignNeedMgr>();
         Assert.Equal(new[] { true, false, true }, new[] { "Need1", "Need2", "Need3" }.Select(n => needs.transform.Find("Needs/" + n).gameObject.activeSelf).ToArray());
-        needs.OnClickClose();
+        World.Press(needs, "closeBtnGo");
         w.Frames(20);
 
         // A chair does not meet the sofa need; the sofa in its place does.
@@ -261,28 +261,27 @@ public class DesignShopVoteTests
         Place(w, view, 101, 60101);
         Assert.EndsWith("(2/2)", view.txtFinish.text);
         Assert.Same(view.btnFinish, view.imgFinish.sprite);
-        // Moved to the other slot, then removed.
+        // Placed in the other slot too, then taken out of it by a tap on the selected piece.
         Place(w, view, 102, 60101);
-        view.slotDic[101].bubble.OnButtonClick();
-        Cell(60101).OnRemove();
+        World.Press(Cell(60101), "selectGo");
         w.Frames(2);
-        Assert.Null(view.slotDic[101].furnitureMeta);
+        Assert.Null(view.slotDic[102].furnitureMeta);
         Assert.EndsWith("(2/2)", view.txtFinish.text);
         // The need's button filters the list to its furniture type and, through the filter popup's swatch, its colour:
         // the other sofa is left out (a blank cell, id 0, pads the owned row).
-        view.OnClickNeed1();
+        World.Press(view, "Needs/Need1");
         w.Frames(2);
         Assert.Equal(new[] { 201 }, view.modelList.needs.colorNeeds);
         Assert.Equal(new[] { 60101, 0 }, Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray());
 
         // Leaving keeps the draft, and the room comes back with it.
-        view.OnBack();
+        World.Press(view, "backButton");
         Assert.True(w.Until(() => Object.FindObjectOfType<ShopViewMgr>() == null));
-        Assert.Contains("{\"index\":102,\"modelId\":60101}", File.ReadAllText(Path.Combine(w.Persistent, "DesignStateSave")));
+        Assert.Contains("{\"index\":101,\"modelId\":60101}", File.ReadAllText(Path.Combine(w.Persistent, "DesignStateSave")));
         // Back on the mission list, the same mission is entered again.
         view = Design(w, false);
-        Assert.True(w.Until(() => view.slotDic[102].furnitureGo != null));
-        Assert.Null(view.slotDic[101].furnitureGo);
+        Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null));
+        Assert.Null(view.slotDic[102].furnitureGo);
     }
 
     [Fact]
@@ -291,15 +290,20 @@ public class DesignShopVoteTests
         using var w = new World();
         World.Append(w, "TextContent.txt", "a\t13166\tAbout exp\n");
         var view = Enter(w, 60101);
+        new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
         Place(w, view, 101, 60101);
         // The photo upload answers plain "true"; the works answer brings exp 350 (level 2 to 3) and the prize.
         File.WriteAllText(Path.Combine(w.Data, "upload_design.txt"), "true");
         w.Answer("works_send", "{\"worksId\":777,\"time\":1,\"exp\":350,\"add\":{\"gold\":100,\"stocks\":[]},\"del\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"level\":{\"stocks\":[]},\"showView\":\"\"}");
         int gold = PlayerData.Instance.Gold;
 
-        view.OnFinish();
+        World.Press(view, "Finish");
         var share = Object.FindObjectOfType<PopupShareMgr>();
-        share.OnClickEnter();
+        // Shared first: the SDK stand-in answers the share done, and the share is reported.
+        World.Press(share, "OnClickShare");
+        Assert.True(w.Until(() => w.Sent("reply_edit").Count == 1));
+        Assert.Contains("\"type\":4,\"text\":\"0\"", w.Sent("reply_edit")[0]);
+        World.Press(share, "OnClickEnter");
         Assert.True(w.Until(() => w.Sent("works_send").Count == 1));
         // The room's photo went first, as the upload form names it.
         Assert.Contains("filename=\"1001_20001.jpg\"", File.ReadAllLines(Path.Combine(w.Data, "requests.log")).Single(l => l.StartsWith("upload_design\t")));
@@ -313,16 +317,21 @@ public class DesignShopVoteTests
         // The exp gained (350 - 120) is shown; closing it shows the level-up.
         Assert.StartsWith("230 ", gain.GetComponentsInChildren<Text>(true).Single(t => t.name == "txtExp").text);
         // Its help button explains the exp.
-        gain.OnClickInfo();
+        World.Press(gain, "OnClickInfo");
         var help = CommonPopupMgr.Instance.GetComponentInChildren<HelpPopupUI>();
         Assert.Equal("About exp", help.transform.Find("txtTitle").GetComponent<Text>().text);
         World.Press(help, "OnClickClose");
-        gain.OnClickHide();
+        World.Press(gain, "OnClickHide");
         UpLvAnim up = null;
         Assert.True(w.Until(() => (up = Object.FindObjectOfType<UpLvAnim>()) != null));
         // The new level in digit pictures, and its reward first.
         Assert.True(w.Until(() => up.transform.Find("imgTwo").GetComponent<Image>().sprite.name == "num3"));
         Assert.Equal("num3", up.GetComponentInChildren<UpLvRect>().transform.Find("twoImg").GetComponent<Image>().sprite.name);
+        // Its list button shows the level rewards; continue closes it.
+        World.Press(up, "btn1Go");
+        Assert.NotNull(Object.FindObjectOfType<LevelPrizePanelMgr>());
+        World.Press(up, "btn2Go");
+        Assert.True(w.Until(() => Object.FindObjectOfType<UpLvAnim>() == null));
     }
 
     [Fact]
@@ -335,11 +344,11 @@ public class DesignShopVoteTests
         Place(w, view, 102, 60201);
         w.Answer("buy_normal", "{\"state\":1,\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
 
-        view.OnFinish();
+        World.Press(view, "Finish");
         var popup = Object.FindObjectOfType<PopupUnpurchasedMgr>();
         Assert.Equal("Sofa60101", popup.itemName.text);
         Assert.Equal("30", popup.priceText.text);
-        popup.OnClickBuy();
+        World.Press(popup, "OnClickBuy");
         Assert.True(w.Until(() => PlayerData.Instance.GetStock(60101) != null));
         Assert.Equal("{\"value\":0,\"ids\":[\"60101\"]}", w.Sent("buy_normal").Single());
         Assert.Equal(150, PlayerData.Instance.Diamond);
@@ -349,7 +358,7 @@ public class DesignShopVoteTests
         Assert.Same(popup.sprGold, popup.priceImage.sprite);
         // The same popup ignores a tap within 1 s of the last.
         w.Frames(30);
-        popup.OnClickBuy();
+        World.Press(popup, "OnClickBuy");
         EnoughPopup enough = null;
         Assert.True(w.Until(() => (enough = Object.FindObjectOfType<EnoughPopup>()) != null));
         Assert.StartsWith("2500 ", enough.missText.text);
