@@ -26,18 +26,21 @@ public class WorksFlowersTests
         w.Answer("info_feed", "{\"index\":1,\"feeds\":[" + string.Join(",", Enumerable.Range(1, 12).Reverse().Select(i => Feed(700 + i))) + "],\"accounts\":[]}");
         w.Main(login);
 
-        Object.FindObjectOfType<FirstUIMgr>().OpenDesign();
+        Press(Object.FindObjectOfType<FirstUIMgr>(), "RightPanel/Design");
         GameLevelMgr wall = null;
         Assert.True(w.Until(() => (wall = Object.FindObjectOfType<GameLevelMgr>()) != null && wall.gameLevelSlider.txtPage.text == "3"));
         Assert.Contains("\"value\":1,\"msg\":\"1001:0:0\"", w.Sent("info_feed")[0]);
         // 12 designs: the page of slots 13-18 (empty, to fill next) shows first.
         Assert.Equal("3", wall.gameLevelSlider.txtPageMax.text);
 
-        wall.OnClickLeft();
+        Press(wall, "gameLevelSlider/btnLeft");
         Assert.True(w.Until(() => wall.gameLevelSlider.txtPage.text == "2"));
         var slots = wall.GetComponentsInChildren<WorksCell>().Where(c => c.Num >= 7 && c.Num <= 12).ToList();
         Assert.Equal(6, slots.Count);
         Assert.All(slots, c => Assert.False(c.transform.Find("emptyGo").gameObject.activeSelf));
+        // A tap on a design opens its card.
+        Press(slots.Single(c => c.Num == 12), "photo");
+        Assert.NotNull(Object.FindObjectOfType<WorksInfoMgr>());
     }
 
     // Today's designs 20001 and 20002 (rows for the date of now, as MissionPanelMgr keys them) and the three bonus ones after them;
@@ -58,7 +61,7 @@ public class WorksFlowersTests
         Today(w);
         w.Main(World.Login());
 
-        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        Press(Object.FindObjectOfType<ScrewImageMgr>(), "mask");
         MissionItem[] items = null;
         Assert.True(w.Until(() => (items = Object.FindObjectsOfType<MissionItem>()).Length == 3));
         Assert.Equal(new[] { 20001, 20002, 20003 }, items.Select(i => i.MissionId).OrderBy(x => x).ToArray());
@@ -76,7 +79,7 @@ public class WorksFlowersTests
         Append(w, "Mission.txt", "m\t20104\t1\t0\t1\tr01-0001\t10\t15041\t20240101\t0\t315360000\t20240101\t0\t315360000\t1\t2\t0\t1002\t1\t7\t0\t1\t0\t0\t0|0\t0:0\t0\t0\t0|0\t0:0\t0\t0\t0|0\t0:0\t0\n");
         w.Main(World.Login());
 
-        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        Press(Object.FindObjectOfType<ScrewImageMgr>(), "mask");
         MissionItem card = null;
         Assert.True(w.Until(() => (card = Object.FindObjectsOfType<MissionItem>().FirstOrDefault(i => i.MissionId == 20101)) != null));
         Assert.Equal(new[] { "Coins", "Diamonds", "Bed" }, Enumerable.Range(0, 3).Select(i => card.transform.Find("Weekly/Prize" + i + "/txtName").GetComponent<Text>().text).ToArray());
