@@ -348,13 +348,13 @@ public class FiltrateMgr : MonoBehaviour
 
     public void OnClickNeed1()
     {
-        MainUI.Instance.HidePopup(gameObject);
+        MainUI.Instance.HidePopup(gameObject, null, true, false);
         view.OnClickNeed1();
     }
 
     public void OnClickNeed2()
     {
-        MainUI.Instance.HidePopup(gameObject);
+        MainUI.Instance.HidePopup(gameObject, null, true, false);
         view.OnClickNeed2();
     }
 
@@ -367,7 +367,7 @@ public class FiltrateMgr : MonoBehaviour
     public void OnClickClose()
     {
         MusicTool.Instance.PlaySound();
-        MainUI.Instance.HidePopup(gameObject);
+        MainUI.Instance.HidePopup(gameObject, null, true, false);
         if (callback != null)
         {
             callback(filtrateNeed);

@@ -272,7 +272,15 @@ public class DesignShopVoteTests
         World.Press(view, "Needs/Need1");
         w.Frames(2);
         Assert.Equal(new[] { 201 }, view.modelList.needs.colorNeeds);
-        Assert.Equal(new[] { 60101, 0 }, Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray());
+        int[] Cells() => Object.FindObjectsOfType<ModelGrid>().Where(g => g.gameObject.activeInHierarchy).Select(g => g.meta.FurnitureId).ToArray();
+        Assert.Equal(new[] { 60101, 0 }, Cells());
+        // The filter popup, closed as it is, keeps the colour; the list's reset takes it off: the other sofa is back.
+        World.Press(view, "Models/Search/searchGo");
+        World.Press(Object.FindObjectOfType<FiltrateMgr>(), "OnClickClose");
+        w.Frames(20);
+        Assert.Equal(new[] { 60101, 0 }, Cells());
+        World.Press(view, "Models/Search/searchGo/OnReset");
+        Assert.Contains(60103, Cells());
 
         // Leaving keeps the draft, and the room comes back with it.
         World.Press(view, "backButton");
