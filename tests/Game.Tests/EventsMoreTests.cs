@@ -184,7 +184,7 @@ public class EventsMoreTests
         // The list's filter is the popup's own (no second FiltrateMgr on the page).
         Assert.Null(view.transform.Find("Models/filtrateMgr"));
         // The piece moves to slot 101 (each piece stands once); saving sends the showroom's draft.
-        Press(view.slotDic[101].bubble, "OnButtonClick");
+        Press(view.slotDic[101].bubble, "bubbleTf");
         var piece = Object.FindObjectsOfType<ModelGrid>().Single(g => g.meta?.FurnitureId == 60101);
         Press(piece, "OnPlace");
         Assert.True(w.Until(() => view.slotDic[101].furnitureGo != null && !view.shopViewModel.IsLoading()));
