@@ -192,9 +192,9 @@ public class DesignShopVoteTests
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
         var view = Design(w);
         Place(w, view, 101, 60101);
-        view.OnFinish();
+        World.Press(view, "Finish");
         var share = Object.FindObjectOfType<PopupShareMgr>();
-        share.OnClickEnter();
+        World.Press(share, "OnClickEnter");
         // The mission takes a heart: 5 diamonds, and none held.
         var enough = Object.FindObjectOfType<EnoughPopup>();
         World.Press(enough, "BuyBtn");
@@ -203,7 +203,7 @@ public class DesignShopVoteTests
         World.Press(diamonds, "CloseBtn");
         World.Press(enough, "CloseBtn");
         Assert.True(w.Until(() => Object.FindObjectOfType<EnoughDiamondsPopup>() == null && Object.FindObjectOfType<EnoughPopup>() == null));
-        share.OnClickEnter();
+        World.Press(share, "OnClickEnter");
         World.Press(Object.FindObjectOfType<EnoughPopup>(), "dailyBtn");
         Assert.True(w.Until(() => Object.FindObjectOfType<DailyTaskMgr>() != null));
         Assert.Contains(w.Sent("send_msg"), m => m.Contains("\"value\":2,") && m.Contains("\"power\""));

@@ -47,17 +47,17 @@ public class EventsMoreTests
         Start(w, Player());
         // Hidden until the way back from a room finds the event.
         Assert.False(FeaturedActControl.Instance.transform.Find("buttonGo").gameObject.activeSelf);
-        Object.FindObjectOfType<ScrewImageMgr>().ToTaskList();
+        Press(Object.FindObjectOfType<ScrewImageMgr>(), "mask");
         MissionItem item = null;
         Assert.True(w.Until(() => (item = Object.FindObjectOfType<MissionItem>()) != null));
-        item.OnClickDesign();
+        Press(item, "designBtnGo");
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewMgr>()) != null && view.transform.localScale == Vector3.one));
-        view.OnBack();
+        Press(view, "backButton");
         var control = FeaturedActControl.Instance;
         Assert.True(control.transform.Find("buttonGo").gameObject.activeSelf);
         Assert.EndsWith("d", control.transform.Find("timeTxt").GetComponent<Text>().text);
-        control.transform.Find("buttonGo").GetComponent<Button>().OnPointerClick(null);
+        Press(control, "buttonGo");
         var featured = Object.FindObjectOfType<ActivityFeaturedMgr>();
         Assert.True(w.Until(() => Msg(w, "featuredAct", 2)));
         Assert.Equal("US$9.99", featured.transform.Find("enterText").GetComponent<Text>().text);

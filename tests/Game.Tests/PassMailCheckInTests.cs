@@ -74,7 +74,7 @@ public class PassMailCheckInTests
         World.Press(UnityEngine.Object.FindObjectOfType<ActivityCumulativeMgr>(), "Tier0/get");
         AwardsPopupMgr awards = null;
         Assert.True(w.Until(() => (awards = UnityEngine.Object.FindObjectOfType<AwardsPopupMgr>()) != null));
-        awards.OnClickHide();
+        World.Press(awards, "btnRt");
         PassUpgradePopup up = null;
         Assert.True(w.Until(() => (up = UnityEngine.Object.FindObjectOfType<PassUpgradePopup>()) != null));
         Assert.Equal("3", TextOf(up, "txtLevel"));
