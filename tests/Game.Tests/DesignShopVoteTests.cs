@@ -255,7 +255,7 @@ public class DesignShopVoteTests
         return Design(w);
     }
 
-    // Picks today's mission from the main screen's carousel and enters its room.
+    // Picks today's mission from the main screen's carousel and enters its room, ready for taps once its shade lifts.
     static ShopViewCore Design(World w, bool fromCarousel = true)
     {
         if (fromCarousel)
@@ -269,7 +269,7 @@ public class DesignShopVoteTests
         World.Press(item, "designBtnGo");
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewMgr>()) != null && view.slotDic != null && view.slotDic[102].bubble != null
-            && view.transform.localScale == Vector3.one));
+            && view.transform.localScale == Vector3.one && !view.shade.activeSelf));
         return view;
     }
 

@@ -177,7 +177,7 @@ public class EventsMoreTests
         Press(book, "room");
         ShopViewCore view = null;
         Assert.True(w.Until(() => (view = Object.FindObjectOfType<ShopViewFullMgr>()) != null && view.slotDic != null
-            && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one));
+            && view.slotDic[102].furnitureGo != null && view.transform.localScale == Vector3.one && !view.shade.activeSelf));
         Assert.Contains("\"value\":4", w.Sent("info_honor").Last());
         Assert.Equal(new[] { 60101, 0, 102 }, CollectionMgr.inRoomStock[0]);
 

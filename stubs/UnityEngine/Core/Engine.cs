@@ -40,12 +40,19 @@ namespace UnityEngine
         // ---------- driving ----------
 
         /// <summary>Runs one frame: time, Start, FixedUpdate, Update, Invoke timers, coroutines, tickers, LateUpdate, end of frame, destroys.</summary>
+        static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
+
         public static void Step()
         {
             if (s_InStep) throw new InvalidOperationException("Engine.Step is already running");
             s_InStep = true;
             try
             {
+                // While a transfer is on the wire a frame lasts its 1/30 s of wall time, as on a device: the game's own
+                // network timeouts count game time.
+                int left = Transfer.OnTheWire ? (int)(Time.FrameSeconds * 1000 - s_FrameClock.ElapsedMilliseconds) : 0;
+                if (left > 0) System.Threading.Thread.Sleep(left);
+                s_FrameClock.Restart();
                 Time.Advance();
                 RunStarts();
                 ForEachBehaviour("FixedUpdate");
