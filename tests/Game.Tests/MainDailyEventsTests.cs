@@ -364,6 +364,6 @@ public class MainDailyEventsTests
         Assert.Equal("Lamp", info.transform.Find("prize4/name").GetComponent<Text>().text);
         // The level's play opens its room.
         World.Press(levels[0], "designBtnGo");
-        Assert.NotNull(Object.FindObjectOfType<ShopViewCore>());
+        Assert.True(w.Until(() => Object.FindObjectOfType<ShopViewCore>() != null));
     }
 }
