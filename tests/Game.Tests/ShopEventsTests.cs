@@ -19,14 +19,15 @@ public class ShopEventsTests
         return login;
     }
 
-    // Diamonds pack 1 (100 for 0.99), the monthly card (goods 7) and one exchange of 10 diamonds for 1000 coins.
-    static RechargeMgr Recharge(World w)
+    // Diamonds pack 1 (100 for 0.99) and the monthly card (goods 7), or the packs given, and one exchange of 10 diamonds for 1000 coins.
+    static RechargeMgr Recharge(World w, string packs = "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t7\t4.99\t0\t0\tx\t0\tcom.t.card\tx\tx\t9\n")
     {
-        Meta(w, "ShopRecharge.txt", "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t7\t4.99\t0\t0\tx\t0\tcom.t.card\tx\tx\t9\n");
+        Meta(w, "ShopRecharge.txt", packs);
         Meta(w, "ShopConvert.txt", "a\t11\t1\t1000\t10\t1\n");
         w.Main(Login());
-        // The boot scene's phone SDK object, which the main scene alone does not build.
+        // The boot scene's phone SDK object, which the main scene alone does not build; its Start names it for the phone's answers.
         new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
+        w.Frames(2);
         // The main screen's recharge button.
         GameObject.Find("MainCanvas/MainPanel/FirstUI/RightPanel/Recharge").GetComponent<Button>().OnPointerClick(null);
         w.Frames(3);
@@ -63,20 +64,14 @@ public class ShopEventsTests
     public void Recharge_shows_the_stores_local_prices_from_its_next_opening()
     {
         using var w = new World();
-        Meta(w, "ShopRecharge.txt", "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t2\t4.99\t500\t0\tx\t0\tcom.t.d2\tx\tx\t2\na\t3\t9.99\t1000\t0\tx\t0\tcom.t.d3\tx\tx\t3\n");
         Environment.SetEnvironmentVariable("GAME_STORE_PRICES", "com.t.d1=0,99 €;com.t.d3=9,99 €");
         try
         {
-            w.Main(Login());
-            new GameObject("ZalreVexAndriodMgr").AddComponent<ZalreVexAndriodMgr>();
-            w.Frames(2);
-            var first = Object.FindObjectOfType<FirstUIMgr>();
-            Press(first, "RightPanel/Recharge");
-            w.Frames(3);
+            var r = Recharge(w, "a\t1\t0.99\t100\t0\tx\t0\tcom.t.d1\tx\tx\t1\na\t2\t4.99\t500\t0\tx\t0\tcom.t.d2\tx\tx\t2\na\t3\t9.99\t1000\t0\tx\t0\tcom.t.d3\tx\tx\t3\n");
             // The store answers after the list is built: its prices are kept and shown from the next opening.
-            Press(Object.FindObjectOfType<RechargeMgr>(), "OnClickClose");
+            Press(r, "OnClickClose");
             Assert.True(w.Until(() => Object.FindObjectOfType<RechargeMgr>() == null));
-            Press(first, "RightPanel/Recharge");
+            Press(Object.FindObjectOfType<FirstUIMgr>(), "RightPanel/Recharge");
             w.Frames(3);
             Assert.Equal(new[] { "0,99 €", "US$4.99", "9,99 €" },
                 Object.FindObjectOfType<RechargeMgr>().diamondUI.GetComponentsInChildren<DiamondCell>().Select(c => c.txtValue.text));

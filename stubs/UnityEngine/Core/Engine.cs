@@ -39,9 +39,9 @@ namespace UnityEngine
 
         // ---------- driving ----------
 
-        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, Invoke timers, coroutines, tickers, LateUpdate, end of frame, destroys.</summary>
         static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
 
+        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, Invoke timers, coroutines, tickers, LateUpdate, end of frame, destroys.</summary>
         public static void Step()
         {
             if (s_InStep) throw new InvalidOperationException("Engine.Step is already running");
