@@ -884,7 +884,7 @@ public class CommentUI : UILoopComment<AllReplyDate>
         MusicTool.Instance.PlaySound();
         if (NetWork.Instance.Timestamp - feed.works.time < 2592000000L)
         {
-            MainUI.Instance.ShowPanel<SharePanelMgr>().Init(feed.worksId, feed.like, count =>
+            MainUI.Instance.ShowPanel<SharePanelMgr>().Init(feed.worksId, feed.share, count =>
             {
                 if (count > feed.share)
                 {

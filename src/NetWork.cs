@@ -145,10 +145,12 @@ public class NetWork : MonoBehaviour
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
         request.SendWebRequest();
-        while (!request.isDone)
+        // As in Unity, the answer is handed on from the next frame at the earliest.
+        do
         {
             yield return null;
         }
+        while (!request.isDone);
 
         BackBean back = null;
         if (string.IsNullOrEmpty(request.error))

@@ -18,6 +18,20 @@ public class NetWorkTests
     }
 
     [Fact]
+    public void An_answer_there_at_once_reaches_the_callback_in_a_later_frame()
+    {
+        using var w = new World();
+        // A file is read at once, as a quick local server can answer before the request's first frame.
+        File.WriteAllText(Path.Combine(w.Data, "vote_works"), "{\"state\":0,\"back\":\"{}\"}");
+        NetWork.Instance.serverInfo = "file://" + w.Data;
+        bool called = false;
+        NetWork.Instance.NetWortRequest("vote_works", "{}", b => called = true);
+        Assert.False(called);
+        Engine.Step();
+        Assert.True(called);
+    }
+
+    [Fact]
     public void SystemTime_follows_the_answer_time()
     {
         using var w = new World();

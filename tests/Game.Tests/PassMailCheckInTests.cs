@@ -289,10 +289,26 @@ public class PassMailCheckInTests
         // Two players a row: the last row's second place is hidden.
         var places = UnityEngine.Object.FindObjectOfType<WeekLeaderboard>().GetComponentsInChildren<WeekItemPrefab>();
         Assert.Equal(new[] { "anna", "bob", "cid" }, places.Select(p => TextOf(p, "nameText")));
+        // A divider only between two rows.
+        Assert.Equal(new[] { "WeekLeaderboardRow(Clone)", "WeekLeaderboardLine(Clone)", "WeekLeaderboardRow(Clone)" },
+            UnityEngine.Object.FindObjectOfType<WeekLeaderboard>().transform.Cast<Transform>().Select(t => t.name));
         Assert.Equal(gold + 50, PlayerData.Instance.Gold);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<AwardsPopupMgr>());
         World.Press(UnityEngine.Object.FindObjectOfType<MailOfWeekly>(), "closeBtn");
         Assert.True(w.Until(() => UnityEngine.Object.FindObjectOfType<MailOfWeekly>() == null));
+    }
+
+    [Fact]
+    public void Weekly_reward_mail_shows_the_picture_of_its_rank()
+    {
+        using var w = new World();
+        w.Answer("mail_edit", "{\"state\":0,\"accounts\":[],\"stars\":[]}");
+        w.Main(World.Login());
+        OpenMail(w, Mail(24, 12, "Weekly reward", "50:5", "0"));
+        WeekJiangli reward = null;
+        Assert.True(w.Until(() => (reward = UnityEngine.Object.FindObjectOfType<WeekJiangli>()) != null));
+        // Place 5 has the second tier's picture, its loading mark gone once it has loaded; no other mark shows.
+        Assert.True(w.Until(() => reward.GetComponentsInChildren<Transform>().Select(t => t.name).SequenceEqual(new[] { "WeekJiangli(Clone)", "two" })));
     }
 
     [Fact]

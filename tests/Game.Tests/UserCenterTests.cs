@@ -170,6 +170,8 @@ public class UserCenterTests
     public void Level_rewards_show_and_the_reached_one_is_claimed()
     {
         using var w = new World();
+        // The shipped levels, level 3 rewarding the sofa.
+        World.Meta(w, "LevelPrize.txt", File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "Meta", "LevelPrize.txt")).Replace("3\t3\t3\t300\t\t", "3\t3\t3\t300\t1001\t"));
         Start(w);
         w.Answer("other_reward", "{\"state\":1,\"reward\":{\"diamond\":5,\"stocks\":[]}}");
         int diamond = PlayerData.Instance.Diamond;
@@ -178,6 +180,9 @@ public class UserCenterTests
         var rows = Object.FindObjectsOfType<LevelPrizeRectScr>().Where(r => TextOf(r, "txtLv") != "").ToDictionary(r => TextOf(r, "txtLv"));
         Assert.True(rows["3"].transform.Find("lockGo").gameObject.activeSelf);
         Assert.True(rows["2"].transform.Find("getGo").gameObject.activeSelf);
+        // A row shows only its rewards' tiles.
+        Assert.Equal(new[] { "Sofa" }, rows["3"].GetComponentsInChildren<PrizeRectScr>().Select(p => TextOf(p, "text")));
+        Assert.Empty(rows["2"].GetComponentsInChildren<PrizeRectScr>());
 
         World.Press(rows["2"], "getGo");
         Assert.True(w.Until(() => PlayerData.Instance.levelPrizePro[0] == '1'));
