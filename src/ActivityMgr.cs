@@ -58,7 +58,9 @@ public class ActivityMgr : MonoBehaviour
             }
         }
 
-        if (acvtivityMeta.IsActivityEnd())
+        PlayerData.Instance.OnGetAccruingCoinChange -= RefreshPanel;
+        PlayerData.Instance.OnGetActivitySumChange -= RefreshPanel;
+        if (acvtivityMeta == null || acvtivityMeta.IsActivityEnd())
         {
             if (callback != null)
                 callback();
@@ -70,19 +72,25 @@ public class ActivityMgr : MonoBehaviour
                     MusicTool.Instance.PlaySound();
                 });
         }
-        else
+        else if (!IsAllClaimed())
         {
             gameObject.SetActive(true);
             // The popup starts at zero scale and is handed to MainUI one frame later, so MainUI
             // drives how it appears.
             transform.localScale = Vector3.zero;
             StartCoroutine(updateOneFrame());
-        }
 
-        // RefreshPanel is re-run whenever the coin total or the claim count changes. DelEvent
-        // removes these handlers again.
-        PlayerData.Instance.OnGetAccruingCoinChange += RefreshPanel;
-        PlayerData.Instance.OnGetActivitySumChange += RefreshPanel;
+            // RefreshPanel is re-run whenever the coin total or the claim count changes. DelEvent
+            // removes these handlers again.
+            PlayerData.Instance.OnGetAccruingCoinChange += RefreshPanel;
+            PlayerData.Instance.OnGetActivitySumChange += RefreshPanel;
+        }
+    }
+
+    private bool IsAllClaimed()
+    {
+        return (acvtivityMeta.Type == 101 && PlayerData.Instance.GetActivitySum == 1)
+            || (acvtivityMeta.Type == 102 && PlayerData.Instance.GetActivitySum >= acvtivityMeta.Para.Length);
     }
 
     IEnumerator updateOneFrame()
@@ -261,6 +269,8 @@ public class ActivityMgr : MonoBehaviour
 
     public void OnClickClose()
     {
+        PlayerData.Instance.OnGetAccruingCoinChange -= RefreshPanel;
+        PlayerData.Instance.OnGetActivitySumChange -= RefreshPanel;
         MusicTool.Instance.PlaySound();
         MainUI.Instance.HidePopup(gameObject, callback, true, true);
     }
@@ -343,7 +353,7 @@ public class ActivityMgr : MonoBehaviour
             // tier or close the popup.
             PlayerData.Instance.GetActivitySum += 1;
             shadeGo.SetActive(false);
-            Init();
+            Init(callback);
             PlayerData.Instance.ReceiveRewardBackdata(data.reward);
             NetWork.Instance.SendError(803,
                 string.Format("{0}:{1}:{2}:{3}", orderId, PlayerData.Instance.UserId,
