@@ -70,7 +70,7 @@ public class ActivityThemeMgr : MonoBehaviour
         {
             IsHaveActivity = false;
             // With no active sale, the callback runs at once and a notice popup is shown instead.
-            callback();
+            if (callback != null) callback();
             CommonPopupMgr.Instance.ShowPopup(13089, 13090, 12001, () => { MusicTool.Instance.PlaySound(); });
         }
         else
@@ -392,7 +392,7 @@ public class ActivityThemeMgr : MonoBehaviour
                     NetWork.Instance.SendMsg("activity", 7);
                 }
             }
-            callback();
+            if (callback != null) callback();
         });
 
     }
