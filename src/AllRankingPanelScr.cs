@@ -123,8 +123,11 @@ public class AllRankingPanelScr : UILoopPlus<AccountBean>, IPanelUIBase
                 {
                     var infoBack = JsonUtility.FromJson<RankListBack>(x.back);
                     saveData[rankingType] = new List<AccountBean>(infoBack.weeklyExp);
-                    InitUILoop(saveData[rankingType]);
-                    loadingGo.SetActive(false);
+                    if (this.rankingType == rankingType)
+                    {
+                        InitUILoop(saveData[rankingType]);
+                        loadingGo.SetActive(false);
+                    }
                 });
             }
             else
@@ -153,8 +156,11 @@ public class AllRankingPanelScr : UILoopPlus<AccountBean>, IPanelUIBase
                         default:
                             break;
                     }
-                    InitUILoop(saveData[rankingType]);
-                    loadingGo.SetActive(false);
+                    if (this.rankingType == rankingType)
+                    {
+                        InitUILoop(saveData[rankingType]);
+                        loadingGo.SetActive(false);
+                    }
                 });
             }
         }
@@ -190,8 +196,8 @@ public class AllRankingPanelScr : UILoopPlus<AccountBean>, IPanelUIBase
     }
     public void ExitShowAll()
     {
-        // Resetting the type before clearing makes a late rank reply store its data but still
-        // redraw the list it belongs to.
+        // Resetting the type before clearing makes a late rank reply store its data without
+        // redrawing the list.
         rankingType = -1;
         CleanCell();
         int length = content.childCount;
