@@ -248,7 +248,7 @@ public abstract class AllUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBe
 			if ((RowNum * ColumnNum) > MaxCount)
 			{
 				MaxCount++;
-				ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+				ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
 			}
 			return MyCellList;
 		}
@@ -384,7 +384,7 @@ public abstract class AllUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBe
 			}
 			MyCellList.RemoveAt(CellPointer + Index);
 			TopCubeSize += GetPreferredSize(ReCellRt);
-			ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+			ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
 			ShowCellRt[0].SetAsFirstSibling();
 			LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
 			TopCubeSize -= GetPreferredSize(ShowCellRt[0]);
@@ -529,10 +529,10 @@ public abstract class AllUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBe
 					{
 						Destroy(ShowCellRt[i].gameObject);
 					}
-					// Shrinks the bottom spacer by one row's size as the recycled row fills that
-					// space, clamped at zero so layout never gets a negative preferred size.
-					BottomCubeSize = (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) > 0 ? (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) : 0;
 				}
+				// Shrinks the bottom spacer by one row's size as the recycled row fills that
+				// space, clamped at zero so layout never gets a negative preferred size.
+				BottomCubeSize = (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) > 0 ? (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) : 0;
 			}
 			else
 			{
@@ -561,10 +561,19 @@ public abstract class AllUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBe
 		{
 			if (CellPointer > 0)
 			{
-				// CellPointer moves in whole rows, so it stays a multiple of ColumnNum on this
-				// path; going below zero would index MyCellList out of range.
+				// CellPointer moves in whole rows, but a removal can leave it off row alignment;
+				// if it would go below zero it is reset to zero and the other cells are refilled.
 				CellPointer -= ColumnNum;
 				ShowCellLoop(false);
+				if (CellPointer < 0)
+				{
+					CellPointer = 0;
+					for (int i = MaxCount - 1; i >= ColumnNum; i--)
+					{
+						ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+						LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+					}
+				}
 				for (int i = ColumnNum - 1; i >= 0; i--)
 				{
 					ShowCellRt[i] = CreateCellFunc(MyCellList[CellPointer + i], ContentRt, ShowCellRt[i]);
