@@ -105,7 +105,7 @@ public class AnimationMove
 
     void updateAnimationProgress()
     {
-        curDis += Time.deltaTime * xSpeed;
+        curDis = Mathf.Min(curDis + Time.deltaTime * xSpeed, Mathf.PI / 2);
         // Maps sin from -1..1 to 0..1, giving ease-in and ease-out.
         animRate = (Mathf.Sin(curDis) + 1) / 2;
     }
