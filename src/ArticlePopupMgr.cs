@@ -96,11 +96,13 @@ public class ArticlePopupMgr : MonoBehaviour
                 LoadArticleFinish(num);
             });
         }
+        if (feed.good <= 0)
+            LoadArticleFinish(0);
     }
 
     private void LoadArticleFinish(int num)
     {
-        if (num == feed.good && num <= 4)
+        if (num >= Math.Min(feed.good, 4))
         {
             loadGo.SetActive(false);
             // The author card stays hidden for accounts in whiteList; InitUserInfo skips them for
