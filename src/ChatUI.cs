@@ -133,10 +133,11 @@ public class ChatUI : UILoopChat<ChatBean>
         }
         // Post and page-older wait on a request. Polling uses the no-return call with the same
         // callback.
+        int sentType = chatType;
         if ((chatType == 0) || (chatType == 2))
-            NetWork.Instance.NetWortRequest("community_chat", json, AddCommentBack);
+            NetWork.Instance.NetWortRequest("community_chat", json, back => { chatType = sentType; AddCommentBack(back); });
         else
-            NetWork.Instance.SendMsgNoReturn("community_chat", json, AddCommentBack);
+            NetWork.Instance.SendMsgNoReturn("community_chat", json, back => { chatType = sentType; AddCommentBack(back); });
     }
 
     private void AddCommentBack(BackBean back)
