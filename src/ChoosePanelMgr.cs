@@ -86,13 +86,13 @@ public class ChoosePanelMgr : MonoBehaviour
         // Today's design ids are filtered to open missions, sorted by id and capped at six before
         // MissionMeta objects are built.
         missionList = MissionIndexMeta.Get(dt).Design.Where(x => MissionMeta.Get(x).IsMissionNow()).OrderBy(x => x).Select(MissionMeta.Get).Take(6).ToList();
-        // Assumes at least six open missions were found for today; with fewer, index 5 is out of
-        // range and the panel fails to build.
-        int maxId = missionList[5].MissionId;
+        // Uses the last open mission found for today, which is the sixth when at least six are
+        // open.
+        int maxId = missionList[missionList.Count - 1].MissionId;
         for(int i = 1; i <= 3; i++)
         {
-            // Appends the three ids right after the sixth mission, e.g. a sixth id of 2045 adds
-            // 2046, 2047 and 2048, whether or not they are open today.
+            // Appends the three ids right after the last listed mission, e.g. a last id of 2045
+            // adds 2046, 2047 and 2048, whether or not they are open today.
             missionList.Add(MissionMeta.Get(maxId + i));
         }
         // OrderBy is stable, so missions keep their id order within each finish value; with no
