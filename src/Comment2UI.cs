@@ -611,6 +611,7 @@ public class Comment2UI : UILoopComment<Comment1Bean>
     public void OnClickReply()
     {
         MusicTool.Instance.PlaySound();
+        addReply = null;
         inpPost.text = string.Empty;
         txtHint.text = string.Format("{0} {1}", TextContentMeta.GetText(11090), TextContentMeta.GetText(11183));
         hintGo.SetActive(true);
