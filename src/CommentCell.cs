@@ -320,7 +320,7 @@ public class CommentCell : MonoBehaviour
         {
             worksId = feed.worksId,
             replyId = reply.replyId,
-            authorId = account == null ? PlayerData.Instance.UserId : account.userId,
+            authorId = account == null ? reply.reply.userId : account.userId,
             type = 8,
             text = feed.works.time.ToString()
         };
