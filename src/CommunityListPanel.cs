@@ -148,14 +148,14 @@ public class CommunityListPanel : MonoBehaviour
                 int point = (indexList[j] - j) / showCount * showCount;
                 int end = point + showCount;
                 // Below two full pages (under 12 entries) only the matching entry is removed; from
-                // 12 entries up the whole six-entry page holding it is dropped.
+                // 12 entries up the page holding it is dropped, up to six entries.
                 if (allCommunityList.Count < showCount * 2)
                 {
                     allCommunityList.RemoveAt(indexList[j] - j);
                 }
                 else
                 {
-                    allCommunityList.RemoveRange(point, showCount);
+                    allCommunityList.RemoveRange(point, Mathf.Min(showCount, allCommunityList.Count - point));
                 }
                 // communityPoint marks the end of the page last shown, so when it falls at or
                 // before the end of the affected page it steps back two pages, otherwise one, and
