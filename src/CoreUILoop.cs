@@ -109,7 +109,7 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -457,8 +457,8 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
                             ShowCellRt[i].gameObject.SetActive(false);
                         }
                     }
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0F ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0F;
                 }
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0F ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0F;
             }
             else
             {
