@@ -81,7 +81,21 @@ public class DailyTaskMgr : MonoBehaviour
             {
                 PlayerData.Instance.CheckDailyTask();
                 // This builds a fresh set of cells under parent1Rt and parent2Rt and replaces
-                // actList and taskList. The earlier cell objects are not destroyed here.
+                // actList and taskList. The earlier cell objects are destroyed first.
+                if (actList != null)
+                {
+                    foreach (var ele in actList)
+                    {
+                        Destroy(ele.gameObject);
+                    }
+                }
+                if (taskList != null)
+                {
+                    foreach (var ele in taskList)
+                    {
+                        Destroy(ele.gameObject);
+                    }
+                }
                 InitActivity();
                 InitTask();
                 InitProgress();
