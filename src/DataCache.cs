@@ -222,6 +222,11 @@ public class DataCache
         if(beans.Count > 0)
         {
             worksDic[worksKey].minTime = beans[beans.Count - 1].works.time;
+            // feeds is null here when no earlier load returned items, so an empty list is used.
+            if (worksDic[worksKey].feeds == null)
+            {
+                worksDic[worksKey].feeds = new List<Feed1Bean>();
+            }
             // Items already in the list are removed from the batch, so the callback receives only
             // the new ones.
             beans.RemoveAll((x) =>
@@ -231,7 +236,6 @@ public class DataCache
                     return y.worksId == x.worksId;
                 });
             });
-            // feeds is non-null here only if an earlier load returned items.
             worksDic[worksKey].feeds.AddRange(beans);
         }
         
@@ -353,7 +357,7 @@ public class DataCache
             // Drops head items of the current segment that are as new as or newer than the oldest
             // fresh item, so the fresh batch replaces the overlap before it is prepended. For
             // example, cached times 90,80,70 and fresh 100,85 leave 80,70, giving 100,85,80,70.
-            while (workList.feeds[0].works.time >= beans[beans.Count - 1].works.time)
+            while (workList.feeds.Count > 0 && workList.feeds[0].works.time >= beans[beans.Count - 1].works.time)
             {
                 workList.feeds.RemoveAt(0);
             }
@@ -450,11 +454,14 @@ public class DataCache
             // appended, and it is removed, so the two segments become one.
             if (allWorkListIndex > 0 && allWorkList[allWorkListIndex - 1].maxTime >= workList.minTime)
             {
-                while (allWorkList[allWorkListIndex - 1].feeds[0].works.time >= workList.minTime)
+                while (allWorkList[allWorkListIndex - 1].feeds.Count > 0 && allWorkList[allWorkListIndex - 1].feeds[0].works.time >= workList.minTime)
                 {
                     allWorkList[allWorkListIndex - 1].feeds.RemoveAt(0);
                 }
-                workList.minTime = allWorkList[allWorkListIndex - 1].minTime;
+                if (allWorkList[allWorkListIndex - 1].feeds.Count > 0)
+                {
+                    workList.minTime = allWorkList[allWorkListIndex - 1].minTime;
+                }
                 workList.feeds.AddRange(allWorkList[allWorkListIndex - 1].feeds);
                 allWorkList.RemoveAt(allWorkListIndex - 1);
                 allWorkListIndex--;
