@@ -420,9 +420,8 @@ public class DebugTool : MonoBehaviour
 					string key = "Meta/" + md5File[i];
 					ManifestAsset temp;
 					// TryGetValue leaves temp at its default when the key is absent, so a name not
-					// listed in the manifest reaches the Md5 comparison with that default.
-					assetDic.TryGetValue(key, out temp);
-					if (!temp.Md5.Equals(sb.ToString()))
+					// listed in the manifest is counted as a difference without reading its Md5.
+					if (!assetDic.TryGetValue(key, out temp) || !temp.Md5.Equals(sb.ToString()))
 					{
 						diffNum++;
 					}
