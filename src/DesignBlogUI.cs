@@ -54,6 +54,12 @@ public class DesignBlogUI : UILoopPlus<Feed1Bean>
                 worksType = 0;
             }
         }
+        else if (account != null && account.userId != PlayerData.Instance.UserId)
+        {
+            userCenterMgr.CleanData();
+            CloseResume();
+            worksType = 0;
+        }
         // A cached player record is preferred over the passed bean, so the header shows the fuller
         // cached data when it exists.
         if (accountBean != null && DataCache.Instance.GetplayerInfo(accountBean.userId) != null)
@@ -97,6 +103,7 @@ public class DesignBlogUI : UILoopPlus<Feed1Bean>
             if (worksType != 0 && worksType != userCenterMgr.type)
             {
                 CloseResume();
+                Clean();
                 worksType = userCenterMgr.type;
                 if (account != null && account.userId != PlayerData.Instance.UserId)
                 {
@@ -407,9 +414,9 @@ public class DesignBlogUI : UILoopPlus<Feed1Bean>
     /// </summary>
     protected override void AddCellFunc(List<Feed1Bean> cellList)
     {
-        // Any account, including the player's own, pages with list type 1; only the null-account
-        // case uses the works type mapping.
-        if (account != null)
+        // Another user's account pages with list type 1; the player's own centre uses the works
+        // type mapping.
+        if (account != null && account.userId != PlayerData.Instance.UserId)
         {
             DataCache.Instance.NextWorkList(account.userId, beans =>
             {
@@ -421,7 +428,7 @@ public class DesignBlogUI : UILoopPlus<Feed1Bean>
         }
         else
         {
-            int type = worksType == 1 ? 1 : worksType == 2 ? 3 : 4;
+            int type = worksType == 0 ? 1 : worksType == 1 ? 1 : worksType == 2 ? 3 : 4;
             DataCache.Instance.NextWorkList(PlayerData.Instance.UserId, beans =>
               {
                   if (beans != null)
