@@ -144,6 +144,7 @@ public class FiltrateMgr : MonoBehaviour
         }
         else
         {
+            mission = null;
             need1Go.SetActive(false);
             need2Go.SetActive(false);
             finishGo.SetActive(false);
