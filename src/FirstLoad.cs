@@ -222,6 +222,7 @@ public class FirstLoad : MonoBehaviour
                         num++;
                         if (num > 5)
                         {
+                            num = 0;
                             m_item.EndDown();
                             LoadAgain();
                         }
