@@ -117,6 +117,8 @@ public class FirstUIIconChange : MonoBehaviour
     {
 
         RectTransform IconBtn;
+        IconVy = 0;
+        IconHeight = 0;
 
         for (int i = 0; i < IconTypeNew.Count; i++)
         {
