@@ -289,11 +289,14 @@ public class FirstUIMgr : MonoBehaviour {
 
         DateTime time = NetWork.Instance.SystemTime;
         int date = int.Parse(time.ToString("yyyyMMdd"));
-        // If today's list has no mission running now, missionTodos is empty and the index in the
-        // next step throws.
+        // If today's list has no mission running now, missionTodos is empty and nothing is
+        // prefetched.
         List<MissionMeta> missionTodos =
             MissionIndexMeta.Get(date).Design.Where(x => MissionMeta.Get(x).IsMissionNow()).OrderBy(x => x).Select(
                 MissionMeta.Get).ToList();
+        if (missionTodos.Count == 0) {
+            return;
+        }
         // The highest mission id of today's design list is taken before any re-sorting. The three
         // missions with the ids right after it are added as bonus levels. For example, if the last
         // id is 20500, then 20501, 20502 and 20503 are added.
