@@ -79,15 +79,14 @@ public class FollowGroupScr:UILoopPlus<AccountBean>{
 		RectTransform rt;
 		if(lowCellRt==null){
 			rt=GameObject.Instantiate(prefab,content).GetComponent<RectTransform>();
-			// Mode 4 marks a social-network friend, 1 anyone else; long.Parse throws on an empty
-			// or non-numeric fbId.
-			rt.GetComponent<PersonLabel>().Init(cellData,PlayerData.Instance.fbIDList.Contains(long.Parse(cellData.fbId))?4:1,false);
+			// Mode 4 marks a social-network friend, 1 anyone else.
+			rt.GetComponent<PersonLabel>().Init(cellData,PlayerData.Instance.fbIDList.Contains(cellData.userId)?4:1,false);
 		}
 		else{
 			// A reused cell is reparented and re-initialised with the new data.
 			rt=lowCellRt;
 			rt.SetParent(content);
-			rt.GetComponent<PersonLabel>().Init(cellData,PlayerData.Instance.fbIDList.Contains(long.Parse(cellData.fbId))?4:1,false);
+			rt.GetComponent<PersonLabel>().Init(cellData,PlayerData.Instance.fbIDList.Contains(cellData.userId)?4:1,false);
 		}
 		return rt;
 	}
