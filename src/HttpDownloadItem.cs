@@ -80,7 +80,7 @@ public class HttpDownloadItem : MonoBehaviour
         }
         if (File.Exists(m_saveFilePath))
         {
-            callback.Invoke();
+            if (callback != null) callback.Invoke();
             return;
         }
 
@@ -131,6 +131,11 @@ public class HttpDownloadItem : MonoBehaviour
                 if (stream.CanRead)
                 {
                     int lengthOnce = stream.Read(buffer, 0, buffer.Length);
+                    if (lengthOnce <= 0)
+                    {
+                        EndDown();
+                        yield break;
+                    }
                     m_currentLength += lengthOnce;
                     m_speed += lengthOnce;
                     fileStream.Write(buffer, 0, lengthOnce);
