@@ -125,7 +125,7 @@ public class ItemScr : MonoBehaviour
         loadStatus = false;
         furnitureTexture.texture = null;
         loadingObj.SetActive(true);
-        RemoteTextureManager.Instance.CancelTask(gameObject);
+        RemoteTextureManager.Instance.CancelTask(furnitureTexture.gameObject);
         // Reset colour, material and icon to the unlocked look first, because LevelUnlock only
         // ever switches them to the greyed, locked look.
         furnitureNametext.color = new Color(74 / 255f, 74 / 255f, 74 / 255f);
@@ -314,12 +314,12 @@ public class ItemScr : MonoBehaviour
         int lvMax = ConfigMeta.Get(1).LevelLimit;
         List<LevelPrizeMeta> charges = new List<LevelPrizeMeta>(LevelPrizeMeta.GetAll().Where(Current => Current.Levels <= lvMax).OrderBy((Current) => Current.Levels));
         List<int> tempFurniIds = new List<int>();
+        isLevelLock = false;
         foreach (LevelPrizeMeta item in charges)
         {
             if (item.Levels <= currentLv)
             {
-                // isLevelLock is not reset before the loop, so on a reused tile it is only cleared
-                // when at least one prize level is already reached.
+                // isLevelLock is reset before the loop, so a reused tile starts unlocked.
                 isLevelLock = false;
                 continue;
             }
