@@ -531,7 +531,7 @@ public class MailScoreFull : MonoBehaviour
             // The rating is split into a fast part and a slow part. For 4.30 stars,
             // CeilToInt(3.30) gives 4 for the fast run and leaves 0.30 for the slow run. A whole
             // rating such as 4.00 gives 3 for the fast run and 1.00 for the slow run.
-            KuaiStarnum = Mathf.CeilToInt(starNumber - 1);
+            KuaiStarnum = Mathf.Max(0, Mathf.CeilToInt(starNumber - 1));
             ManStarNum = starNumber - KuaiStarnum;
             sum = KuaiStarnum / 150f;
             num = 0;
@@ -593,7 +593,7 @@ public class MailScoreFull : MonoBehaviour
             num += Time.deltaTime * KuaiStarnum / 1.5f;
             // On overshoot the value is clamped and control passes to the slow run. ChangeMan sets
             // num to KuaiStarnum again, so the slow run starts from the same whole number.
-            if (num > KuaiStarnum)
+            if (num >= KuaiStarnum)
             {
                 num = KuaiStarnum;
                 ChangeFillAmount(num);
@@ -610,7 +610,7 @@ public class MailScoreFull : MonoBehaviour
             num += Time.deltaTime * (starNumber - KuaiStarnum);
             // Overshoot clamps the value to the exact rating before the final effect starts.
             // ShowTexiao clears both flags, so this branch runs once per opening.
-            if (num > starNumber)
+            if (num >= starNumber)
             {
                 num = starNumber;
                 ChangeFillAmount(num);
@@ -687,9 +687,6 @@ public class MailScoreFull : MonoBehaviour
             Texiao.SetActive(false);
             StartCoroutine(AniLoop());
         }
-        // This runs after the loop coroutine has been started, so it hides the object that the
-        // loop keeps replaying.
-        fiveani.gameObject.SetActive(false);
     }
 
     private void Jiangli()
