@@ -28,12 +28,12 @@ public class MissionPanelMgr : MonoBehaviour
             // into MissionIndexMeta.
             int key = int.Parse(st.ToString("yyyyMMdd"));
             // Ids are sorted ascending before lookup, so the last entry holds the highest id of
-            // the day. An empty list makes the index below throw.
+            // the day. An empty list adds no bonus missions.
             beansMission = MissionIndexMeta.Get(key).Design.Where(x => MissionMeta.Get(x).IsMissionNow())
                 .OrderBy(x => x).Select(MissionMeta.Get).ToList();
 
             //额外任务
-            int lastToady = beansMission[beansMission.Count - 1].MissionId;
+            int lastToady = beansMission.Count > 0 ? beansMission[beansMission.Count - 1].MissionId : 0;
             // OrderBy is a stable sort, so this time-remaining order survives as the tiebreak
             // inside each type group of the next sort.
             beansMission = beansMission.OrderBy(x => x.GetMissionTimeRemaining()).ToList();
@@ -46,7 +46,7 @@ public class MissionPanelMgr : MonoBehaviour
             // The three bonus missions take the ids right after the day's highest id, e.g. 505
             // gives 506, 507, 508. They are appended after sorting, so they stay at the end of the
             // unfinished group.
-            for (int rep = 1; rep <= 3; rep++)
+            for (int rep = 1; lastToady > 0 && rep <= 3; rep++)
             {
                 beansMission.Add(MissionMeta.Get(lastToady + rep));
             }
@@ -79,14 +79,14 @@ public class MissionPanelMgr : MonoBehaviour
                     .OrderBy(x => x).Select(MissionMeta.Get).ToList();
 
                 //额外任务
-                int lastToady = beansMission[beansMission.Count - 1].MissionId;//额外任务的开始值
+                int lastToady = beansMission.Count > 0 ? beansMission[beansMission.Count - 1].MissionId : 0;//额外任务的开始值
                 beansMission = beansMission.OrderBy(x => x.GetMissionTimeRemaining()).ToList();
                 beansMission = beansMission.OrderBy(x =>
                   x.Type == 1 ? 0 :
                   x.Type > 100 ? 1 :
                   x.Type == 4 ? 2 :
                   3).ToList();
-                for (int rep = 1; rep <= 3; rep++)
+                for (int rep = 1; lastToady > 0 && rep <= 3; rep++)
                 {
                     beansMission.Add(MissionMeta.Get(lastToady + rep));
                 }
