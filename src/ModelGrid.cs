@@ -168,6 +168,7 @@ public class ModelGrid : MonoBehaviour
     /// </summary>
     private void LevelUnlock(FurnitureMeta meta)
     {
+        isLevelLock = false;
         // Level locking only applies once the second character of the guide progress string is
         // '2'; before that, every item stays unlocked.
         if (PlayerData.Instance.guideDate1[1] == '2')
