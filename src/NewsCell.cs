@@ -273,7 +273,15 @@ public class NewsCell : MonoBehaviour
                 ns.ids = new List<string>();
                 ns.ids.Add(feed.worksId.ToString());
                 string json = JsonUtility.ToJson(ns);
-                NetWork.Instance.NetWortRequest("info_works", json, GradeBack);
+                Feed1Bean requestedFeed = feed;
+                NetWork.Instance.NetWortRequest("info_works", json,
+                    delegate (BackBean back)
+                    {
+                        if (requestedFeed == feed)
+                        {
+                            GradeBack(back);
+                        }
+                    });
             }
         }
         else
