@@ -1518,8 +1518,8 @@ public class PlayerData
     /// <param name="sceneId">关卡ID</param>
     public void AddMission(int id, int sceneId)
     {
-        // Dictionary.Add throws on a repeated key, so id must not already be recorded.
-        MissionDic.Add(id, sceneId);
+        // A repeated id replaces the stage recorded for that series.
+        MissionDic[id] = sceneId;
     }
 
     /// <summary>
