@@ -121,7 +121,7 @@ public class RankingRect : MonoBehaviour
             case 2://周占星值
                 // Values are scaled by 0.05 during weeks before id 6 and by 0.01 after; a value of
                 // 200 shows 10.00 then 2.00.
-                valueText.text = string.Format("{0:N}", now.WeekID < 6 ? bean.value * 0.05f : bean.value * 0.01f);
+                valueText.text = string.Format("{0:N}", now != null && now.WeekID < 6 ? bean.value * 0.05f : bean.value * 0.01f);
                 valueImg.texture = valueImgList[1];
                 break;
             case 3://六星
