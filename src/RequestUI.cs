@@ -64,6 +64,8 @@ public class RequestUI : UILoopPlus<MemberBean>
     //返回社团请求列表
     private void RequestInfoBack(BackBean back)
     {
+        if (membersList == null)
+            return;
         MemberListBack memberListBack = JsonUtility.FromJson<MemberListBack>(back.back);
         count = memberListBack.count;
         // This reflects only the latest page, so an empty later page would show the empty label
