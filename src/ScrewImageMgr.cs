@@ -133,23 +133,11 @@ public class ScrewImageMgr : MonoBehaviour
             else
             {
                 imageList.Clear();
-            }
-
-            if (list.Count == 3)
-            {
-                imageList.Add(list[0]);
-                imageList.Add(list[1]);
-                imageList.Add(list[2]);
-            }
-            else
-            {
                 // Any count other than three takes the first two entries, so the list must hold at
                 // least two here.
                 imageList.Add(list[0]);
                 imageList.Add(list[1]);
             }
-            // updateImage runs every three seconds and only clears imageList when the list has
-            // three entries, so other counts keep adding to it.
             isSlide = true;
             if (!isSecondLoad)
             {
@@ -171,7 +159,13 @@ public class ScrewImageMgr : MonoBehaviour
         // id for the work-page entries.
         List<MissionMeta> missionMetas = MissionIndexMeta.Get(currTime).Design.Where(x => MissionMeta.Get(x).IsMissionNow()).OrderBy(x => x).Select(MissionMeta.Get).ToList();
 
-        // An empty mission list throws here, before any picture is picked.
+        // With no running mission the server order is kept.
+        if (missionMetas.Count == 0)
+        {
+            imageList.Clear();
+            imageList.AddRange(list2.Take(3));
+            return;
+        }
         int maxMissionId = missionMetas[missionMetas.Count - 1].MissionId;
 
         //剩余时间排序
@@ -200,8 +194,8 @@ public class ScrewImageMgr : MonoBehaviour
         //把素材改了
         imageList.Clear();
         // The first three missions choose pictures by name match on Back; fewer than three left
-        // after filtering throws an index error.
-        for (int i = 0; i < 3; i++)
+        // after filtering fall back to the server order below.
+        for (int i = 0; i < 3 && i < missionMetas.Count; i++)
         {
             for (int j = 0; j < 3; j++)
             {
