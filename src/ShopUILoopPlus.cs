@@ -82,7 +82,7 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -172,6 +172,10 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
 
         OldCellCount = 0;
         IsStartLoop = true;
+        if (ShowCellRt.Count == 0)
+        {
+            return;
+        }
         // This relies on the content's grandparent having children named "t" and "b". Their world
         // y positions, moved 300 units outward, set the static show limits.
         topChangePos = ShowCellRt[0].transform.parent.parent.parent.Find("t").transform.position.y;
@@ -231,12 +235,20 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
         }
 
         MyCellList.Add(Data);
-        // A new cell is created only while the window is not yet full; after that, new items are
-        // shown only through recycling.
+        // A cell is filled only while the window is not yet full, reusing a hidden one when present;
+        // after that, new items are shown only through recycling.
         if (RowNum * ColumnNum > MaxCount)
         {
+            if (ShowCellRt.Count > MaxCount)
+            {
+                ShowCellRt[MaxCount] = CreateCellFunc(Data, ContentRt, ShowCellRt[MaxCount]);
+                ShowCellRt[MaxCount].gameObject.SetActive(true);
+            }
+            else
+            {
+                ShowCellRt.Add(CreateCellFunc(Data, ContentRt));
+            }
             MaxCount++;
-            ShowCellRt.Add(CreateCellFunc(Data, ContentRt));
         }
 
         return MyCellList;
@@ -375,7 +387,7 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
                 }
                 MyCellList.RemoveAt(CellPointer + Index);
                 TopCubeSize += GetPreferredSize(new RectTransform[] { ReCellRt });
-                ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+                ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
                 ShowCellRt[0].SetAsFirstSibling();
                 LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
                 TopCubeSize -= GetPreferredSize(new RectTransform[] { ShowCellRt[0] });
@@ -500,10 +512,13 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
         if (ShowCellRt.Count > 0)
         {
             // The last visible cell's screen y plus half its height is compared with minus half
-            // the screen height; while that edge is above the lower bound, one row of ColumnNum is
+            // the screen height (horizontally, its x minus half its width with half the screen
+            // width); while that edge is inside the bound, one row of ColumnNum is
             // recycled to the bottom.
             var pos = ShowCellRt[MaxCount - 1].transform.position;
-            if (pos.y + GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - 1] }) / 2 > (-Screen.height / 2))
+            if (MyDirection == Direction.Vertical
+                ? pos.y + GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - 1] }) / 2 > (-Screen.height / 2)
+                : pos.x - GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - 1] }) / 2 < (Screen.width / 2))
             {
                 // Recycling moves the pointer by ColumnNum, which keeps CellPointer a multiple of
                 // ColumnNum, so rows stay aligned with the data.
@@ -526,12 +541,12 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
                         {
                             UnityEngine.Object.Destroy(ShowCellRt[i].gameObject);
                         }
-
-                        // Each recycled cell in the bottom row shrinks the bottom spacer by the
-                        // height of the first cell in that row, clamped at zero so the spacer
-                        // never goes negative.
-                        BottomCubeSize = (BottomCubeSize - GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - ColumnNum] })) > 0 ? (BottomCubeSize - GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - ColumnNum] })) : 0;
                     }
+
+                    // The recycled bottom row shrinks the bottom spacer once by the
+                    // height of the first cell in that row, clamped at zero so the spacer
+                    // never goes negative.
+                    BottomCubeSize = (BottomCubeSize - GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - ColumnNum] })) > 0 ? (BottomCubeSize - GetPreferredSize(new RectTransform[] { ShowCellRt[MaxCount - ColumnNum] })) : 0;
                 }
                 else
                 {
@@ -560,7 +575,9 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
         if (ShowCellRt.Count > 0)
         {
             var pos = ShowCellRt[0].transform.position;
-            if (pos.y - GetPreferredSize(new RectTransform[] { ShowCellRt[0] }) / 2 < (Screen.height / 2))
+            if (MyDirection == Direction.Vertical
+                ? pos.y - GetPreferredSize(new RectTransform[] { ShowCellRt[0] }) / 2 < (Screen.height / 2)
+                : pos.x + GetPreferredSize(new RectTransform[] { ShowCellRt[0] }) / 2 > (-Screen.width / 2))
             {
                 if (CellPointer > 0)
                 {
