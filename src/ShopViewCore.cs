@@ -665,6 +665,7 @@ public class ShopViewCore : MonoBehaviour
                 sceneRt = new RenderTexture(sceneRt.width, sceneRt.height, 24);
                 sceneRt.antiAliasing = 1;
                 sceneCamera.targetTexture = sceneRt;
+                rimgSceneView.texture = sceneRt;
                 sceneCamera.Render();
                 RenderTexture.active = sceneRt;
                 image = new Texture2D(sceneRt.width, sceneRt.height);
