@@ -299,6 +299,13 @@ public class ShopViewModel : MonoBehaviour
         {
             yield return null;
         }
+        // A load whose slot has since been given another piece, cleared or filled is dropped.
+        Slot target = null;
+        if (!view.slotDic.TryGetValue(slotIndex, out target) || target.furnitureMeta != meta || target.furnitureGo != null)
+        {
+            loadWWW.Dispose();
+            yield break;
+        }
         if (loadWWW == null || !string.IsNullOrEmpty(loadWWW.error) || loadWWW.bytesDownloaded <= 0 || loadWWW.assetBundle == null)
         {//加载失败
             GuideMgr.Instance.LightHint(13028);
@@ -715,6 +722,7 @@ public class ShopViewModel : MonoBehaviour
                     StopCoroutine(modelCoroutine);
                     modelCoroutine = null;
                 }
+                LoadNextModel();
             }
             if (slot.furnitureGo != null)
             {
