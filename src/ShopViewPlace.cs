@@ -508,11 +508,11 @@ public class ShopViewPlace : MonoBehaviour
                 {
                     if (slot.furnitureGo.transform.position.x > preSlot.furnitureGo.transform.position.x)
                     {
-                        slot.furnitureGo.transform.Translate(-(Vector3.Distance(slot.furnitureGo.transform.position, preSlot.furnitureGo.transform.position) - preSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2), 0, 0);
+                        slot.furnitureGo.transform.Translate(-(Vector2.Distance(new Vector2(slot.furnitureGo.transform.position.x, slot.furnitureGo.transform.position.z), new Vector2(preSlot.furnitureGo.transform.position.x, preSlot.furnitureGo.transform.position.z)) - preSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2), 0, 0);
                     }
                     else
                     {
-                        slot.furnitureGo.transform.Translate(Vector3.Distance(slot.furnitureGo.transform.position, preSlot.furnitureGo.transform.position) - preSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2, 0, 0);
+                        slot.furnitureGo.transform.Translate(Vector2.Distance(new Vector2(slot.furnitureGo.transform.position.x, slot.furnitureGo.transform.position.z), new Vector2(preSlot.furnitureGo.transform.position.x, preSlot.furnitureGo.transform.position.z)) - preSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2, 0, 0);
                     }
                 }
             }
@@ -547,6 +547,11 @@ public class ShopViewPlace : MonoBehaviour
 
             Slot premiseSlot = null;
             view.slotDic.TryGetValue(slot.slotMeta.PremiseIconId,out premiseSlot);
+            if (premiseSlot == null || premiseSlot.furnitureGo == null)
+            {
+                slot.furnitureGo.SetActive(false);
+                return;
+            }
             slot.furnitureGo.transform.position = new Vector3(furnitureSlot.transform.position.x, premiseSlot.furnitureGo.transform.position.y + premiseSlot.furnitureMeta.FurnitureSize.y, furnitureSlot.transform.position.z);
             slot.furnitureGo.transform.rotation = furnitureSlot.transform.rotation;
 
@@ -556,10 +561,10 @@ public class ShopViewPlace : MonoBehaviour
                 {
                     if (slot.furnitureGo.transform.position.x > premiseSlot.furnitureGo.transform.position.x)
                     {
-                        slot.furnitureGo.transform.Translate(-(Vector3.Distance(slot.furnitureGo.transform.position, premiseSlot.furnitureGo.transform.position) - premiseSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2), 0, 0);
+                        slot.furnitureGo.transform.Translate(-(Vector2.Distance(new Vector2(slot.furnitureGo.transform.position.x, slot.furnitureGo.transform.position.z), new Vector2(premiseSlot.furnitureGo.transform.position.x, premiseSlot.furnitureGo.transform.position.z)) - premiseSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2), 0, 0);
                     }else
                     {
-                        slot.furnitureGo.transform.Translate(Vector3.Distance(slot.furnitureGo.transform.position, premiseSlot.furnitureGo.transform.position) - premiseSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2, 0, 0);
+                        slot.furnitureGo.transform.Translate(Vector2.Distance(new Vector2(slot.furnitureGo.transform.position.x, slot.furnitureGo.transform.position.z), new Vector2(premiseSlot.furnitureGo.transform.position.x, premiseSlot.furnitureGo.transform.position.z)) - premiseSlot.furnitureMeta.FurnitureSize.x / 2 + slot.furnitureMeta.FurnitureSize.x / 2, 0, 0);
                     }
                 }
             }
