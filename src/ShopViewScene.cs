@@ -233,7 +233,7 @@ public class ShopViewScene : MonoBehaviour
         {
             HouseViewBubble hvb = bubbles[i];
             Slot s = null;
-            if (view.slotDic.TryGetValue(hvb.m_index, out s))
+            if (view.slotDic.TryGetValue(hvb.m_index, out s) && s.slotMeta != null)
             {
                 HouseViewBubble clone = Instantiate(view.bubble0, view.houseRt);
                 clone.Init(hvb.m_index, (hvb.transform as RectTransform).anchoredPosition, view, view.typeIconMeta.MissionScene, 1.2f);
