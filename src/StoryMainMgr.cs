@@ -649,7 +649,7 @@ public class StoryMainMgr : MonoBehaviour
             // reach full alpha, written as two hex digits.
             color += 200f * Time.fixedDeltaTime;
             yield return new WaitForFixedUpdate();
-            blackText.text = string.Format("{0}<color=#{1}{2}>{3}</color>", tempString, "ffffff", ((int)color).ToString("X2"), stringList[count]);
+            blackText.text = string.Format("{0}<color=#{1}{2}>{3}</color>", tempString, "ffffff", Mathf.Min((int)color, 255).ToString("X2"), stringList[count]);
             if (color >= 255f)
             {
                 tempString += stringList[count];
