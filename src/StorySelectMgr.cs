@@ -322,6 +322,7 @@ public class StorySelectMgr : MonoBehaviour, IPanelUIBase
             PlayerPrefs.SetString("Guide" + PlayerData.Instance.UserId, PlayerData.Instance.guideDate.ToString());
             GuideMgr.Instance.SendMessage();
             PlayerData.Instance.storyPro = "10011000100";
+            guideStory = false;
         }//if StoryGuide
 
         // When preBackEvent is true, only the item is marked done. Progress is not saved and no
@@ -354,7 +355,7 @@ public class StorySelectMgr : MonoBehaviour, IPanelUIBase
             // written as "00" because the two-digit field cannot hold 100.
             PlayerData.Instance.storyPro = curID +
                                        new string(charTemp) +
-                                       (proBarValue + currentTaskMeta.RewardProValue >= 100 ? "00" : (proBarValue + currentTaskMeta.RewardProValue).ToString()) +
+                                       (proBarValue + currentTaskMeta.RewardProValue >= 100 ? "00" : (proBarValue + currentTaskMeta.RewardProValue).ToString("00")) +
                                        PlayerData.Instance.storyPro.Substring(10, 1);
 
             StartCoroutine(BackToSelectPanelAnimation());
