@@ -64,11 +64,11 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
         {
             if (MyDirection == Direction.Vertical)
             {
-                ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, value);
+                ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, -value);
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -283,7 +283,7 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
             MyCellList.RemoveAt(CellPointer + Index);
 
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
 
             UnityEngine.UI.LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);//强制更新变化位置
@@ -389,10 +389,10 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
                     {
                         Destroy(ShowCellRt[i].gameObject);
                     }
-                    // The bottom spacer shrinks by the size of each newly filled cell and is
-                    // clamped at zero so a size mismatch cannot make it negative.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
                 }
+                // The bottom spacer shrinks by the size of the newly filled row and is
+                // clamped at zero so a size mismatch cannot make it negative.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
             }//触发下滑回调
             else
             {
