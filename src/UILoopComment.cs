@@ -278,7 +278,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
             }
             MyCellList.RemoveAt(CellPointer + Index);
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
             LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
             TopCubeSize -= GetPreferredSize(ShowCellRt[0]);
@@ -377,11 +377,11 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
                     {
                         UnityEngine.GameObject.Destroy(ShowCellRt[i].gameObject);
                     }
-
-                    // The new bottom row's size comes out of BottomCubeSize, which is clamped at 0
-                    // so the spacer never goes negative. Example: spacer 80, row 120 gives 0.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
                 }
+
+                // The new bottom row's size comes out of BottomCubeSize, which is clamped at 0
+                // so the spacer never goes negative. Example: spacer 80, row 120 gives 0.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
             }
             else
             {
