@@ -47,7 +47,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             if (MyDirection == Direction.Vertical)
                 ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, value);
             else
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
         }
     }
     public float TopCubeSize
@@ -281,7 +281,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             }
             MyCellList.RemoveAt(CellPointer + Index);
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
             LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
             TopCubeSize -= GetPreferredSize(ShowCellRt[0]);
@@ -374,9 +374,9 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
                     {
                         Destroy(ShowCellRt[i].gameObject);
                     }
-                    // Clamped so the spacer never goes negative.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) : 0;
                 }
+                // Clamped so the spacer never goes negative.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) : 0;
             }
             else
             {
