@@ -200,7 +200,7 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -316,7 +316,7 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
             if ((RowNum * ColumnNum) > MaxCount)
             {
                 MaxCount++;
-                ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+                ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
             }
             return MyCellList;
         }
@@ -360,7 +360,7 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // When the window holds every item, the end is known: the content's preferred size minus
         // this object's size on the scroll axis. Nothing happens if the content is shorter than
         // that.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             TranspantHeight = MyDirection == Direction.Vertical ? (transform as RectTransform).rect.height : (transform as RectTransform).rect.width;
             float HideHeight = GetPreferredSize(ContentRt);
@@ -478,7 +478,7 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
             TopCubeSize += GetPreferredSize(ReCellRt);
 
             //补到第一个
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
             // The layout is rebuilt before measuring, so the top spacer takes the difference
             // between the removed size and the new size, and the content length holds.
@@ -622,10 +622,10 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
                     {
                         UnityEngine.Object.Destroy(ShowCellRt[i].gameObject);
                     }
-                    // The bottom spacer loses the new row's height, taken from its first cell, and
-                    // never drops below zero.
-                    BottomCubeSize = (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0) ? (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) : 0;
                 }
+                // The bottom spacer loses the new row's height, taken from its first cell, and
+                // never drops below zero.
+                BottomCubeSize = (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0) ? (BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum])) : 0;
             }
             else//没有行可添加
             {
