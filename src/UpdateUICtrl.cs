@@ -82,10 +82,15 @@ public class UpdateUICtrl : MonoBehaviour
         paceAnim.OnKill(() =>
         {
             // This nested tween replaces paceAnim, so handlers that arrive during the last 0.5 s
-            // kill this one instead, and its OnComplete is then skipped.
-            paceAnim = DOTween.To(() => { return rtfPace.sizeDelta; }, (x) => { rtfPace.sizeDelta = x; }, new Vector2(700, 48), 0.5f);
-            paceAnim.OnComplete(() =>
+            // kill this one instead, and its OnKill still acts on the result.
+            Tweener finishAnim = DOTween.To(() => { return rtfPace.sizeDelta; }, (x) => { rtfPace.sizeDelta = x; }, new Vector2(700, 48), 0.5f);
+            paceAnim = finishAnim;
+            paceAnim.OnKill(() =>
             {
+                if (paceAnim != finishAnim)
+                {
+                    return;
+                }
                 if (isUpdate)
                 {
                     StartDown();
@@ -258,8 +263,14 @@ public class UpdateUICtrl : MonoBehaviour
     void SmallUpdate(string ver)
     {
         isUpdate = true;
-        // Called without a null check, so a SMALL result is expected while paceAnim is still set.
-        paceAnim.Kill(false);
+        if (paceAnim != null)
+        {
+            paceAnim.Kill(false);
+        }
+        else
+        {
+            StartDown();
+        }
         txtNewVer.text = string.Format("V{0}", ver);
         NetWork.Instance.version = ver;
     }
