@@ -142,16 +142,20 @@ public class WorksInfoMgr : MonoBehaviour, IPanelUIBase
                     ids = new List<string> { feed.worksId.ToString() }
                 };
                 var json = JsonUtility.ToJson(data);
+                var requested = this.feed;
                 NetWork.Instance.NetWortRequest("info_works", json, (BackBean back) =>
                 {
                     var back1 = JsonUtility.FromJson<FeedListBack>(back.back);
                     // This local feed hides the field. Only score and badge are copied onto
-                    // this.feed. The reply must hold at least one feed.
+                    // the requested feed. The reply must hold at least one feed.
                     var feed = new Feed1Bean(back1.feeds[0]);
-                    this.feed.works.score = feed.works.score;
-                    this.feed.works.badge = feed.works.badge;
-                    this.feed.isClearing = true;
-                    txtAwait.text = FormatScore(this.feed.works.score);
+                    requested.works.score = feed.works.score;
+                    requested.works.badge = feed.works.badge;
+                    requested.isClearing = true;
+                    if (requested == this.feed)
+                    {
+                        txtAwait.text = FormatScore(requested.works.score);
+                    }
                 });
             }
         }
