@@ -137,7 +137,7 @@ namespace XLua
                 // FindLast takes the latest hot entry listing this furniture.
                 FurnitureHotIndexMeta hotMeta = hotList.FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
                 hotLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || newLabel.activeSelf) && hotMeta != null && ShowLabelDate(hotMeta.HoteDateString));
-                prizeLabel.SetActive(!limitedLabel.activeSelf && !(hotLabel.activeSelf || hotLabel.activeSelf) && itemMeta.LimitedIndex == 101);
+                prizeLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || hotLabel.activeSelf) && itemMeta.LimitedIndex == 101);
 
             }
             else {
