@@ -324,7 +324,7 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // When every item fits in the pool, the content holds the whole list, so the end position
         // is content length minus viewport length. Nothing happens if the content is shorter than
         // the viewport.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             if (MyDirection == Direction.Vertical)
             {

@@ -284,7 +284,7 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
     {
         // When every item fits in the window, the exact end is the content size minus the viewport
         // size. Otherwise the content is pushed at ToBottomSpeed until updateDown finds the end.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             float RectTransformHeight;
             if (MyDirection == Direction.Vertical)

@@ -201,7 +201,7 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // When the whole list fits in the pool, scroll to content size minus viewport size;
         // otherwise scroll upward at ToBottomSpeed with no limit until the recycle loop finds no
         // more data.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             // Direction-dependent viewport size.
             float dif = (MyDirection == Direction.Vertical ? (transform as RectTransform).rect.height : (transform as RectTransform).rect.width);

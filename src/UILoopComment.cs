@@ -202,7 +202,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         // When all data fits in the shown cells, the content size is known, so it scrolls to
         // content size minus view size. Otherwise it scrolls up with no end at ToBottomSpeed and
         // stops in ShowCellLoop once the list end and the scroll bottom are reached.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             var h = MyDirection == Direction.Vertical ? (transform as RectTransform).rect.height : (transform as RectTransform).rect.width;
             var p = GetPreferredSize(ContentRt);

@@ -209,7 +209,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // If the pool holds every entry, the content length is real and the target is content
         // minus viewport. Otherwise recycling hides the true length, so the glide has no fixed
         // stop and ends at the list end in ShowCellLoop.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             float Height = MyDirection == Direction.Vertical ? ((RectTransform)transform).rect.height : ((RectTransform)transform).rect.width;
             float TotalHeight = GetPreferredSize(ContentRt);
