@@ -166,7 +166,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         if (RowNum * ColumnNum > MaxCount)
         {
             MaxCount++;
-            ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+            ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
         }
         return MyCellList;
     }

@@ -178,7 +178,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
         if (RowNum * ColumnNum > MaxCount)
         {
             MaxCount ++;
-            ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+            ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
         }
         return MyCellList;
     }
