@@ -583,6 +583,15 @@ public abstract class ShopUILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IB
                 {
                     CellPointer = CellPointer - ColumnNum;
                     ShowCellLoop(false);
+                    if (CellPointer < 0)
+                    {
+                        CellPointer = 0;
+                        for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                        {
+                            ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                            LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                        }
+                    }
                     int CellOffset = 0;
                     for (int i = ColumnNum - 1; i >= 0; i--)
                     {

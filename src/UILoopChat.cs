@@ -420,6 +420,15 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
             {
                 CellPointer -= ColumnNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        UnityEngine.UI.LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
 
                 for (int i = ColumnNum - 1; i >= 0; i--)
                 {

@@ -408,10 +408,19 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         {
             if (CellPointer > 0)
             {
-                // Assumes CellPointer is a multiple of ColumnNum; otherwise it can go negative and
-                // indexing MyCellList fails.
+                // A removal can leave CellPointer off row alignment; if it would go below zero it
+                // is reset to zero and the other cells are refilled.
                 CellPointer = CellPointer - ColumnNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
                 // Filled from the last column back, each cell set as first sibling, so the row
                 // ends up in column order ahead of the rest.
                 for (int i = ColumnNum - 1; i >= 0; i--)

@@ -407,6 +407,15 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             {
                 CellPointer -= RowNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= RowNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
                 for (int i = RowNum - 1; i >= 0; i--)
                 {
                     // Filled backward with SetAsFirstSibling so slot 0 ends up as the first

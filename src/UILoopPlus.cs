@@ -657,6 +657,15 @@ public abstract class UILoopPlus<T> : MonoBehaviour, IPointerDownHandler, IBegin
                 CellPointer -= ColumnNum;
                 //已展示格子整体往后移，设置格子对象往下移动
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
                 //添加展示对象数据，在下次循环的时候0对象为新添加的，位置保存在之前数据
                 for (int i = (ColumnNum - 1); i >= 0; i--)
                 {
