@@ -334,7 +334,7 @@ public class BuyItemPanelMgr : MonoBehaviour
                 // FindLast makes the latest hot-index entry listing this furniture win.
                 FurnitureHotIndexMeta tempIndex = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll()).FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
                 hotLabel.SetActive(!limitedLabel.activeSelf && !newLabel.activeSelf && tempIndex != null && ShowLabelDate(tempIndex.HoteDateString));
-                prizeLabel.SetActive(!limitedLabel.activeSelf && !hotLabel.activeSelf && itemMeta.LimitedIndex == 101);
+                prizeLabel.SetActive(!limitedLabel.activeSelf && !newLabel.activeSelf && !hotLabel.activeSelf && itemMeta.LimitedIndex == 101);
             }
         }
         else

@@ -256,7 +256,7 @@ public class ModelGrid : MonoBehaviour
                 var hotIndex = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll())
                      .FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
                 hotLabel.SetActive(!limitLabel.activeSelf && !newLabel.activeSelf && hotIndex != null && ShowLabelDate(hotIndex.HoteDateString));
-                prizeLabel.SetActive(!limitLabel.activeSelf && !hotLabel.activeSelf && itemMeta.LimitedIndex == 101);
+                prizeLabel.SetActive(!limitLabel.activeSelf && !newLabel.activeSelf && !hotLabel.activeSelf && itemMeta.LimitedIndex == 101);
             }
         }
         else
