@@ -69,6 +69,26 @@ public class WorksFlowersTests
     }
 
     [Fact]
+    public void With_no_mission_running_today_the_carousel_opens_an_empty_list()
+    {
+        using var w = new World();
+        // Today's list names only mission 20001, whose one day ran in 2024.
+        Meta(w, "MissionIndex.txt", "a\t" + DateTime.Now.ToString("yyyyMMdd") + "\t20001\n");
+        Meta(w, "Mission.txt", "a\t20001\t1\t0\t0\tback\t0\t0\t20240101\t0\t86400\t20240101\t0\t86400\t"
+            + "1\t1\t1\t0\t0\t1\t0\t0\t" + string.Join("\t", Enumerable.Repeat("0\t0\t0\t0", 3)) + "\t0\n");
+        // No event missions: the shipped ones name shipped missions, which this row replaces.
+        Meta(w, "ActivityMission.txt", "");
+        w.Main(World.Login());
+        // The main screen's manager finished its start and registered itself.
+        Assert.NotNull(FirstUIMgr.Instance);
+
+        Press(Object.FindObjectOfType<ScrewImageMgr>(), "mask");
+        Assert.True(w.Until(() => Object.FindObjectOfType<MissionPanelMgr>() != null));
+        w.Frames(20);
+        Assert.Empty(Object.FindObjectsOfType<MissionItem>());
+    }
+
+    [Fact]
     public void A_weekly_mission_card_shows_its_series_prizes_and_steps()
     {
         using var w = new World();
