@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Designing a room, buying furniture, the shop, the diamond exchange and voting (JOBS C3-C5, D1, G1-G3, G5, G6).
+// Designing a room, buying furniture, the shop, the diamond exchange and voting.
 [Collection("engine")]
 public class DesignShopVoteTests
 {
