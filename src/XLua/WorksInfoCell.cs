@@ -136,7 +136,7 @@ namespace XLua
                 var hotList = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll());
                 // FindLast takes the latest hot entry listing this furniture.
                 FurnitureHotIndexMeta hotMeta = hotList.FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
-                hotLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || newLabel.activeSelf) && hotMeta != null && ShowLabelDate(hotMeta.HoteDateString));
+                hotLabel.SetActive(!limitedLabel.activeSelf && !newLabel.activeSelf && hotMeta != null && ShowLabelDate(hotMeta.HoteDateString));
                 prizeLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || hotLabel.activeSelf) && itemMeta.LimitedIndex == 101);
 
             }
