@@ -60,7 +60,7 @@ public class ActivityThemeMgr : MonoBehaviour
         specialMetaList = new List<ActivitySpecialMeta>();
         foreach (var temp in ActivitySpecialMeta.GetAll())
         {
-            if (temp.IsActivityNow() && temp.Type == 1003)
+            if (temp.IsActivityNow() && temp.Type == Constants.ACTIVITY_TYPE_FURNITURE)
             {
                 specialMetaList.Add(temp);
                 IsHaveActivity = true;

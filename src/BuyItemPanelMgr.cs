@@ -66,7 +66,7 @@ public class BuyItemPanelMgr : MonoBehaviour
         timeLabel.SetActive(false);
         // LimitedIndex 103 marks activity furniture; ThemeActivityFurID overrides CanBuy set
         // above.
-        if (meta.LimitedIndex == 103)
+        if (meta.LimitedIndex == Constants.CAN_NOT_OBTAIN)
         {
             ThemeActivityFurID(meta.FurnitureId);
         }
@@ -329,7 +329,7 @@ public class BuyItemPanelMgr : MonoBehaviour
                 passLabel.SetActive(false);
                 // Priority order: limited, then new, then hot, then prize; each checks the ones
                 // before it through activeSelf.
-                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == 103);
+                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitedLabel.activeSelf && ShowLabelDate(itemMeta.ActivateDate));
                 // FindLast makes the latest hot-index entry listing this furniture win.
                 FurnitureHotIndexMeta tempIndex = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll()).FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));

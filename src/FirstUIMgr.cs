@@ -691,7 +691,7 @@ public class FirstUIMgr : MonoBehaviour {
             // Type 1003 is the theme activity. An ended theme with furniture still unclaimed falls
             // back to the normal login background. Once the furniture is claimed, the theme's own
             // background is kept.
-            if (item.Type == 1003 && item.IsActivityStart()) {
+            if (item.Type == Constants.ACTIVITY_TYPE_FURNITURE && item.IsActivityStart()) {
                 OpenThemeEntrance(item);
             }
             if (item.Type == 1004 && item.IsActivityStart()) {
@@ -699,7 +699,7 @@ public class FirstUIMgr : MonoBehaviour {
             }
 
             //探查主题活动结束后，是否存在家具未领取
-            if (item.Type == 1003 && item.IsActivityEnd()) {
+            if (item.Type == Constants.ACTIVITY_TYPE_FURNITURE && item.IsActivityEnd()) {
                 if (!item.IsFurnitureObtained()) {
                     if (PlayerPrefs.HasKey("ThemeBackImg")) {
                         isThemeEnd = true;
@@ -856,7 +856,7 @@ public class FirstUIMgr : MonoBehaviour {
     int ThemeGroup = 0;
     private void InitThemeID() {
         foreach (ActivitySpecialMeta item in ActivitySpecialMeta.GetAll()) {
-            if (item.IsActivityNow() && item.Type == 1003) {
+            if (item.IsActivityNow() && item.Type == Constants.ACTIVITY_TYPE_FURNITURE) {
                 ThemeNowID = item.ActivityID;
                 ThemeGroup = item.Group;
                 break;
@@ -1273,7 +1273,7 @@ public class FirstUIMgr : MonoBehaviour {
     }
 
     public bool CanShowRedPoint() {
-        var list = FurnitureMeta.GetAll().Where(Current => Current.LimitedIndex != 0 && Current.IsActivate == 1).OrderBy(Current => Current.LimitedIndex).ToList();
+        var list = FurnitureMeta.GetAll().Where(Current => Current.LimitedIndex != Constants.CAN_SEE_CANNOT_UNLOCK && Current.IsActivate == Constants.ACTIVATE).OrderBy(Current => Current.LimitedIndex).ToList();
         foreach (var itemMeta in list) {
             if (CanUnlock(itemMeta) && !PlayerData.Instance.IsUnlock(itemMeta.FurnitureId.ToString())) return true;
         }

@@ -148,7 +148,7 @@ public class ItemScr : MonoBehaviour
         // Items for which IsFurnitureShelf is false keep their tile inactive, so Update never runs
         // for them.
         gameObject.SetActive(saveMeta.IsFurnitureShelf());
-        if (saveMeta.LimitedIndex == 103)
+        if (saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN)
         {
             LimitCountDown();
         }
@@ -157,7 +157,7 @@ public class ItemScr : MonoBehaviour
         switch (listIndex)
         {
             case 1:
-                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == 103);
+                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitLabel.activeSelf && ShowLabelDate(saveMeta.ActivateDate));
                 if (hotDataTime != null)
                 {
@@ -171,7 +171,7 @@ public class ItemScr : MonoBehaviour
             case 2:
                 break;
             case 3:
-                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == 103);
+                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitLabel.activeSelf && ShowLabelDate(saveMeta.ActivateDate));
                 var hotIndex2 = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll()).FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
                 hotLabel.SetActive(!limitLabel.activeSelf && !newLabel.activeSelf && hotIndex2 != null && ShowLabelDate(hotIndex2.HoteDateString));
@@ -257,7 +257,7 @@ public class ItemScr : MonoBehaviour
     {
         // Takes the first shelved and obtained type-1003 activity that lists this item; with none,
         // the countdown label stays hidden.
-        var temp = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == 1003 && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
+        var temp = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == Constants.ACTIVITY_TYPE_FURNITURE && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
         if (temp.Count != 0)
         {
             foreach (ActivitySpecialMeta itme in temp)
@@ -422,7 +422,7 @@ public class ItemScr : MonoBehaviour
         }
 
         // List 3 never claims; it always opens the buy popup even when the condition is met.
-        if (saveMeta.LimitedIndex != 0 && listIndex != 3)
+        if (saveMeta.LimitedIndex != Constants.CAN_SEE_CANNOT_UNLOCK && listIndex != 3)
         {
             if (CanUnlock(saveMeta) && !PlayerData.Instance.IsUnlock(saveMeta.FurnitureId.ToString()))
             {    //领取

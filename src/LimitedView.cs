@@ -25,7 +25,7 @@ public class LimitedView : MonoBehaviour
         gameObject.SetActive(true);
         // Items are sorted by LimitedIndex, so each group keeps that order, and a group's title
         // comes from its first item.
-        useList = new List<FurnitureMeta>(FurnitureMeta.GetAll().Where((Current) => Current.LimitedIndex != 0 && Current.IsActivate == 1).OrderBy(Current => Current.LimitedIndex)).ToArray();
+        useList = new List<FurnitureMeta>(FurnitureMeta.GetAll().Where((Current) => Current.LimitedIndex != Constants.CAN_SEE_CANNOT_UNLOCK && Current.IsActivate == Constants.ACTIVATE).OrderBy(Current => Current.LimitedIndex)).ToArray();
 
         var tempArray = new List<List<FurnitureMeta>>() { new List<FurnitureMeta>(), new List<FurnitureMeta>(), new List<FurnitureMeta>(), new List<FurnitureMeta>(), new List<FurnitureMeta>(), new List<FurnitureMeta>() };
         foreach (var temp in useList)

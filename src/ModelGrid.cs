@@ -110,7 +110,7 @@ public class ModelGrid : MonoBehaviour
             LevelUnlock(meta);
             Refresh(isSelect);
             // Only LimitedIndex 103 shows a countdown label.
-            if (meta.LimitedIndex == 103)
+            if (meta.LimitedIndex == Constants.CAN_NOT_OBTAIN)
             {
                 LimitCountDown();
             }
@@ -251,7 +251,7 @@ public class ModelGrid : MonoBehaviour
                 // Labels are exclusive by priority: limit (102 or 103), then new, then hot, then
                 // prize (101). Each check reads activeSelf of the labels already set above it, so
                 // these lines must stay in this order.
-                limitLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == 103);
+                limitLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitLabel.activeSelf && ShowLabelDate(itemMeta.ActivateDate));
                 var hotIndex = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll())
                      .FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));

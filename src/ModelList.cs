@@ -83,15 +83,15 @@ public class ModelList : CoreUILoop<FurnitureMeta> {
             // The shop holds active, released items that are not owned, with limited index 103
             // left out. They are sorted newest activation first, then by higher id.
             shopList = FurnitureMeta.GetAll().Where(meta => !ownedList.Exists(id => id == meta.FurnitureId)
-                                                         && meta.IsActivate == 1
-                                                         && meta.LimitedIndex != 103
+                                                         && meta.IsActivate == Constants.ACTIVATE
+                                                         && meta.LimitedIndex != Constants.CAN_NOT_OBTAIN
                                                          && ActivateDate(meta.ActivateDate) <= nowDate)
                                               .OrderBy(meta => -ActivateDate(meta.ActivateDate))
                                               .ThenBy(meta => -meta.FurnitureId)
                                               .Select(meta => meta.FurnitureId)
                                               .ToList();
 
-            List<ActivitySpecialMeta> list = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == 1003 && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
+            List<ActivitySpecialMeta> list = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == Constants.ACTIVITY_TYPE_FURNITURE && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
             if (list != null)
             {
                 foreach (ActivitySpecialMeta item in list)
@@ -132,7 +132,7 @@ public class ModelList : CoreUILoop<FurnitureMeta> {
     }
     private bool IsLock(FurnitureMeta meta) {
         bool enabled = false;
-        if (meta.LimitedIndex != 0 && meta.LimitedIndex != 101)
+        if (meta.LimitedIndex != Constants.CAN_SEE_CANNOT_UNLOCK && meta.LimitedIndex != 101)
             enabled = PlayerPrefs.GetInt(meta.FurnitureNameId.ToString(), 0) != 1;
         return enabled;
     }

@@ -71,7 +71,7 @@ public class NewArrivalsView : ShopUILoopPlus<List<FurnitureMeta>>
         // order.
         List<FurnitureMeta> itemData = new List<FurnitureMeta>(FurnitureMeta.GetAll()
             .Where(Current => 
-                Current.IsActivate == 1 
+                Current.IsActivate == Constants.ACTIVATE 
                 && Current.LimitedIndex != Constants.CAN_NOT_OBTAIN 
                 && ShowItemData(Current.ActivateDate))
             .OrderByDescending(Current => DataInt(Current.ActivateDate))

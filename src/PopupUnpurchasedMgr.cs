@@ -261,7 +261,7 @@ public class PopupUnpurchasedMgr : MonoBehaviour
     {
         // Furniture is buyable under 103 only if an activity of type 1003 that is shelved and
         // obtained lists its id.
-        var typeList = ActivitySpecialMeta.GetAll().Where(x => x.Type == 1003 && x.IsFurnitureShelf() && x.IsFurnitureObtained()).ToList();
+        var typeList = ActivitySpecialMeta.GetAll().Where(x => x.Type == Constants.ACTIVITY_TYPE_FURNITURE && x.IsFurnitureShelf() && x.IsFurnitureObtained()).ToList();
 
         if (typeList.Count == 0 )
         {

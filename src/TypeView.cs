@@ -72,9 +72,9 @@ public class TypeView : AllUILoopPlus<FurnitureMeta> {
         // Released furniture must be activated, must not have limit index 103, and must have an
         // activation date already passed.
         useList = FurnitureMeta.GetAll().Where(Current =>
-            Current.IsActivate == 1 && Current.LimitedIndex != 103 && InDate(Current)).ToList(); // 物件必為跳轉活動所需要的物件.
+            Current.IsActivate == Constants.ACTIVATE && Current.LimitedIndex != Constants.CAN_NOT_OBTAIN && InDate(Current)).ToList(); // 物件必為跳轉活動所需要的物件.
         var tempActivitySpecialMetas = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current =>
-            Current.Type == 1003 && Current.IsFurnitureShelf() &&
+            Current.Type == Constants.ACTIVITY_TYPE_FURNITURE && Current.IsFurnitureShelf() &&
             Current.IsFurnitureObtained()));
         if (tempActivitySpecialMetas != null) {
             for (int i = 0; i < tempActivitySpecialMetas.Count; i++) {

@@ -130,7 +130,7 @@ namespace XLua
                 
                 // Priority is limited, then new, then hot, then prize; each is hidden when a
                 // higher one shows.
-                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == 103);
+                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitedLabel.activeSelf && ShowLabelDate(itemMeta.ActivateDate));
 
                 var hotList = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll());
