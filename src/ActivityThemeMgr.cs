@@ -60,7 +60,7 @@ public class ActivityThemeMgr : MonoBehaviour
         specialMetaList = new List<ActivitySpecialMeta>();
         foreach (var temp in ActivitySpecialMeta.GetAll())
         {
-            if (temp.IsActivityNow() && temp.Type == 1003)
+            if (temp.IsActivityNow() && temp.Type == Constants.ACTIVITY_TYPE_FURNITURE)
             {
                 specialMetaList.Add(temp);
                 IsHaveActivity = true;
@@ -70,7 +70,7 @@ public class ActivityThemeMgr : MonoBehaviour
         {
             IsHaveActivity = false;
             // With no active sale, the callback runs at once and a notice popup is shown instead.
-            callback();
+            if (callback != null) callback();
             CommonPopupMgr.Instance.ShowPopup(13089, 13090, 12001, () => { MusicTool.Instance.PlaySound(); });
         }
         else
@@ -392,7 +392,7 @@ public class ActivityThemeMgr : MonoBehaviour
                     NetWork.Instance.SendMsg("activity", 7);
                 }
             }
-            callback();
+            if (callback != null) callback();
         });
 
     }

@@ -109,7 +109,7 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -324,7 +324,7 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // When every item fits in the pool, the content holds the whole list, so the end position
         // is content length minus viewport length. Nothing happens if the content is shorter than
         // the viewport.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             if (MyDirection == Direction.Vertical)
             {
@@ -457,8 +457,8 @@ public abstract class CoreUILoop<T> : MonoBehaviour, IPointerDownHandler, IBegin
                             ShowCellRt[i].gameObject.SetActive(false);
                         }
                     }
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0F ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0F;
                 }
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0F ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0F;
             }
             else
             {

@@ -125,7 +125,7 @@ public class ItemScr : MonoBehaviour
         loadStatus = false;
         furnitureTexture.texture = null;
         loadingObj.SetActive(true);
-        RemoteTextureManager.Instance.CancelTask(gameObject);
+        RemoteTextureManager.Instance.CancelTask(furnitureTexture.gameObject);
         // Reset colour, material and icon to the unlocked look first, because LevelUnlock only
         // ever switches them to the greyed, locked look.
         furnitureNametext.color = new Color(74 / 255f, 74 / 255f, 74 / 255f);
@@ -148,7 +148,7 @@ public class ItemScr : MonoBehaviour
         // Items for which IsFurnitureShelf is false keep their tile inactive, so Update never runs
         // for them.
         gameObject.SetActive(saveMeta.IsFurnitureShelf());
-        if (saveMeta.LimitedIndex == 103)
+        if (saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN)
         {
             LimitCountDown();
         }
@@ -157,7 +157,7 @@ public class ItemScr : MonoBehaviour
         switch (listIndex)
         {
             case 1:
-                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == 103);
+                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitLabel.activeSelf && ShowLabelDate(saveMeta.ActivateDate));
                 if (hotDataTime != null)
                 {
@@ -171,7 +171,7 @@ public class ItemScr : MonoBehaviour
             case 2:
                 break;
             case 3:
-                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == 103);
+                limitLabel.SetActive(saveMeta.LimitedIndex == 102 || saveMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitLabel.activeSelf && ShowLabelDate(saveMeta.ActivateDate));
                 var hotIndex2 = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll()).FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
                 hotLabel.SetActive(!limitLabel.activeSelf && !newLabel.activeSelf && hotIndex2 != null && ShowLabelDate(hotIndex2.HoteDateString));
@@ -257,7 +257,7 @@ public class ItemScr : MonoBehaviour
     {
         // Takes the first shelved and obtained type-1003 activity that lists this item; with none,
         // the countdown label stays hidden.
-        var temp = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == 1003 && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
+        var temp = new List<ActivitySpecialMeta>(ActivitySpecialMeta.GetAll().Where(Current => Current.Type == Constants.ACTIVITY_TYPE_FURNITURE && Current.IsFurnitureShelf() && Current.IsFurnitureObtained()));
         if (temp.Count != 0)
         {
             foreach (ActivitySpecialMeta itme in temp)
@@ -314,12 +314,12 @@ public class ItemScr : MonoBehaviour
         int lvMax = ConfigMeta.Get(1).LevelLimit;
         List<LevelPrizeMeta> charges = new List<LevelPrizeMeta>(LevelPrizeMeta.GetAll().Where(Current => Current.Levels <= lvMax).OrderBy((Current) => Current.Levels));
         List<int> tempFurniIds = new List<int>();
+        isLevelLock = false;
         foreach (LevelPrizeMeta item in charges)
         {
             if (item.Levels <= currentLv)
             {
-                // isLevelLock is not reset before the loop, so on a reused tile it is only cleared
-                // when at least one prize level is already reached.
+                // isLevelLock is reset before the loop, so a reused tile starts unlocked.
                 isLevelLock = false;
                 continue;
             }
@@ -422,7 +422,7 @@ public class ItemScr : MonoBehaviour
         }
 
         // List 3 never claims; it always opens the buy popup even when the condition is met.
-        if (saveMeta.LimitedIndex != 0 && listIndex != 3)
+        if (saveMeta.LimitedIndex != Constants.CAN_SEE_CANNOT_UNLOCK && listIndex != 3)
         {
             if (CanUnlock(saveMeta) && !PlayerData.Instance.IsUnlock(saveMeta.FurnitureId.ToString()))
             {    //领取

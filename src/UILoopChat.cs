@@ -64,11 +64,11 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
         {
             if (MyDirection == Direction.Vertical)
             {
-                ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, value);
+                ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, -value);
             }
             else
             {
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
             }
         }
     }
@@ -201,7 +201,7 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // When the whole list fits in the pool, scroll to content size minus viewport size;
         // otherwise scroll upward at ToBottomSpeed with no limit until the recycle loop finds no
         // more data.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             // Direction-dependent viewport size.
             float dif = (MyDirection == Direction.Vertical ? (transform as RectTransform).rect.height : (transform as RectTransform).rect.width);
@@ -283,7 +283,7 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
             MyCellList.RemoveAt(CellPointer + Index);
 
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
 
             UnityEngine.UI.LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);//强制更新变化位置
@@ -389,10 +389,10 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
                     {
                         Destroy(ShowCellRt[i].gameObject);
                     }
-                    // The bottom spacer shrinks by the size of each newly filled cell and is
-                    // clamped at zero so a size mismatch cannot make it negative.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
                 }
+                // The bottom spacer shrinks by the size of the newly filled row and is
+                // clamped at zero so a size mismatch cannot make it negative.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
             }//触发下滑回调
             else
             {
@@ -420,6 +420,15 @@ public abstract class UILoopChat<T> : MonoBehaviour, IPointerDownHandler, IBegin
             {
                 CellPointer -= ColumnNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        UnityEngine.UI.LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
 
                 for (int i = ColumnNum - 1; i >= 0; i--)
                 {

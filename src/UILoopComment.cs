@@ -166,7 +166,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         if (RowNum * ColumnNum > MaxCount)
         {
             MaxCount++;
-            ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+            ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
         }
         return MyCellList;
     }
@@ -202,7 +202,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         // When all data fits in the shown cells, the content size is known, so it scrolls to
         // content size minus view size. Otherwise it scrolls up with no end at ToBottomSpeed and
         // stops in ShowCellLoop once the list end and the scroll bottom are reached.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             var h = MyDirection == Direction.Vertical ? (transform as RectTransform).rect.height : (transform as RectTransform).rect.width;
             var p = GetPreferredSize(ContentRt);
@@ -278,7 +278,7 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
             }
             MyCellList.RemoveAt(CellPointer + Index);
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
             LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
             TopCubeSize -= GetPreferredSize(ShowCellRt[0]);
@@ -377,11 +377,11 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
                     {
                         UnityEngine.GameObject.Destroy(ShowCellRt[i].gameObject);
                     }
-
-                    // The new bottom row's size comes out of BottomCubeSize, which is clamped at 0
-                    // so the spacer never goes negative. Example: spacer 80, row 120 gives 0.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
                 }
+
+                // The new bottom row's size comes out of BottomCubeSize, which is clamped at 0
+                // so the spacer never goes negative. Example: spacer 80, row 120 gives 0.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - ColumnNum]) : 0;
             }
             else
             {
@@ -408,10 +408,19 @@ public abstract class UILoopComment<T> : MonoBehaviour, IPointerDownHandler, IBe
         {
             if (CellPointer > 0)
             {
-                // Assumes CellPointer is a multiple of ColumnNum; otherwise it can go negative and
-                // indexing MyCellList fails.
+                // A removal can leave CellPointer off row alignment; if it would go below zero it
+                // is reset to zero and the other cells are refilled.
                 CellPointer = CellPointer - ColumnNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= ColumnNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
                 // Filled from the last column back, each cell set as first sibling, so the row
                 // ends up in column order ahead of the rest.
                 for (int i = ColumnNum - 1; i >= 0; i--)

@@ -47,7 +47,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             if (MyDirection == Direction.Vertical)
                 ContentRt.anchoredPosition = new Vector2(ContentRt.anchoredPosition.x, value);
             else
-                ContentRt.anchoredPosition = new Vector2(value, ContentRt.anchoredPosition.y);
+                ContentRt.anchoredPosition = new Vector2(-value, ContentRt.anchoredPosition.y);
         }
     }
     public float TopCubeSize
@@ -178,7 +178,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
         if (RowNum * ColumnNum > MaxCount)
         {
             MaxCount ++;
-            ShowCellRt.Add(CreateCellFunc(Data, ContentRt, null));
+            ShowCellRt.Insert(MaxCount - 1, CreateCellFunc(Data, ContentRt, null));
         }
         return MyCellList;
     }
@@ -209,7 +209,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
         // If the pool holds every entry, the content length is real and the target is content
         // minus viewport. Otherwise recycling hides the true length, so the glide has no fixed
         // stop and ends at the list end in ShowCellLoop.
-        if (RowNum * ColumnNum > MyCellList.Count)
+        if (RowNum * ColumnNum >= MyCellList.Count)
         {
             float Height = MyDirection == Direction.Vertical ? ((RectTransform)transform).rect.height : ((RectTransform)transform).rect.width;
             float TotalHeight = GetPreferredSize(ContentRt);
@@ -281,7 +281,7 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             }
             MyCellList.RemoveAt(CellPointer + Index);
             TopCubeSize += GetPreferredSize(ReCellRt);
-            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer], ContentRt, ReCellRt);
+            ShowCellRt[0] = CreateCellFunc(MyCellList[CellPointer - 1], ContentRt, ReCellRt);
             ShowCellRt[0].SetAsFirstSibling();
             LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[0]);
             TopCubeSize -= GetPreferredSize(ShowCellRt[0]);
@@ -374,9 +374,9 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
                     {
                         Destroy(ShowCellRt[i].gameObject);
                     }
-                    // Clamped so the spacer never goes negative.
-                    BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) : 0;
                 }
+                // Clamped so the spacer never goes negative.
+                BottomCubeSize = BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) > 0 ? BottomCubeSize - GetPreferredSize(ShowCellRt[MaxCount - RowNum]) : 0;
             }
             else
             {
@@ -407,6 +407,15 @@ public abstract class UILoopPass<T> : MonoBehaviour, IPointerDownHandler, IBegin
             {
                 CellPointer -= RowNum;
                 ShowCellLoop(false);
+                if (CellPointer < 0)
+                {
+                    CellPointer = 0;
+                    for (int i = MaxCount - 1; i >= RowNum; i--)
+                    {
+                        ShowCellRt[i] = CreateCellFunc(MyCellList[i], ContentRt, ShowCellRt[i]);
+                        LayoutRebuilder.ForceRebuildLayoutImmediate(ShowCellRt[i]);
+                    }
+                }
                 for (int i = RowNum - 1; i >= 0; i--)
                 {
                     // Filled backward with SetAsFirstSibling so slot 0 ends up as the first

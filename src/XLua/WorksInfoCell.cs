@@ -130,14 +130,14 @@ namespace XLua
                 
                 // Priority is limited, then new, then hot, then prize; each is hidden when a
                 // higher one shows.
-                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == 103);
+                limitedLabel.SetActive(itemMeta.LimitedIndex == 102 || itemMeta.LimitedIndex == Constants.CAN_NOT_OBTAIN);
                 newLabel.SetActive(!limitedLabel.activeSelf && ShowLabelDate(itemMeta.ActivateDate));
 
                 var hotList = new List<FurnitureHotIndexMeta>(FurnitureHotIndexMeta.GetAll());
                 // FindLast takes the latest hot entry listing this furniture.
                 FurnitureHotIndexMeta hotMeta = hotList.FindLast(x => x.FurnitureID.Contains(itemMeta.FurnitureId));
-                hotLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || newLabel.activeSelf) && hotMeta != null && ShowLabelDate(hotMeta.HoteDateString));
-                prizeLabel.SetActive(!limitedLabel.activeSelf && !(hotLabel.activeSelf || hotLabel.activeSelf) && itemMeta.LimitedIndex == 101);
+                hotLabel.SetActive(!limitedLabel.activeSelf && !newLabel.activeSelf && hotMeta != null && ShowLabelDate(hotMeta.HoteDateString));
+                prizeLabel.SetActive(!limitedLabel.activeSelf && !(newLabel.activeSelf || hotLabel.activeSelf) && itemMeta.LimitedIndex == 101);
 
             }
             else {
