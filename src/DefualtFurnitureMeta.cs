@@ -28,16 +28,14 @@ public class DefualtFurnitureMeta : MetaDataBase
         var segs = line.Split('\t');
         int index = 1;
         FurnitureID = int.Parse(segs[index++]);
-        // The name column must hold an integer, because it also supplies the key.
+        DefualtFurnitureID = int.Parse(segs[index++]);
         DefualtFurnitureName = segs[index++];
-
-        DefualtFurnitureID = int.Parse(DefualtFurnitureName);
 
         // The size must be exactly "x,y,z". Fewer parts throw, and any extra parts are ignored.
         var size = segs[index++].Split(',');
         DefualtFurnitureSize = new Vector3(float.Parse(size[0]), float.Parse(size[1]), float.Parse(size[2]));
 
-        // Rows are looked up by the parsed name value, not by FurnitureID.
+        // Rows are looked up by DefualtFurnitureID, not by FurnitureID.
         return DefualtFurnitureID;
     }
 

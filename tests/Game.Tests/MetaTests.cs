@@ -12,7 +12,9 @@ public class MetaTests
     {
         using var w = new World();
         Meta(w, "LevelPrize.txt", "l1\t1\t1\t0\t\tp1\t0\nl2\t2\t2\t100\t5|6\tp2\t0\nl3\t3\t3\t300\t\tp3\t9\n");
+        Meta(w, "DefualtFurniture.txt", "d\t1001\t7\tSofa\t1,2,3\n");
         MetaManager.Instance.Init(true);
+        Assert.Equal("Sofa", DefualtFurnitureMeta.Get(7).DefualtFurnitureName);
         Assert.Equal(3, LevelPrizeMeta.GetAll().Count());
         Assert.Equal(new[] { 5, 6 }, LevelPrizeMeta.Get(2).FurnitureId.ToArray());
         Assert.Equal(1, LevelPrizeMeta.GetLv(99));
