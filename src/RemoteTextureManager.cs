@@ -247,9 +247,7 @@ public class RemoteTextureManager : MonoBehaviour
             {
                 // The load stage reads local files through WWW, which needs a file URL.
                 task.localPath = "file://" + task.localPath;
-                RemoteTextureManager.Instance.AddWwwTask(task, false);
-                RemoteTextureManager.Instance.curThreadTasks.Remove(task);
-                RemoteTextureManager.Instance.threadCount -= 1;
+                RemoteTextureManager.Instance.finishedTasks.Enqueue(task);
             }
             else if (task.retryTime < task.tryTime)
             {
@@ -260,9 +258,7 @@ public class RemoteTextureManager : MonoBehaviour
                 // The load stage sees retryTime at or above tryTime and answers with the none
                 // texture.
                 task.localPath = "file://" + task.localPath;
-                RemoteTextureManager.Instance.AddWwwTask(task, false);
-                RemoteTextureManager.Instance.curThreadTasks.Remove(task);
-                RemoteTextureManager.Instance.threadCount -= 1;
+                RemoteTextureManager.Instance.finishedTasks.Enqueue(task);
             }
         }
     }
@@ -284,6 +280,8 @@ public class RemoteTextureManager : MonoBehaviour
 
     private List<Task> threadTasks = new List<Task>();
     private List<Task> curThreadTasks = new List<Task>();
+    // Downloads end on worker threads; Update hands their tasks on to the load stage.
+    private System.Collections.Concurrent.ConcurrentQueue<Task> finishedTasks = new System.Collections.Concurrent.ConcurrentQueue<Task>();
 
     private List<Task> wwwTasks = new List<Task>();
     private List<Task> curWwwTasks = new List<Task>();
@@ -365,6 +363,14 @@ public class RemoteTextureManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        Task finished;
+        while (finishedTasks.TryDequeue(out finished))
+        {
+            AddWwwTask(finished, false);
+            curThreadTasks.Remove(finished);
+            threadCount -= 1;
+        }
+
         // isWWW keeps a single load coroutine running. That coroutine drains wwwTasks and then
         // clears the flag.
         if (wwwTasks.Count > 0 && !isWWW)
@@ -451,6 +457,8 @@ public class RemoteTextureManager : MonoBehaviour
                             // back for download.
                             if (textureWWW.texture.width <= 8 && textureWWW.texture.height <= 8)
                             {
+                                task.retryTime++;
+                                task.localPath = Application.persistentDataPath + "/" + task.baseLocal;
                                 AddThreadTask(task, false);
                             }
                             else
@@ -483,6 +491,8 @@ public class RemoteTextureManager : MonoBehaviour
                         }
                         else
                         {
+                            task.retryTime++;
+                            task.localPath = Application.persistentDataPath + "/" + task.baseLocal;
                             AddThreadTask(task, false);
                         }
 

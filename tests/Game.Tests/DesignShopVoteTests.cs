@@ -113,10 +113,17 @@ public class DesignShopVoteTests
         using var w = new World();
         ShopMeta(w);
         Today(w, 20001);
+        // The first-run pack's thumbnail is no picture; the server's is a 64x64 JPEG, downloaded in its place.
+        Directory.CreateDirectory(Path.Combine(w.Persistent, "AssetsPack", "FurnitureSmall"));
+        File.WriteAllText(Path.Combine(w.Persistent, "AssetsPack", "FurnitureSmall", "m-2d-60101.jpg"), "broken");
+        Directory.CreateDirectory(Path.Combine(w.Data, "files", "FurnitureSmall"));
+        File.WriteAllBytes(Path.Combine(w.Data, "files", "FurnitureSmall", "m-2d-60101.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 64, 0, 64, 1, 1, 0x11, 0, 0xFF, 0xD9 });
         w.Main(World.Login());
         Press("Shop");
         Assert.True(w.Until(() => NewArrivalsView.isInitFinish));
         var item = Object.FindObjectsOfType<ItemScr>().Single(i => i.GetComponentInChildren<Text>().text == "Sofa60101");
+        Assert.True(w.Until(() => item.transform.Find("furnitureTexture").GetComponent<RawImage>().texture?.width == 64));
+        Assert.True(File.Exists(Path.Combine(w.Persistent, "FurnitureSmall", "m-2d-60101.jpg")));
         // The list's shown band comes from its top and bottom marks (ShopView.prefab "t", "b").
         Assert.Equal(300, ShopUILoopPlus<System.Collections.Generic.List<FurnitureMeta>>.topImgShowPos - (int)Object.FindObjectOfType<NewArrivalsView>().transform.Find("t").position.y);
         w.Answer("buy_normal", "{\"add\":{\"stocks\":[{\"id\":60101,\"count\":1}]},\"del\":{\"diamond\":30,\"stocks\":[]}}");
@@ -151,6 +158,10 @@ public class DesignShopVoteTests
         // The second type's tab.
         view.GetComponentsInChildren<TypeListButtonScr>()[1].transform.Find("button").GetComponent<Button>().OnPointerClick(null);
         Assert.Equal(new[] { "Sofa60201" }, Names());
+        Assert.Equal(new[] { "type_off", "type_on" }, view.GetComponentsInChildren<TypeListButtonScr>().Select(b => b.transform.Find("typeImg").GetComponent<RawImage>().texture.name));
+        // The tab already shown leaves the shade off.
+        World.Press(shop, "topBtnType");
+        Assert.False(shop.transform.Find("shadeGo").gameObject.activeSelf);
         // The filter, the help, then the shop closed.
         World.Press(view, "searchButton");
         Assert.NotNull(Object.FindObjectOfType<FiltrateMgr>());
