@@ -206,13 +206,13 @@ public class ShopPanelMgr : MonoBehaviour, IPanelUIBase
 
     public void OnClickButton(int index)
     {
-        shadeGo.SetActive(true);
         if (index == labelIndex)
         {
             return;
         }
+        shadeGo.SetActive(true);
         // labelIndex is updated before the LabelIndex setter runs. That setter hides shadeGo
-        // again, and an early return on the same tab skips it.
+        // again.
         labelIndex = index;
 
         MusicTool.Instance.PlaySound();

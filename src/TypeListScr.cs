@@ -30,9 +30,9 @@ public class TypeListScr : MonoBehaviour {
             // The first tab after sorting starts selected and becomes the current button.
             if(i == 0) {
                 nowTypeButton = Instantiate(typePrefab, content).GetComponent<TypeListButtonScr>();
-                nowTypeButton.Init(typeList[i], selectTextureList[imgID], noSelectTextureList[imgID], true, buttonFunc, changeTypeButton);
+                nowTypeButton.Init(typeList[i], noSelectTextureList[imgID], selectTextureList[imgID], true, buttonFunc, changeTypeButton);
             } else {
-                Instantiate(typePrefab, content).GetComponent<TypeListButtonScr>().Init(typeList[i], selectTextureList[imgID], noSelectTextureList[imgID], false, buttonFunc, changeTypeButton);
+                Instantiate(typePrefab, content).GetComponent<TypeListButtonScr>().Init(typeList[i], noSelectTextureList[imgID], selectTextureList[imgID], false, buttonFunc, changeTypeButton);
             }
         }
 
